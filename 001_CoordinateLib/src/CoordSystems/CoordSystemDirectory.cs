@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CoordinateLib.CoordSystems
+{
+    public class CoordSystemDirectory : List<CoordSystem>
+    {
+        public string Version { get; set; }
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+
+namespace Zenvator.BalloonLogger.SignatureLib
+{
+    class RSABuilder
+    {
+
+        /// <summary>
+        /// Create all keys used by BalloonLogger.
+        /// KeyIndex CurrentKey is created first.
+        /// </summary>
+        /// <param name="includeObsolete">if false obsolete keys are skipped</param>
+        public static LoggerRSAKey[] CreateAll(bool includeObsolete = true)
+        {
+            List<LoggerRSAKey> keys = new List<LoggerRSAKey>();
+
+            KeyIndex[] indexes = new[] { KeyIndex.CurrentKey, KeyIndex.OldKey_v12, KeyIndex.BL_Android, KeyIndex.BL_iOS };
+
+            foreach(KeyIndex index in indexes)
+            {
+                LoggerRSAKey key = Create(index);
+
+                if (includeObsolete || !key.IsObsolete)
+                    keys.Add(key);
+            }
+
+            return keys.ToArray();
+        }
+
+        public enum KeyIndex
+        {
+            CurrentKey,
+            OldKey_v12,
+            BL_Android,
+            BL_iOS
+        }
+
+
+        public static LoggerRSAKey Create(KeyIndex index)
+        {
+            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024);
+
+            RSAParameters k = new RSAParameters() { };
+
+            string name = "";
+            bool isObsolete = false;
+
+            switch(index)
+            {
+                case KeyIndex.OldKey_v12:
+                    k.Exponent = new byte[] { 0x01, 0x00, 0x01 };
+                    k.Modulus = new byte[] { 0x99, 0xa5, 0x14, 0x39, 0xc0, 0xd6, 0x9e, 0xfe, 0xbe, 0xe7, 0x44, 0x65, 0xfa, 0xd9, 0x4c, 0x7e, 0xa9, 0x09, 0x29, 0x5e, 0x73, 0x6a, 0x73, 0x77, 0x7a, 0x81, 0x74, 0x3b, 0x5c, 0xb7, 0xd6, 0x2d, 0x4f, 0x3a, 0xc7, 0x78, 0x1b, 0xfe, 0x0f, 0x27, 0x59, 0xbb, 0xd5, 0xe0, 0xfe, 0x22, 0x84, 0xd5, 0xba, 0x0a, 0xbf, 0x40, 0x3c, 0x28, 0xbe, 0x9f, 0x67, 0x34, 0x6e, 0xc8, 0x42, 0xa5, 0x82, 0x32, 0xe3, 0x1a, 0x06, 0x51, 0x41, 0xb0, 0x3a, 0x99, 0xb6, 0x79, 0xd2, 0xeb, 0xd4, 0xce, 0xf2, 0x33, 0x69, 0x20, 0x12, 0x32, 0x30, 0x54, 0xdb, 0x2c, 0x37, 0xe8, 0xbc, 0xd4, 0x6d, 0xc2, 0xfe, 0x51 };
+                    isObsolete = true;
+                    name = "BalloonLogger v1.2";
+                    break;
+                case KeyIndex.BL_Android:
+                    k.Exponent = new byte[] { 0x01, 0x00, 0x01 };
+                    k.Modulus = Convert.FromBase64String("vxfnJuz1j5IbTHhVzanS10I99u2keFUE4j0NcwVB1wASjgHb1CmNOy8UudUbJtAJZv0tZZV7hIz7HtNvc0F/y0JeI8u02erjsNLarCi7qTDCZzPO1/wA5yI1W7kHxTGsJgMCfU+gVFq2kndC+l98SA9mlAClw1PvYMdEBYBt2aU=");
+                    name = "BalloonLive Android";
+                    break;
+                case KeyIndex.BL_iOS:
+                    k.Exponent = new byte[] { 0x01, 0x00, 0x01 };
+                    k.Modulus = Convert.FromBase64String("iqc59bLdYKoimZgJvtItspb5HCXizQgB46H6rbwSan6Lnynxf7YrxT7gcv4ysPy8AsGV4A7//2QgKg1KB+5bT2kwX/GlQ5Dw9kqeRvK4jmHJonzZo3lF4gDZA3+Ucd+GL2uEEyNN7fikFkD3kVnKMxh03l+8+J0FFOYYyeVHvC0=");
+                    name = "BalloonLive iOS";
+                    break;
+                default: //KeyIndex.CurrentKey
+                    k.Modulus = new byte[] { 0xab, 0x56, 0xdf, 0xa3, 0x4e, 0xa6, 0xbf, 0x08, 0x44, 0x23, 0x0a, 0x82, 0x1e, 0xf8, 0xae, 0x29, 0x62, 0xbd, 0x5d, 0x6a, 0xa0, 0x95, 0xb4, 0x7f, 0x71, 0xe6, 0xb6, 0x10, 0x23, 0x26, 0x95, 0xa1, 0x6d, 0xe8, 0xfc, 0x25, 0x35, 0xbf, 0x20, 0xb7, 0xd5, 0x16, 0x4f, 0xb6, 0x2d, 0x38, 0x09, 0x16, 0x34, 0x63, 0xcd, 0xd4, 0x05, 0x0c, 0x0b, 0x86, 0x48, 0x8c, 0x34, 0x0d, 0x40, 0x36, 0x4c, 0x71, 0xf0, 0x1a, 0xaf, 0x22, 0xc6, 0x09, 0x02, 0x75, 0x42, 0x54, 0x94, 0xc6, 0xf8, 0x42, 0xda, 0x5a, 0xea, 0xf0, 0xa0, 0xbf, 0xe9, 0xae, 0x8b, 0xc4, 0x10, 0xac, 0xd8, 0xb7, 0xb3, 0xe7, 0x81, 0x03};
+                    k.Exponent = new byte[] { 0x01, 0x00, 0x01 };
+                    name = "BalloonLogger Current";
+                    break;
+            }
+            rsa.ImportParameters(k);
+
+            return new LoggerRSAKey(rsa, name, isObsolete);
+        }
+    }
+
+}

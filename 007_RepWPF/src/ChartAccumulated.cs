@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ReputationLib;
+
+namespace RepWPF
+{
+    /// <summary>
+    /// Line chart of each item's gain over the period's first item, per category.
+    /// </summary>
+    public class ChartAccumulated : RepChart2
+    {
+        /// <summary>
+        /// Kept across calls and categories and never reset, so it only grows.
+        /// </summary>
+        private int m_highestValue = 0;
+
+        public ChartAccumulated(string name)
+            : base(name, ChartNames.ChartAccumulated)
+        { }
+
+        public override void PopulateChart(string comboTimePeriod, DateTime dateFrom, DateTime dateTo, ReputationLib.DisplayCategories categories)
+        {
+            this.ChartObj.Series.Clear();
+            foreach (RepCategory category in categories)
+            {
+                List<RepItem> list = GetSeriesList(WpfGlobals.Scraper.Reputations, comboTimePeriod, category, dateFrom, dateTo);
+
+                // Set only from the first item, so each later change is measured against that
+                // first value, not the prior item.
+                int previousValue = 0;
+               
+                //Generate accumulated data.
+                List<RepItem> previousList = new List<RepItem>();
+                for(int i = 0; i < list.Count; i++)
+                {
+                    int changeValue = 0;
+                    RepItem q = list[i];
+                    
+                    //Calculate changes
+                    if (i > 0)
+                    {
+                        changeValue = q.Value - previousValue;
+                        this.m_highestValue = Math.Max(this.m_highestValue, q.Value - previousValue);
+                    }
+                    else
+                    {
+                        previousValue = q.Value;
+                    }
+                
+                    //Save cloned RepItem with changed value.
+                    RepItem workRepItem = q.Clone();
+                    // The first item always gets 0; example: values 100, 130, 150 give 0, 30, 50.
+                    workRepItem.Value = changeValue;
+                    previousList.Add(workRepItem);
+                }
+                
+                if (this.ShowTrendLine)
+                {
+                    //Calculates trend line and sets chart properties.
+                    CalculateTrendLine(previousList, categories.Count);
+                }
+                else
+                {
+                    MakeDataLine(previousList, category.ToString(), "TimeScraped", "Value", Globals.CategoryColors[category]);
+                }
+            }
+            
+            FormatChartAxes();
+        }
+    }
+}

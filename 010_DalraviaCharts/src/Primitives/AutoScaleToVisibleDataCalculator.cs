@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+
+using System.Windows;
+
+namespace Dalravia.Charts.Primitives
+{
+    /// <summary>
+    /// Fits one axis range to the data points that lie inside every limiting X, Y and Z range, so
+    /// the scaled axis covers only visible data.
+    /// </summary>
+    internal class AutoScaleToVisibleDataCalculator
+    {
+        private IRange _rangeToScale;
+        private AxisDirection _rangeDirection;
+        private IRangeProvider _axisToScale;
+
+        public IEnumerable<IRange> XRangesToLimitBy { get; set; }
+
+        public IEnumerable<IRange> YRangesToLimitBy { get; set; }
+
+        public IEnumerable<IRange> ZRangesToLimitBy { get; set; }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="AutoScaleToVisibleDataCalculator"/> class.
+        /// </summary>
+        /// <param name="xRangesToLimitBy">The x ranges to limit by.</param>
+        /// <param name="yRangesToLimitBy">The y ranges to limit by.</param>
+        /// <param name="zRangesToLimitBy">The z ranges to limit by.</param>
+        public AutoScaleToVisibleDataCalculator(IEnumerable<IRange> xRangesToLimitBy, IEnumerable<IRange> yRangesToLimitBy, 
+            IEnumerable<IRange> zRangesToLimitBy)
+        {
+            this.XRangesToLimitBy = xRangesToLimitBy;
+            this.YRangesToLimitBy = yRangesToLimitBy;
+            this.ZRangesToLimitBy = zRangesToLimitBy;
+        }
+
+        /// <summary>
+        /// Scales the range to visible data.
+        /// </summary>
+        /// <param name="rangeToScale">The range to scale.</param>
+        /// <param name="rangeDirection">The range direction.</param>
+        /// <param name="axisToScale">The axis to scale.</param>
+        /// <param name="dataSeries">The data series.</param>
+        public void ScaleRangeToVisibleData(ref IRange rangeToScale, AxisDirection rangeDirection, 
+            IRangeProvider axisToScale, IEnumerable<IDataPoint> dataSeries)
+        {
+            if (dataSeries == null || axisToScale == null)
+            {
+                return;
+            }
+
+            _rangeDirection = rangeDirection;
+            _rangeToScale = rangeToScale;
+            // Only the first provider given is kept; later calls reuse it even when a different
+            // axis is passed.
+            _axisToScale = _axisToScale ?? axisToScale;
+
+            // Each point is tested against every limiting range on its own, so a point inside any
+            // one of them grows the range.
+            foreach (IDataPoint item in dataSeries)
+            {
+                ScaleRangeToVisibleDataPoint(item);
+            }
+
+            // The range is written back through the ref parameter; it stays null when no point was
+            // visible and none was given.
+            rangeToScale = _rangeToScale;
+        }
+
+        private void ScaleRangeToVisibleDataPoint(IDataPoint dataPoint)
+        {
+            IterateOverLimitingRangesAndAdjustRange(XRangesToLimitBy, dataPoint, AxisDirection.X);
+            IterateOverLimitingRangesAndAdjustRange(YRangesToLimitBy, dataPoint, AxisDirection.Y);
+            IterateOverLimitingRangesAndAdjustRange(ZRangesToLimitBy, dataPoint, AxisDirection.Z);
+        }
+
+        private void IterateOverLimitingRangesAndAdjustRange(IEnumerable<IRange> rangesToLimitBy, 
+            IDataPoint dataPoint, AxisDirection axisDirection)
+        {
+            // A null collection for an axis adds no limit on that axis.
+            if (rangesToLimitBy != null)
+            {
+                foreach (IRange range in rangesToLimitBy)
+                {
+                    try
+                    {
+                        // A null entry in a limiting collection is skipped.
+                        if (range != null)
+                        {
+                            IComparable valueMinimum;
+                            IComparable valueMaximum;
+                            IComparable valueMinimumToSet;
+                            IComparable valueMaximumToSet;
+
+                            //Get the minimum and maximum value of the datapoint in the direction of this axis
+                            GetMaximumMinimumOfDataPointInDirection(dataPoint, axisDirection, out valueMinimum, out valueMaximum);
+
+                            //Get the minimum and maximum value of the datapoint in the direction of the axis to scale
+                            GetMaximumMinimumOfDataPointInDirection(dataPoint, _rangeDirection, out valueMinimumToSet, out valueMaximumToSet);
+
+                            //If the values are greater than the limiting range, set the new scaled range
+                            CompareDataPointValueSetRange(valueMinimum, valueMaximum, valueMinimumToSet, valueMaximumToSet, range);
+                        }
+                    }
+                    catch (ArgumentException)
+                    {
+                        //The objects are not comparable so ignore this range
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// X and Z are single values, so min and max are the same; Y uses the point's own minimum
+        /// and maximum, which covers points that span a band.
+        /// </summary>
+        private static void GetMaximumMinimumOfDataPointInDirection(IDataPoint dataPoint, AxisDirection axisDirection, out IComparable minValue, out IComparable maxValue)
+        {
+            switch (axisDirection)
+            {
+                case AxisDirection.X:
+                    minValue = dataPoint.X;
+                    maxValue = dataPoint.X;
+                    break;
+                case AxisDirection.Y:
+                    minValue = dataPoint.YValueMinimum;
+                    maxValue = dataPoint.YValueMaximum;
+                    break;
+                case AxisDirection.Z:
+                    IDataPoint3D dataPoint3D = dataPoint as IDataPoint3D;
+                    if (dataPoint3D != null)
+                    {
+                        minValue = dataPoint3D.Z;
+                        maxValue = dataPoint3D.Z;
+                    }
+                    else
+                    {
+                        // A 2D point has no Z, so both values come back null.
+                        minValue = null;
+                        maxValue = null;
+                    }
+                    break;
+                default:
+                    minValue = null;
+                    maxValue = null;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Grows the scaled range by the point's values on the scaled axis when its values on the
+        /// limiting axis fall inside the range, bounds included.
+        /// </summary>
+        private void CompareDataPointValueSetRange(IComparable dataPointValueMinimumToCompare, IComparable dataPointValueMaximumToCompare,
+            IComparable dataPointValueMinimumToSet, IComparable dataPointValueMaximumToSet, IRange axisRange)
+        {
+            // We only want to limit to visible data in Data space
+            if (AreTypesComparable(dataPointValueMinimumToCompare, axisRange.Minimum) && 
+                AreTypesComparable(dataPointValueMaximumToCompare, axisRange.Maximum) &&
+                dataPointValueMinimumToCompare.CompareTo(axisRange.Minimum) >= 0 &&
+                dataPointValueMaximumToCompare.CompareTo(axisRange.Maximum) <= 0)
+            {
+                // The first visible point sets both ends; later points only widen the range.
+                if (_rangeToScale == null)
+                {
+                    _rangeToScale = _axisToScale.CreateRange();
+                    _rangeToScale.Minimum = dataPointValueMinimumToSet;
+                    _rangeToScale.Maximum = dataPointValueMaximumToSet;
+                }
+                else
+                {
+                    _rangeToScale.Grow(dataPointValueMinimumToSet);
+                    _rangeToScale.Grow(dataPointValueMaximumToSet);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only numeric versus non-numeric is checked; two values that differ in type and pass this
+        /// check may still throw ArgumentException in CompareTo, which the caller catches.
+        /// </summary>
+        private bool AreTypesComparable(IComparable a, IComparable b)
+        {
+            // A null value or range bound throws here, which the caller does not catch.
+            Type typeA = a.GetType();
+            Type typeB = b.GetType();
+
+            if (typeA.IsNumeric() != typeB.IsNumeric())
+            {
+                return false;
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+namespace Dalravia.Charts.Primitives
+{
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+
+    /// <summary>
+    /// An ObservableCollection that ignores null and duplicate items and mirrors its contents in
+    /// ShadowedCollection at matching indexes.
+    /// </summary>
+    public class UniqueAndNotNullShadowedObservableCollection<T> : ObservableCollection<T>
+    {
+        protected internal List<T> ShadowedCollection = new List<T>();
+
+        protected override void InsertItem(int index, T item)
+        {
+            // Rejected items are dropped silently, with no exception and no change notification.
+            if (item == null || Contains(item))
+            {
+                return;
+            }
+
+            base.InsertItem(index, item);
+            if (!ShadowedCollection.Contains(item))
+            {
+                ShadowedCollection.Insert(index, item);
+            }
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            // Removal must hit both lists at the same index to keep them aligned.
+            base.RemoveItem(index);
+            ShadowedCollection.RemoveAt(index);
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            ShadowedCollection.Clear();
+        }
+    }
+}
