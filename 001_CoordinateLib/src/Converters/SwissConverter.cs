@@ -1,6 +1,6 @@
 using System;
 using CoordinateLib.Core;
-using CoordinateLib.Core.Params;
+using static CoordinateLib.Core.Params;
 using CoordinateLib.CoordSystems;
 using CoordinateLib.Enums;
 
@@ -60,8 +60,8 @@ namespace CoordinateLib.Converters
             var coordinatesNumericData = new CoordinatesNumericData()
             {
                 Sign = converted_swiss.Sign,
-                Easting = converted_swiss.Easting,
-                Northing = converted_swiss.Northing
+                Easting = converted_swiss.Northing,
+                Northing = converted_swiss.Easting
             };
             return coordinatesNumericData;
         }
@@ -87,7 +87,7 @@ namespace CoordinateLib.Converters
             var Light = 600072.37 + 211455.93 * Lo - 10938.51 * Lo * La - 0.36 * Lo * La2 - 44.54 * Lo3;
             // The cast to long truncates toward zero, so the fractional metres are dropped rather
             // than rounded.
-            var Nord  = (long)(200147.07 + 308807.95 * La + 3745.25 * Lo2 + 76.63 * La2 -194.56 * Lo2 * La + 199.79 * La3);
+            var Nord  = (long)(200147.07 + 308807.95 * La + 3745.25 * Lo2 + 76.63 * La2 -194.56 * Lo2 * La + 119.79 * La3);
             var North = (long)Light;
 
             // The Easting field gets the value from the 200147-based series, and the Northing

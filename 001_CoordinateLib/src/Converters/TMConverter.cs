@@ -1,6 +1,6 @@
 using System;
 using CoordinateLib.Core;
-using CoordinateLib.Core.Params;
+using static CoordinateLib.Core.Params;
 using CoordinateLib.CoordSystems;
 using CoordinateLib.Enums;
 
@@ -92,11 +92,11 @@ namespace CoordinateLib.Converters
 
             // Fast and simple Molodensky transform to change wgs84 into something close to TM/OSGB80
 
-            if (coordDattransParams?.formula == CoordDattransParams.COORD_DATTRANS_MA)
+            if (coordDattransParams?.formula == Params.COORD_DATTRANS_MA)
             {
                 CoordFunctions.coord_molodensky_abridged(coordDattransParams, coordDatumParamsWgs84, latitude, longitude, out latitude, out longitude);
             }
-            else if (coordDattransParams?.formula == CoordDattransParams.COORD_DATTRANS_HELMERT)
+            else if (coordDattransParams?.formula == Params.COORD_DATTRANS_HELMERT)
             {
                  CoordFunctions.coord_helmert(coordDattransParams, coordDatumParams, coordDatumParamsWgs84, latitude, longitude, altitude, out latitude, out longitude);
             }

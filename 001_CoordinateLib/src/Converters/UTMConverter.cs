@@ -1,7 +1,7 @@
 using System;
 using CoordinateLib.Converters;
 using CoordinateLib.Core;
-using CoordinateLib.Core.Params;
+using static CoordinateLib.Core.Params;
 using CoordinateLib.CoordSystems;
 using CoordinateLib.Enums;
 
@@ -95,11 +95,11 @@ namespace CoordinateLib.Converters
             /* Fast and simple Molodensky transform to change wgs84
               into something close to OSGB80 */
 
-            if (dattransParams?.formula == CoordDattransParams.COORD_DATTRANS_MA)
+            if (dattransParams?.formula == Params.COORD_DATTRANS_MA)
             {
                 CoordFunctions.coord_molodensky_abridged(dattransParams, coordDatumParamsWgs84, latitude, longitude, out latitude, out longitude);
             }
-            else if (dattransParams?.formula == CoordDattransParams.COORD_DATTRANS_HELMERT)
+            else if (dattransParams?.formula == Params.COORD_DATTRANS_HELMERT)
             {
                 CoordFunctions.coord_helmert(dattransParams, datumParams, coordDatumParamsWgs84, latitude, longitude, altitude, out latitude, out longitude);
             }

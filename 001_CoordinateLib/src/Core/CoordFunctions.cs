@@ -123,7 +123,7 @@ namespace CoordinateLib.Core
 			double clat2 = slat * slat;
 
 			double rn_rho = d_params.a * tm_params.k0 / Math.Sqrt(1.0 - d_params.e2 * clat2);
-			double rm_rho = d_params.a * tm_params.k0 * (1 - d_params.e2) / (1 - d_params.e2 * clat2);
+			double rm_rho = d_params.a * tm_params.k0 * (1 - d_params.e2) / Math.Pow(1 - d_params.e2 * clat2, 1.5);
 			// eta2 = nu/rho - 1, the ratio of the two curvature radii minus one.
 			double eta2 = rn_rho / rm_rho - 1;
 
