@@ -16,7 +16,7 @@ namespace RepWPF
         private int m_highestValue = 0;
 
         public ChartAccumulated(string name)
-            : base(name, ChartNames.ChartAccumulated)
+            : base(name, ChartNames.AccumulatedSince)
         { }
 
         public override void PopulateChart(string comboTimePeriod, DateTime dateFrom, DateTime dateTo, ReputationLib.DisplayCategories categories)

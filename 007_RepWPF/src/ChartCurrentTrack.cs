@@ -10,7 +10,7 @@ namespace RepWPF
     /// </summary>
     public class ChartCurrentTrack : RepChart2
     {
-        public ChartCurrentTrack(string name):base(name, ChartNames.ChartCurrentTrack)
+        public ChartCurrentTrack(string name):base(name, ChartNames.CurrentTrack)
         { }
 
         public override void PopulateChart(string comboTimePeriod, DateTime dateFrom, DateTime dateTo, ReputationLib.DisplayCategories categories)

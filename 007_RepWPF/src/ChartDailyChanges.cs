@@ -11,13 +11,13 @@ namespace RepWPF
     /// </summary>
     public class ChartDailyChanges : RepChart2
     {
-        public ChartDailyChanges(string name):base(name, ChartNames.ChartDailyChanges)
+        public ChartDailyChanges(string name):base(name, ChartNames.DailyChanges)
         { }
 
         public override void PopulateChart(string comboTimePeriod, DateTime dateFrom, DateTime dateTo, ReputationLib.DisplayCategories categories)
         {
             this.ChartObj.Series.Clear();
-            // GetSeriesList throws on an empty item set or NONE category, which ends the whole
+            // GetSeriesList throws on an empty item set or Unknown category, which ends the whole
             // fill.
             foreach (RepCategory category in categories)
             {

@@ -12,7 +12,7 @@ namespace RepWPF
     public class ChartOverall : RepChart2
     {
         public ChartOverall(string name)
-            : base(name, ChartNames.ChartOverall, is3D: true)
+            : base(name, ChartNames.Overall, isPie: true)
         {
         }
         public override void PopulateChart(string comboTimePeriod, DateTime dateFrom, DateTime dateTo, DisplayCategories categories)
@@ -25,7 +25,7 @@ namespace RepWPF
             // pull only the latest entries in this category
             List<RepItem> qResults = null;
             // filter by category
-            qResults = WpfGlobals.Scraper.Reputations.Where(item => item.TimeScraped.Date == lastDate && categories.Contains(item.Category) && item.Category != RepCategory.Points) .ToList();
+            qResults = WpfGlobals.Scraper.Reputations.Where(item => item.TimeScraped.Date == lastDate && categories.Contains(item.Category) && item.Category != RepCategory.Total) .ToList();
 
             // Largest slices first, sorted by the Value property name given as a string.
             qResults.Sort(new GenericComparer<RepItem>("Value", GenericSortOrder.Descending));

@@ -5,8 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Linq;
 using System.Globalization;
+using System.Windows.Controls.Primitives;
 using ReputationLib;
-using Microsoft.Windows.Controls;
 
 namespace RepWPF
 {
@@ -62,6 +62,8 @@ namespace RepWPF
             RepSettings.Default.Reload();
             Globals.UserID = RepSettings.Default.UserID;
             Globals.ConnectionString = RepSettings.Default.ConnectionString;
+            Globals.ProviderName = RepSettings.Default.ProviderName;
+            Globals.SiteUrl = RepSettings.Default.SiteUrl;
 
             InitializeComponent();
 
@@ -162,8 +164,8 @@ namespace RepWPF
                var goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value;
                 DateTime date2 = goalDate.Date;
                 DateTime date1 = DateTime.Now.Date;
-                int lastReptaPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.REW_REPUTATIONPOINTS);
-                int averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.REW_REPUTATIONPOINTS);
+                int lastReptaPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
+                int averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
 
                 // Days uses whole dates, so a goal date in the past gives a negative count and
                 // projects below today's points.
@@ -286,6 +288,8 @@ namespace RepWPF
                 // Reloaded from settings before each scrape so the scraper uses the configured
                 // connection string.
                 Globals.ConnectionString = RepSettings.Default.ConnectionString;
+                Globals.ProviderName = RepSettings.Default.ProviderName;
+                Globals.SiteUrl = RepSettings.Default.SiteUrl;
 
                 int userid;
                 string txtBoxVal = ConfigPanel.textBoxUserID.Text;
@@ -448,10 +452,10 @@ namespace RepWPF
             WpfGlobals.CurrentPoints.Clear();
             WpfGlobals.EarnedPoints.Clear();
 
-            // One row for each category except All.
+            // One row for each category except Unknown.
             foreach (RepCategory category in Enum.GetValues(typeof(RepCategory)))
             {
-                if (category != RepCategory.All)                                      // Skip "All" category
+                if (category != RepCategory.Unknown)                                      // Skip "Unknown" category
                 {
                     // Update the Current Points tab
                     WpfGlobals.CurrentPoints.Add(
@@ -469,7 +473,7 @@ namespace RepWPF
             int earned, projected;
             foreach (RepPeriod period in Enum.GetValues(typeof(RepPeriod)))
             {
-                WpfGlobals.Scraper.Reputations.GetCurrentPeriodPoints(period, RepCategory.REW_REPUTATIONPOINTS, out earned, out projected);
+                WpfGlobals.Scraper.Reputations.GetCurrentPeriodPoints(period, RepCategory.Total, out earned, out projected);
 
                 WpfGlobals.EarnedPoints.Add(
                         new EarnedPointsItem()
@@ -538,7 +542,7 @@ namespace RepWPF
                     int pointsToOvertake;
                     TimeSpan diff;
                     int averagePoints = 0;
-                    int lastRhipPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.REW_REPUTATIONPOINTS);
+                    int lastRhipPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
                     pointsToOvertake = sender.LeaderPoints - lastRhipPoints;
                     diff = DateTime.Now - leaderdate;
                     daysToOvertake = 0;
@@ -550,7 +554,7 @@ namespace RepWPF
                        // Example: 1,000 points gained over 10 days gives a leader rate of 100 a
                        // day, rounded up.
                        leaderDailyAvg = (int)(Math.Ceiling((Double)(sender.LeaderPoints - leaderpoints) / diff.TotalDays));
-                       averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.REW_REPUTATIONPOINTS);
+                       averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
                        sameRate = (averagePoints == leaderDailyAvg);
                        // Example: 5,000 points behind, gaining 150 a day against 100 gives 100
                        // days. A zero rate difference divides by zero in double, and casting that
@@ -597,6 +601,26 @@ namespace RepWPF
             DefaultStyleKeyProperty.OverrideMetadata(typeof(CheckListBox),
                     new FrameworkPropertyMetadata(typeof(CheckListBox)));
         }
+
+        /// <summary>
+        /// Raised when an item's check box (Themes/Generic.xaml) is checked or unchecked.
+        /// </summary>
+        public event EventHandler<CheckListBoxCheckedChangedEventArgs> CheckedChanged;
+
+        public CheckListBox()
+        {
+            AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnItemCheckChanged));
+            AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(OnItemCheckChanged));
+        }
+
+        private void OnItemCheckChanged(object sender, RoutedEventArgs e)
+        {
+            CheckedChanged?.Invoke(this, new CheckListBoxCheckedChangedEventArgs());
+        }
+    }
+
+    public class CheckListBoxCheckedChangedEventArgs : EventArgs
+    {
     }
 
     public class CurrentPointsItem : INotifyPropertyChanged

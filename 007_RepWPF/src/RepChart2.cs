@@ -106,8 +106,8 @@ namespace RepWPF
         {
             //Ensure at least 1 reputation item is in the set.
             if( repItems.Count <= 0) { throw new Exception(string.Format("No reputation items found. ({0} / {1})", comboTimePeriod, category.ToString())); }
-            // NONE is rejected so a filter never silently matches items with no category.
-            if (category == RepCategory.NONE) { throw new Exception(string.Format("Invalid reputation cateory. ({0} / {1})", comboTimePeriod, category.ToString())); }
+            // Unknown is rejected so a filter never silently matches items with no category.
+            if (category == RepCategory.Unknown) { throw new Exception(string.Format("Invalid reputation cateory. ({0} / {1})", comboTimePeriod, category.ToString())); }
             // Only "Specified Period" uses the caller's dateFrom, so only there must it be set.
             if (comboTimePeriod == "Specified Period" && dateFrom.Ticks == 0) { throw new Exception(string.Format("Invalid start date (dateFrom) used for retrieving series data. ({0} / {1})", comboTimePeriod, category.ToString())); }
             if (dateTo.Ticks == 0) { throw new Exception(string.Format("Invalid end date (dateTo) used for retrieving series data. ({0} / {1})", comboTimePeriod, category.ToString())); }
@@ -251,7 +251,7 @@ namespace RepWPF
                 for (int n = 0; n < len; n++)
                 {
                     // Daily charts fit on ChangeValue; all others fit on Value.
-                    yVals[n] = TitlePrefix == "Daily Changes" ? data[n].ChangeValue: data[n].Value;
+                    yVals[n] = TitlePrefix == "Accumulated By Day" ? data[n].ChangeValue: data[n].Value;
                 }
 
                 double a = 0, b = 0;

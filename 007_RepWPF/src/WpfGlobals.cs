@@ -46,7 +46,7 @@ namespace RepWPF
         }
 
         /// <summary>
-        /// Every category except All starts ticked, so the first chart shows all of them.
+        /// Every category except Unknown starts ticked, so the first chart shows all of them.
         /// </summary>
         static WpfGlobals()
         {
@@ -60,7 +60,7 @@ namespace RepWPF
 
             foreach (RepCategory item in Enum.GetValues(typeof(RepCategory)))
             {
-                if (item != RepCategory.All)
+                if (item != RepCategory.Unknown)
                 {
                     CLBCategories.Add(new CLBCategoryItem() { EnumValue = item, IsChecked = true, Name = item.ToString() });
                 }
