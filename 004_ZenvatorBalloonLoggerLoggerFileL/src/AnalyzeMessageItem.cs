@@ -62,7 +62,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         /// <summary>
         /// Sorting ascending puts Ok before Warning before Error, and same-type messages are
-        /// ordered by text. Mixed pairs not covered here return 0.
+        /// ordered by text.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -78,7 +78,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 {
                     if (other.type == AnalyzeMessageType.Ok) return 1;
                 }
-                return 0;
+                return -1;
             }
             throw new ArgumentException("obj is not MessageItem");
         }

@@ -59,7 +59,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     {
                         iTakeoffCnt++;
                         name = "Takeoff " + iTakeoffCnt.ToString();
-                        currentClass = ev.PossibleFalseEvent ? Waypoint.WaypointClass.PossibleFalseTakeoff : Waypoint.WaypointClass.Takeoff;
+                        currentClass = ev.PossibleFalseEvent ? Waypoint.WaypointClass.TakeoffFalse : Waypoint.WaypointClass.Takeoff;
                         // Possible false events keep their running number but are wrapped in
                         // brackets, so takeoffs and landings are numbered separately and include
                         // the doubtful ones.
@@ -70,7 +70,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     {
                         iLandingCnt++;
                         name = "Landing " + iLandingCnt.ToString();
-                        currentClass = ev.PossibleFalseEvent ? Waypoint.WaypointClass.PossibleFalseLanding : Waypoint.WaypointClass.Landing;
+                        currentClass = ev.PossibleFalseEvent ? Waypoint.WaypointClass.LandingFalse : Waypoint.WaypointClass.Landing;
                         if (ev.PossibleFalseEvent) name = "(" + name + ")";
                     }
 

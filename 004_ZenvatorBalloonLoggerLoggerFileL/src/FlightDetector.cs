@@ -155,6 +155,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 throw new ArgumentException("Takeoff detection requires 1s interval");
             }
 
+            // Position.Altitude is in the display unit (feet when chosen), so the metre thresholds
+            // are converted to that unit.
+            double takeOffAlt = t.AnalyzeSettings.AltitudeMode.ConvertFromMeter(config.TakeOffAlt_m);
+            double landingAlt = t.AnalyzeSettings.AltitudeMode.ConvertFromMeter(config.LandingAlt_m);
             List<PositionVario> history = new List<PositionVario>();
             foreach (int timeCode in t.Points.Keys)
             {
@@ -224,7 +228,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     // altitude becomes the takeoff point.
                     for (int i = posArr.Length - 2; i >= startIndex; i--)
                     {
-                        if (lastAlt - posArr[i].Altitude > config.TakeOffAlt_m)
+                        if (lastAlt - posArr[i].Altitude > takeOffAlt)
                         {
                             takeoffPos = posArr[i];
                             takeoffX = true;
@@ -254,7 +258,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
                     // Landing needs the last 30 s to stay within LandingAlt_m. Example: 100–102 m
                     // passes with the default of 3 m.
-                    if (max - min >= config.LandingAlt_m)
+                    if (max - min >= landingAlt)
                     {
                         landingX = false;
                     }

@@ -3,8 +3,6 @@ using System.IO.Ports;
 using System.Windows.Forms;
 using NMEAParser = Zenvator.BalloonLogger.LoggerFileLib.NMEA.NMEAParser;
 
-using NMEAGLLSentence = Zenvator.BalloonLogger.LoggerFileLib.NMEA.NMEAGLLSentence;
-
 namespace Zenvator.BalloonLogger.LoggerFileLib
 {
     /// <summary>

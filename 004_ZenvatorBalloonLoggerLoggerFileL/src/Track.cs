@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using CoordinateLib;
 using CoordinateLib.CoordSystems;
 using NMEAParser = Zenvator.BalloonLogger.LoggerFileLib.NMEA.NMEAParser;
-using NMEAGLLSentence = Zenvator.BalloonLogger.LoggerFileLib.NMEA.NMEAGLLSentence;
 using Verifier = Zenvator.BalloonLogger.SignatureLib.Verifier;
 
 namespace Zenvator.BalloonLogger.LoggerFileLib
@@ -53,7 +52,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             flightEvents = null;
             logbook = new StringBuilder();
             header = new StringBuilder();
-            signatureState = Verifier.SignatureState.UNKNOWN;
+            signatureState = Verifier.SignatureState.Invalid;
             analyzeSettings = new AnalyzeSettings();
             loggerType = LoggerTypeEnum.Unknown;
         }
@@ -135,15 +134,15 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         {
             AnalyzeMessageList msgs = new AnalyzeMessageList();
 
-            if (signatureState == Verifier.SignatureState.VALID_SIGNATURE)
+            if (signatureState == Verifier.SignatureState.Ok)
             {
                 msgs.Add(new AnalyzeMessageItem("Signature ok", AnalyzeMessageType.Ok));
             }
-            else if (signatureState == Verifier.SignatureState.REVOKED_SIGNATURE)
+            else if (signatureState == Verifier.SignatureState.Old)
             {
                 msgs.Add(new AnalyzeMessageItem("Signature revoked - Correctly signed, but with an old key!", AnalyzeMessageType.Warning));
             }
-            else if (signatureState == Verifier.SignatureState.UNSIGNED)
+            else if (signatureState == Verifier.SignatureState.None)
             {
                 msgs.Add(new AnalyzeMessageItem("No signature found!", AnalyzeMessageType.Error));
             }

@@ -52,7 +52,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.GPX
                 // GetEntryAssembly can return null when the code is hosted from unmanaged code,
                 // which would make this line throw.
                 writer.WriteAttributeString("creator", Assembly.GetEntryAssembly().GetName().Name);
-                writer.WriteAttributeString("version", Assembly.GetEntryAssembly().GetName().Version.ToString());
+                writer.WriteAttributeString("version", "1.1");
                 writer.WriteAttributeString("xsi", "schemaLocation", "http://www.w3.org/2001/XMLSchema-instance", "http://www.topografix.com/GPX/1/1 http://www.topografix.com/GPX/1/1/gpx.xsd");
 
                 // Meta data

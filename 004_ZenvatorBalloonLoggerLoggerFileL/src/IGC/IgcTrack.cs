@@ -159,7 +159,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 					case LoggerTypeEnum.BalloonLiveSensor:
 						{
 							Galvetec.SensorBox.SignatureLibBl.Verifier sboxVerifier = new Galvetec.SensorBox.SignatureLibBl.Verifier();
-							this.signatureState = sboxVerifier.Verify(filename) ? Verifier.SignatureState.Valid : Verifier.SignatureState.Invalid;
+							this.signatureState = sboxVerifier.Verify(filename) ? Verifier.SignatureState.Ok : Verifier.SignatureState.Invalid;
 						}
 						break;
 					default:

@@ -18,13 +18,13 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Ozi
 		public TrackPoint(double latitude, double longitude, int altitude, System.DateTime time, bool dobreak)
 		{
 			this.latitude = latitude;
+			this.longitude = longitude;
 			// Both values are 0 when a point is given as 0,0, and the latitude is then moved by a
 			// tiny amount.
 			if ((this.latitude == 0) && (this.longitude == 0))
 			{
 				this.latitude = 0.000000001;
 			}
-			this.longitude = longitude;
 			this.altitude = altitude;
 			this.time = new OziDateTime(time);
 			this.dobreak = dobreak;

@@ -70,9 +70,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Ozi
     public Waypoint(string line)
     {
       string[] pole = line.Split(',');
-      // Only 10 fields are checked while field 14 is read, so a line of 10 to 14 fields fails with
-      // an index error.
-      if (pole.Length < 10)
+      // The altitude is field 14, so a line needs at least 15 fields.
+      if (pole.Length < 15)
       {
         throw new System.Exception("Unknown waypoint, invalid number of elements");
       }

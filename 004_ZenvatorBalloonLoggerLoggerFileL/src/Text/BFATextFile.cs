@@ -40,7 +40,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Text
             AltitudeMode mode = new AltitudeMode("", AltitudeMode.AltitudeUnit.Meter, track.AnalyzeSettings.AltitudeMode.Source);
 
             //prüfe ob UTM Koordinatensystem.
-            if (track.AnalyzeSettings.CoordSystem.GridSys != Enums.GridSys.UTM_Grid)
+            if (track.AnalyzeSettings.CoordSystem.GridSys != CoordinateLib.Enums.GridSys.UTM)
             {
                 throw new Exception("This Export only works with UTM grid system!");
             }
