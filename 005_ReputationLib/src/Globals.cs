@@ -21,6 +21,16 @@ namespace ReputationLib
 
         public static string ConnectionString { get; set; }
 
+        /// <summary>
+        /// ADO.NET invariant name of the provider that ConnectionString is written for.
+        /// </summary>
+        public static string ProviderName { get; set; }
+
+        /// <summary>
+        /// Base address of the website that the scrapers build their page addresses from.
+        /// </summary>
+        public static string SiteUrl { get; set; }
+
         public static int UserID { get; set; }
 
         public static TimeSpan TimeToScrape { get; set; }
@@ -42,6 +52,8 @@ namespace ReputationLib
 
             AppDataFolder = "";
             ConnectionString = "";
+            ProviderName = "System.Data.SqlClient";
+            SiteUrl = "http://www.codeproject.com/";
             UserID = 0;
             TimeToScrape = new TimeSpan( 0 );
             Interval = 0;
@@ -216,7 +228,7 @@ namespace ReputationLib
                 sampleSize += 1;
             }
 
-            rpi.b = (sumXY) / (sumSqdXVal);
+            rpi.b = (sampleSize * sumXY - sumX * sumY) / (sampleSize * sumSqdXVal - sumX * sumX);
             // The intercept uses b, so b must be computed first.
             rpi.a = (sumY - (rpi.b * sumX)) / sampleSize;
 
@@ -236,8 +248,8 @@ namespace ReputationLib
             rpi.XMean = sumX / sampleSize;
             rpi.YMean = sumY / sampleSize;
 
-            rpi.XStdDev = Math.Sqrt(((double)sampleSize * sumSqdXVal - sumX * sumX) / ((double)sampleSize * (double)sampleSize - 1));
-            rpi.YStdDev = Math.Sqrt(((double)sampleSize * sumSqdYVal - sumY * sumY) / ((double)sampleSize * (double)sampleSize - 1));
+            rpi.XStdDev = Math.Sqrt(((double)sampleSize * sumSqdXVal - sumX * sumX) / ((double)sampleSize * ((double)sampleSize - 1)));
+            rpi.YStdDev = Math.Sqrt(((double)sampleSize * sumSqdYVal - sumY * sumY) / ((double)sampleSize * ((double)sampleSize - 1)));
 
             // Square root of the mean squared residual over n samples.
             rpi.StandardError = Math.Sqrt(rpi.SigmaError / rpi.SampleSize);
@@ -285,7 +297,7 @@ namespace ReputationLib
                 sample += 1;
             }
 
-            b = (sumXY) / (sumSqdX);
+            b = (sample * sumXY - sumX * sumY) / (sample * sumSqdX - sumX * sumX);
             a = (sumY - (b * sumX)) / sample;
         }
         #endregion

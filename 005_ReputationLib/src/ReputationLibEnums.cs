@@ -32,9 +32,15 @@ namespace ReputationLib
         NoFileName
     };
 
+    /// <summary>
+    /// A message is written when its level is at or below the level the log was initialised
+    /// with; Quiet messages are always written.
+    /// </summary>
     public enum LogLevel
     {
         Quiet,
+        Error,
+        Info,
         Noise,
         Verbose
     }

@@ -42,8 +42,8 @@ namespace ReputationLib
         /// <returns></returns>
         public HtmlDocument BrowseToUrl(string url)
         {
-            // A non-OK status raises ScrapeFail but still returns the loaded document. After an
-            // exception the document stays null.
+            // A non-OK status returns no document, so the caller reports the failure once. After
+            // an exception the document stays null.
             HtmlWeb web = null;
             HtmlDocument document = null;
 
@@ -58,7 +58,7 @@ namespace ReputationLib
                 m_scrapeStatus = web.StatusCode;
 
                 if (m_scrapeStatus != HttpStatusCode.OK)
-                    RaiseEventThreadFail();
+                    document = null;
             }
             catch (Exception)
             {
@@ -157,7 +157,7 @@ namespace ReputationLib
         private void FindLeader()
         {
             // The list is sorted by reputation, so the first member entry on page 1 is the leader.
-            string url = @"http://www.codeproject.com/script/Membership/Profiles.aspx?ml_ob=Reputation&mgtid=-1&mgm=False&pgnum=1";
+            string url = Globals.SiteUrl + @"script/Membership/Profiles.aspx?ml_ob=Reputation&mgtid=-1&mgm=False&pgnum=1";
 
             HtmlDocument hdoc = BrowseToUrl(url);
 
