@@ -125,7 +125,7 @@ namespace Zenvator.BalloonLogger.SignatureLib
                 if (sig.Count == keys[i].RSA.KeySize / 8)
                 {
                     sigNotFound = false;
-                    if (keys[i].RSA.VerifyHash(hash, "SHA1", sig.ToArray()))
+                    if (keys[i].RSA.VerifyHash(hash, CryptoConfig.MapNameToOID("SHA1"), sig.ToArray()))
                     {
                         if (keys[i].IsObsolete)
                             return SignatureState.Old;
