@@ -1,0 +1,56 @@
+// Stand-in for the instrument SDK's X2Sdk.Devices.Sensor (the SDK is not served).
+using System.ComponentModel;
+using X2Sdk.Models;
+
+namespace X2Sdk.Devices
+{
+	/// <summary>
+	/// A sensor attached to a base unit. Raises PropertyChanged for "Settings" and "Status".
+	/// </summary>
+	public class Sensor : INotifyPropertyChanged
+	{
+		SensorSettings settings;
+		string status = "Ready";
+
+		public Sensor(string key, string name)
+		{
+			Key = key;
+			Name = name;
+			settings = new SensorSettings(key);
+		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		public string Key { get; }
+		public string Name { get; }
+
+		/// <summary>Layout of the sensor's values; null lets the base unit build one.</summary>
+		public SensorPanelLayout PanelLayout { get; set; }
+
+		public SensorSettings Settings
+		{
+			get { return settings; }
+			set
+			{
+				settings = value;
+				OnPropertyChanged(nameof(Settings));
+			}
+		}
+
+		public string Status
+		{
+			get { return status; }
+			set
+			{
+				if (status == value) return;
+				status = value;
+				OnPropertyChanged(nameof(Status));
+			}
+		}
+
+		protected void OnPropertyChanged(string name)
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+		}
+	}
+}
