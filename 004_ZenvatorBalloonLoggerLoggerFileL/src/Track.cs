@@ -126,7 +126,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             foreach (EventDeclaration ed in definitions)
             {
                 ed.Convert(analyzeSettings);
-                ed.DeclPosition.Convert(analyzeSettings, coordConv, loggerId, loggerType);
+                // A declaration read before any point, or without points loaded, has no position.
+                if (ed.DeclPosition != null) ed.DeclPosition.Convert(analyzeSettings, coordConv, loggerId, loggerType);
             }
         }
 

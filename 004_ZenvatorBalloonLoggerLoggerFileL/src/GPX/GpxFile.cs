@@ -49,9 +49,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.GPX
             using (XmlWriter writer = XmlWriter.Create(filename, writerSettings))
             {
                 writer.WriteStartElement("gpx", "http://www.topografix.com/GPX/1/1");
-                // GetEntryAssembly can return null when the code is hosted from unmanaged code,
-                // which would make this line throw.
-                writer.WriteAttributeString("creator", Assembly.GetEntryAssembly().GetName().Name);
+                // GetEntryAssembly is null when the code is hosted from unmanaged code (a test
+                // host, for one); this library then names itself.
+                writer.WriteAttributeString("creator", (Assembly.GetEntryAssembly() ?? typeof(GpxFile).Assembly).GetName().Name);
                 writer.WriteAttributeString("version", "1.1");
                 writer.WriteAttributeString("xsi", "schemaLocation", "http://www.w3.org/2001/XMLSchema-instance", "http://www.topografix.com/GPX/1/1 http://www.topografix.com/GPX/1/1/gpx.xsd");
 

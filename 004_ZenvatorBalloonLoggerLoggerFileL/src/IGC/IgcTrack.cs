@@ -27,7 +27,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 			{
 				get
 				{
-					return field;
+					return this.field;
 				}
 			}
 			public int Start
