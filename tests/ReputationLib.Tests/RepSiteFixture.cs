@@ -1,0 +1,68 @@
+using System;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using ReputationLib;
+
+namespace ReputationLib.Tests
+{
+    /// <summary>
+    /// Starts the stand-in site (stubs/RepSite) on its own port and points Globals at it and at
+    /// the local MariaDB that .ci/run starts.
+    /// </summary>
+    public sealed class RepSiteFixture : IDisposable
+    {
+        public const int Port = 8766;
+        private readonly Process m_site;
+
+        public RepSiteFixture()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Solution.slnx")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+
+            m_site = Process.Start(new ProcessStartInfo("python3",
+                string.Format("\"{0}\" {1}", Path.Combine(root, "stubs", "RepSite", "repsite.py"), Port)) { UseShellExecute = false });
+            for (int i = 0; i < 100; i++)
+            {
+                try { new TcpClient("127.0.0.1", Port).Close(); break; }
+                catch (SocketException) { Thread.Sleep(100); }
+            }
+
+            Globals.SiteUrl = string.Format("http://127.0.0.1:{0}/", Port);
+            Globals.ProviderName = "MySqlConnector";
+            Globals.ConnectionString = "Server=127.0.0.1;Port=3306;Database=Reputationator;User ID=rep;Password=rep;";
+        }
+
+        /// <summary>Runs test-side SQL with @p0, @p1, ... parameters; returns the first value.</summary>
+        public static object Sql(string sql, params object[] values)
+        {
+            using (DbConnection connection = DbProviderFactories.GetFactory(Globals.ProviderName).CreateConnection())
+            {
+                connection.ConnectionString = Globals.ConnectionString;
+                connection.Open();
+                DbCommand command = connection.CreateCommand();
+                command.CommandText = sql;
+                for (int i = 0; i < values.Length; i++)
+                {
+                    DbParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = "@p" + i;
+                    parameter.Value = values[i];
+                    command.Parameters.Add(parameter);
+                }
+                return command.ExecuteScalar();
+            }
+        }
+
+        public void Dispose()
+        {
+            m_site.Kill();
+            m_site.Dispose();
+        }
+    }
+
+    [Xunit.CollectionDefinition("RepSite")]
+    public class RepSiteCollection : Xunit.ICollectionFixture<RepSiteFixture> { }
+}
