@@ -353,7 +353,7 @@ namespace Seldanor.View.GUI.ViewModels
                 }
 
                 // Custom should have its default fields put into the session of spreadsheet controller
-                if (myExcelExportFormatSelected.Text.Contains("Custom") && mySessionController != null)
+                if (myExcelExportFormatSelected.ExcelExportFormat == ExcelExportFormat.Custom && mySessionController != null)
                 {
                     // Runs before the change notification, so listeners see the selection with its
                     // columns already applied.

@@ -499,10 +499,10 @@ namespace Seldanor.View.GUI.ViewModels
 
             try
             {
-                // DisplayName must contain a '-' that is preceded by one character to drop; for
-                // "Base unit - 1234" the name becomes "Base unit". Without a '-' the Substring
+                // DisplayName must contain a '–' that is preceded by one character to drop; for
+                // "Base unit – 1234" the name becomes "Base unit". Without a '–' the Substring
                 // length is -2 and this throws.
-                string instrumentName = obj.DisplayName.Substring(0, obj.DisplayName.LastIndexOf('-') - 1);
+                string instrumentName = obj.DisplayName.Substring(0, obj.DisplayName.LastIndexOf('–') - 1);
                 
                 // Show notification window
                 if (DialogManager.ShowCustomMessageBox(
@@ -1343,7 +1343,7 @@ namespace Seldanor.View.GUI.ViewModels
                 // When the .pdf handler's friendly name is a substring of one of the browser names
                 // in lockingApps, the manual is opened with the reader executable found under App
                 // Paths, with the file as a quoted argument, instead of through the browser.
-                if (Array.Exists(lockingApps, app => app.Contains(associatedApplication)))
+                if (Array.Exists(lockingApps, app => associatedApplication.Contains(app)))
                 {
                     try
                     {

@@ -1,0 +1,172 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using Seldanor.View.Domain;
+using Seldanor.View.Domain.Session;
+using Seldanor.View.Domain.Utilities;
+using Seldanor.View.GUI.Dialogs;
+using Seldanor.View.GUI.Dialogs.CustomMessageBox;
+using Seldanor.View.GUI.Dialogs.SelvoDorConnection;
+using Seldanor.View.GUI.ViewModels;
+using Application = System.Windows.Application;
+
+namespace Seldanor.View.GUI.Utilities
+{
+    /// <summary>
+    /// Opens the program's dialogs and message boxes, on the UI thread whichever thread asks.
+    /// </summary>
+    public static class DialogManager
+    {
+        private static ErrorListWindow errorListWindow;
+
+        /// <summary>
+        /// The text of the error shown last in the error list window; empty when it is closed.
+        /// </summary>
+        public static string CurrentRsViewErrorText => errorListWindow?.CurrentText ?? string.Empty;
+
+        private static Window MainWindow => Application.Current?.MainWindow;
+
+        private static IDomain Domain => (MainWindow as MainWindow)?.VmMainWindow?.Domain;
+
+        public static CustomDialogResult ShowCustomMessageBox(string message, MessageBoxButtons buttons)
+        {
+            return ShowCustomMessageBox(message, AssemblyInfoRetriever.Title, buttons);
+        }
+
+        public static CustomDialogResult ShowCustomMessageBox(string message, string caption, MessageBoxButtons buttons)
+        {
+            return ShowCustomMessageBox(message, caption, buttons, null, false, null);
+        }
+
+        public static CustomDialogResult ShowCustomMessageBox(string message, string caption, MessageBoxButtons buttons,
+            string[] buttonTexts, bool topmost, SignalClose signalClose)
+        {
+            return OnUiThread(() =>
+            {
+                var window = new CustomMessageBoxWindow(message, caption, buttons, buttonTexts, topmost, signalClose);
+                window.ShowDialog();
+                return window.Result;
+            });
+        }
+
+        /// <summary>
+        /// Shows where the logs and the instruments' log archives were saved, to be sent with a report.
+        /// </summary>
+        public static void ShowErrorReportWindow()
+        {
+            OnUiThread(() =>
+            {
+                var folder = AssemblyInfoRetriever.GetUserStoragePath();
+                var openFolder = new System.Windows.Controls.Button { Content = "Open folder", MinWidth = 90, Margin = new Thickness(0, 0, 6, 0) };
+                openFolder.Click += (s, e) => Process.Start(folder);
+                var openLog = new System.Windows.Controls.Button { Content = "Open log", MinWidth = 90, Margin = new Thickness(0, 0, 6, 0) };
+                openLog.Click += (s, e) => Domain?.OpenLogFile();
+                var window = CreateWindow("Error report", 460);
+                var close = new System.Windows.Controls.Button { Content = "Close", MinWidth = 90, IsCancel = true };
+                close.Click += (s, e) => window.Close();
+
+                var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
+                buttons.Children.Add(openFolder);
+                buttons.Children.Add(openLog);
+                buttons.Children.Add(close);
+                var panel = new StackPanel { Margin = new Thickness(16) };
+                panel.Children.Add(new TextBlock
+                {
+                    Text = "The program's log and the logs of the connected instruments are saved in the folder below. Send them with a description of the error.",
+                    TextWrapping = TextWrapping.Wrap
+                });
+                panel.Children.Add(new System.Windows.Controls.TextBox { Text = folder, IsReadOnly = true, Margin = new Thickness(0, 8, 0, 12) });
+                panel.Children.Add(buttons);
+                window.Content = panel;
+                window.ShowDialog();
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Modal: returns when the window is closed.
+        /// </summary>
+        public static void ShowUpdateNotificationWindow(UpdateNotificationViewModel viewModel)
+        {
+            OnUiThread(() => new UpdateNotificationWindow(viewModel, MainWindow).ShowDialog());
+        }
+
+        public static void ShowMeasurementBrowser(bool selectInstrumentControllerEnabled)
+        {
+            new MeasurementBrowserWindow(Domain, selectInstrumentControllerEnabled, MainWindow).ShowDialog();
+        }
+
+        /// <param name="showSensorSettings">Opens the window on the sensor's settings.</param>
+        public static void ShowSettingsWindow(bool showSensorSettings)
+        {
+            new SettingsWindow(Domain, showSensorSettings, MainWindow).ShowDialog();
+        }
+
+        /// <summary>
+        /// Shows an instrument's error in the error list window, which stays open beside the main window.
+        /// </summary>
+        public static void ShowRsViewError(string instrumentName, string text, SessionViewModel sessionViewModel, bool activate)
+        {
+            OnUiThread(() =>
+            {
+                if (errorListWindow == null)
+                {
+                    errorListWindow = new ErrorListWindow(MainWindow);
+                    errorListWindow.Closed += (s, e) => errorListWindow = null;
+                    errorListWindow.Show();
+                }
+
+                var session = sessionViewModel?.Header;
+                errorListWindow.Add(string.IsNullOrEmpty(session) ? instrumentName : $"{instrumentName} ({session})", text);
+                if (activate)
+                    errorListWindow.Activate();
+                return true;
+            });
+        }
+
+        public static void CloseErrorListWindow()
+        {
+            OnUiThread(() =>
+            {
+                errorListWindow?.Close();
+                return true;
+            });
+        }
+
+        /// <summary>
+        /// Tells of an error that the instrument reported with a measurement.
+        /// </summary>
+        public static void ShowGlobalErrorWindow(IMeasurement measurement, ISessionController sessionController)
+        {
+            var instrument = sessionController?.InstrumentController?.DisplayName;
+            ShowRsViewError(string.IsNullOrEmpty(instrument) ? AssemblyInfoRetriever.Title : instrument,
+                $"{measurement.DateTime}: {measurement.ErrorName}", null, true);
+        }
+
+        internal static Window CreateWindow(string title, double width)
+        {
+            var window = new Window
+            {
+                Title = title,
+                Width = width,
+                SizeToContent = SizeToContent.Height,
+                ShowInTaskbar = false,
+                ResizeMode = ResizeMode.NoResize
+            };
+            if (MainWindow != null && MainWindow.IsVisible)
+            {
+                window.Owner = MainWindow;
+                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+            return window;
+        }
+
+        private static T OnUiThread<T>(Func<T> show)
+        {
+            var dispatcher = Application.Current.Dispatcher;
+            return dispatcher.CheckAccess() ? show() : (T)dispatcher.Invoke(show);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+// Stand-in for the instrument maker's web API client (not served): the requests and answers that the
+// viewer sends and reads, as plain data contracts.
+namespace RaySafe.X2.WebAPI.Models
+{
+    public class AddInstrumentRequest
+    {
+        public string SerialNumber { get; set; }
+    }
+
+    public class ApproveInstrumentRequest
+    {
+        public string SerialNumber { get; set; }
+        public string Version { get; set; }
+    }
+
+    public class InstrumentSoftwareVersionResponse
+    {
+        public string SerialNumber { get; set; }
+        public string Version { get; set; }
+    }
+
+    public class IsInstrumentUpdateAvailableRequest
+    {
+        public string SerialNumber { get; set; }
+        public string CurrentVersion { get; set; }
+    }
+
+    public class IsInstrumentUpdateAvailableResponse
+    {
+        public bool IsUpdateAvailable { get; set; }
+        public string Version { get; set; }
+    }
+
+    public class IsSoftwareUpdateAvailableRequest
+    {
+        public int PcInterfaceGeneration { get; set; }
+        public string CurrentVersion { get; set; }
+    }
+
+    public class IsSoftwareUpdateAvailableResponse
+    {
+        public bool IsUpdateAvailable { get; set; }
+        public string Version { get; set; }
+    }
+
+    public class DownloadInstrumentUpdateRequest
+    {
+        public string SerialNumber { get; set; }
+        public string Version { get; set; }
+    }
+
+    public class DownloadInstrumentUpdateResponse
+    {
+        public string FileName { get; set; }
+        public byte[] Data { get; set; }
+    }
+
+    public class DownloadSoftwareUpdateRequest
+    {
+        public string Version { get; set; }
+    }
+
+    public class DownloadSoftwareUpdateResponse
+    {
+        public string FileName { get; set; }
+        public byte[] Data { get; set; }
+    }
+}
