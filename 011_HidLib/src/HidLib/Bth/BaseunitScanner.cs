@@ -225,8 +225,9 @@ namespace HidLib.Bth
 			// A timeout that fires after the scan finished is ignored.
 			if (!scanning) return;
 
-			Stop();
+			// Notified before Stop, which clears Active and so silences the notification.
 			NotifyScanningTimedOut();
+			Stop();
 		}
 
 		void NotifyScanningTimedOut()
