@@ -29,8 +29,8 @@ namespace Dalravia.Charts.Primitives
         {
             // Both checks run before any cast, so a null input fails here rather than as a
             // NullReferenceException further down.
-            Helpers.NotNull(value, "value");
-            Helpers.NotNull(parameter, "parameter");
+            ArgumentValidation.AssertNotNull(value, "value");
+            ArgumentValidation.AssertNotNull(parameter, "parameter");
 
             // A non-boolean value throws InvalidCastException.
             bool bValue = (bool)value;

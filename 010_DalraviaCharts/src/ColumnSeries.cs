@@ -1,0 +1,14 @@
+namespace Dalravia.Charts
+{
+    /// <summary>
+    /// Defines a ColumnSeries (upright columns) in a Chart.
+    /// </summary>
+    public class ColumnSeries : BarOrColumnSeriesBase
+    {
+        public ColumnSeries()
+            : base(BarSeriesType.ColumnSeries)
+        {
+            DefaultStyleKey = typeof(ColumnSeries);
+        }
+    }
+}
