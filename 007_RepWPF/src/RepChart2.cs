@@ -287,19 +287,19 @@ namespace RepWPF
             {
                 TimeSpan dateInterval = m_dateTo - m_dateFrom;
                 string labelFormat = "{0:MMM yyyy}";
-                DateTimeAxisIntervalSpan axisInterval = DateTimeAxisIntervalSpan.Month;
+                DateTimeAxisIntervalSpan axisInterval = DateTimeAxisIntervalSpan.Months;
 
                 // Ranges up to 7 days label weekdays, up to 30 days label dates weekly, longer
                 // ones label months.
                 if (dateInterval.TotalDays <= 7) //Show days of the week Sun-Mon for the last 7 days and current week.
                 {
                     labelFormat = "{0:ddd}";
-                    axisInterval = DateTimeAxisIntervalSpan.Day;
+                    axisInterval = DateTimeAxisIntervalSpan.Days;
                 }
                 else if (dateInterval.TotalDays <= 30)
                 {
                     labelFormat = "{0:MMM dd}";
-                    axisInterval = DateTimeAxisIntervalSpan.Week;
+                    axisInterval = DateTimeAxisIntervalSpan.Weeks;
                 }
 
                 //X-Axis Settings
