@@ -59,16 +59,17 @@ namespace Seldanor.View.Domain.FileIO
 					var setting = settings.FirstOrDefault(it => it.Key == measurementSetting.Key);
 					if (setting.Equals(default(KeyValuePair<string, List<string>>)))
 					{
-						settings.Add(measurementSetting.Key, new List<string> { measurementSetting.Value });
+						settings.Add(measurementSetting.Key, PaddedList(sessionRows.Count, measurementSetting.Value));
 					}
 					else
 					{
 						setting.Value.Add(measurementSetting.Value);
 					}
 				}
-				// Pads every setting column to the longest one, so that index j in each list lines
-				// up with session row j, even when a measurement lacks a setting.
-				NormalizeAddEmptySpace(settings);
+				// A key first seen on this row gets empty entries for the earlier rows above, and every
+				// setting column is padded to this row, so that index j in each list lines up with
+				// session row j, even when a measurement lacks a setting.
+				NormalizeAddEmptySpace(settings, sessionRows.Count + 1);
             
 				foreach (var measurementMetaData in measurement.Metadata.Data)
 				{
@@ -83,7 +84,7 @@ namespace Seldanor.View.Domain.FileIO
 						var metadata = metaData.FirstOrDefault(it => it.Key == key);
 						if (metadata.Equals(default(KeyValuePair<string, List<string>>)))
 						{
-							metaData.Add(key, new List<string> { data.Text });
+							metaData.Add(key, PaddedList(sessionRows.Count, data.Text));
 						}
 						else
 						{
@@ -91,7 +92,7 @@ namespace Seldanor.View.Domain.FileIO
 						}
 					}
 				}
-				NormalizeAddEmptySpace(metaData);
+				NormalizeAddEmptySpace(metaData, sessionRows.Count + 1);
 
 				// Prepare and fill sensor's values
 				sessionRow[0] = measurement.Number.ToString();
@@ -153,9 +154,8 @@ namespace Seldanor.View.Domain.FileIO
 
 		private static void AddSettingsOrMetaDataToOutput(Dictionary<string, List<string>> metaData, List<List<string>> sessionRows, List<string> headerRow)
 		{
-			// Assumes each list has one entry per session row, which NormalizeAddEmptySpace
-			// ensures. A key first seen late has empty entries only after its values, so earlier
-			// rows may receive values belonging to later measurements.
+			// Assumes each list has one entry per session row, which PaddedList and
+			// NormalizeAddEmptySpace ensure.
 			foreach (var metaDateTypes in metaData)
 			{
 				for (int j = 0; j < sessionRows.Count; j++)
@@ -171,13 +171,13 @@ namespace Seldanor.View.Domain.FileIO
 			}
 		}
 
-		private static void NormalizeAddEmptySpace(Dictionary<string, List<string>> data)
+		private static List<string> PaddedList(int emptyEntries, string value)
 		{
-			if (!data.Values.Any())
-			{
-				return;
-			}
-			var maxElements = data.Values.Max(it => it.Count);
+			return Enumerable.Repeat(string.Empty, emptyEntries).Concat(new[] { value }).ToList();
+		}
+
+		private static void NormalizeAddEmptySpace(Dictionary<string, List<string>> data, int maxElements)
+		{
 			foreach (var elements in data)
 			{
 				var difference = maxElements - elements.Value.Count;

@@ -24,8 +24,7 @@ namespace Seldanor.View.Domain.FileIO
 		/// <param name="version">Version of session file</param>
 		internal static void ReadSessionVersion0Or1Or2(XmlDocument xmlDocument, Session.Session session, int version)
 		{
-			// Any version other than 0–2 adds no schema. Validate then has nothing to check the
-			// document against.
+			// Any version other than 0–2 has no schema and is refused as a file in the wrong format.
 			switch (version)
 				{
 				case 0:
@@ -37,6 +36,8 @@ namespace Seldanor.View.Domain.FileIO
 				case 2:
 					xmlDocument.Schemas.Add(null, XmlReader.Create(new StringReader(Resources.Session_v2)));
 					break;
+				default:
+					throw new XmlSchemaException("The file provided is in the wrong format.");
 			}
 			// A schema error throws through ValidationEventHandler and aborts the whole load.
 			// Warnings are only logged.

@@ -8,6 +8,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
+using Seldanor.View.Domain.InstrumentCommunication.SdkAdapter;
 using Seldanor.View.Domain.Properties;
 using Seldanor.View.Domain.Session;
 using Seldanor.View.Domain.Utilities;
@@ -47,7 +48,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
         private readonly InstrumentStatus instrumentStatus;
         private BuFirmware lastFirmware;
         private Identity lastIdentity;
-        private Dispatcher myDispatcher;
+        private DomainDispatcher myDispatcher;
         private bool listenToMeasurements;
         private static int nrOfCorruptMeasurements;
         private SurveyMode latestSurveyMode = new SurveyMode(SurveyTrigMode.Manual, SurveyState.Idle);
@@ -354,10 +355,9 @@ namespace Seldanor.View.Domain.InstrumentCommunication
                     var milestones = new List<X2Sdk.Models.Measurement>();
                     var j = 1;
                     // Progress runs over two passes, one for the fetch and one for the insert, so
-                    // the total counts both the selected and the existing measurements. With 10
-                    // selected and 5 existing, the fetch pass reports 10% to 100% of the first 10
-                    // steps, i.e. 10% to 67%.
-                    var totalAmount = selectedMeasurements.Count + existingMeasurements.Count;
+                    // the total counts the selected measurements twice and the existing ones once.
+                    // With 10 selected and 5 existing, the fetch pass reports 4% to 40%.
+                    var totalAmount = 2 * selectedMeasurements.Count + existingMeasurements.Count;
                     foreach (var pair in idVector)
                     {
                         try
@@ -445,9 +445,9 @@ namespace Seldanor.View.Domain.InstrumentCommunication
                     // and live measurements resume. ShowCorruptedMeasurementsError throws when any
                     // reads failed, so the re-subscription must not be moved after it.
                     mySessionController.BulkMode = false;
-                    ShowCorruptedMeasurementsError();
-
                     buConnectionHandler.ConnectedBu.MeasurementReceived += ConnectedBuOnMeasurementReceived;
+
+                    ShowCorruptedMeasurementsError();
                 }
             });
         }
@@ -802,13 +802,14 @@ namespace Seldanor.View.Domain.InstrumentCommunication
         }
         private void InitBaseUnit()
         {
-            // A base unit that reports no interface generation is treated as incompatible and left
-            // in the Disconnected state.
+            // A base unit that reports no interface generation is treated as incompatible: it is
+            // disconnected and left in the Disconnected state.
             if (!buConnectionHandler.ConnectedBu.Firmware.PcInterfaceGeneration.HasValue
                 || !AreCompatiblePcInterfaceGenerations(
                     buConnectionHandler.ConnectedBu.Firmware.PcInterfaceGeneration.Value, PcInterfaceGeneration))
             {
                 InstrumentStatus.InstrumentState = InstrumentStates.Disconnected;
+                DisconnectBu();
                 NotifyLocalErrorOccurred(new ApplicationException(), Strings.X2Controller_OnInitCompleted_Base_unit_not_compatible_with_X2_View);
                 return;
             }
@@ -1251,6 +1252,30 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             }
         }
 
-        public bool CanBeUpdatedOnLine => true;
+        public bool CanUpdateFirmware => true;
+
+        public event Action<LiveValue> LiveValueReceived;
+
+        public Dictionary<string, string> ParameterKeyNames => mySessionController?.Session.Measurements
+            .SelectMany(it => it.UnscaledValues).GroupBy(it => it.Key).ToDictionary(it => it.Key, it => it.First().Label);
+
+        public void PerformAction(string sensorKey, string command)
+        {
+            switch (command)
+            {
+                case "Store":
+                    StoreMeasurement();
+                    break;
+                case "ZeroAdjust":
+                    ZeroAdjust();
+                    break;
+                case "ZeroReset":
+                    ZeroReset();
+                    break;
+                case "Record":
+                    if (IsSurveyMeasureOngoing) StopSurvey(); else StartSurvey();
+                    break;
+            }
+        }
     }
 }

@@ -1,0 +1,48 @@
+using System;
+using Seldanor.View.Language;
+
+namespace Seldanor.View.Domain.InstrumentCommunication
+{
+    public enum Failure
+    {
+        ConnectionFailUnknownReason,
+        ConnectionLost,
+        BaseUnitNotCompatible
+    }
+
+    public class InstrumentFailureArgs : EventArgs
+    {
+        public Failure Failure { get; set; }
+        public ConnectionType ConnectionType { get; set; }
+        public bool WasConnected { get; set; }
+        public Exception Exception { get; set; }
+        public string InstrumentName { get; set; }
+        public string ConnectionAddress { get; set; }
+    }
+
+    /// <summary>
+    /// The text shown for a failure.
+    /// </summary>
+    public static class FailureStrings
+    {
+        public static string GetString(Failure failure)
+        {
+            switch (failure)
+            {
+                case Failure.ConnectionFailUnknownReason:
+                    return Strings.X2Controller_base_unit_connect_fail;
+                case Failure.BaseUnitNotCompatible:
+                    return Strings.X2Controller_OnInitCompleted_Base_unit_not_compatible_with_X2_View;
+                default:
+                    return Strings.Error_BU_DisconnectedDuringTransfer;
+            }
+        }
+
+        /// <summary>The text for a failure; the same in every situation.</summary>
+        public static string GetString(Failure failure, ConnectionType connectionType, InstrumentStates state,
+            ConnectionMode connectionMode)
+        {
+            return GetString(failure);
+        }
+    }
+}

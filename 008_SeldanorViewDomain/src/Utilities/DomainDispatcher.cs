@@ -1,0 +1,48 @@
+using System;
+using System.Threading;
+using System.Windows.Threading;
+
+namespace Seldanor.View.Domain.Utilities
+{
+    /// <summary>
+    /// Hands work to the WPF dispatcher. Mono's WindowsBase does not implement Dispatcher.Invoke and
+    /// BeginInvoke, so there (and without a dispatcher) the work runs on the calling thread, or for
+    /// BeginInvoke on the thread pool.
+    /// </summary>
+    public sealed class DomainDispatcher
+    {
+        private static readonly bool isMono = Type.GetType("Mono.Runtime") != null;
+        private readonly Dispatcher dispatcher;
+
+        public DomainDispatcher(Dispatcher dispatcher)
+        {
+            this.dispatcher = isMono ? null : dispatcher;
+        }
+
+        public static implicit operator DomainDispatcher(Dispatcher dispatcher) => new DomainDispatcher(dispatcher);
+
+        public bool CheckAccess() => dispatcher == null || dispatcher.CheckAccess();
+
+        public void Invoke(Action action)
+        {
+            if (CheckAccess()) action(); else dispatcher.Invoke(action);
+        }
+
+        public object Invoke(Delegate method, params object[] args)
+        {
+            return CheckAccess() ? method.DynamicInvoke(args) : dispatcher.Invoke(method, args);
+        }
+
+        public void BeginInvoke(Delegate method, params object[] args)
+        {
+            if (dispatcher == null)
+            {
+                ThreadPool.QueueUserWorkItem(state => method.DynamicInvoke(args));
+            }
+            else
+            {
+                dispatcher.BeginInvoke(method, args);
+            }
+        }
+    }
+}
