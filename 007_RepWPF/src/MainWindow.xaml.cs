@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.Linq;
 using System.Globalization;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using ReputationLib;
 
 namespace RepWPF
@@ -615,6 +616,8 @@ namespace RepWPF
 
         private void OnItemCheckChanged(object sender, RoutedEventArgs e)
         {
+            // The item's IsChecked is brought in step with the box before handlers read it.
+            BindingOperations.GetBindingExpression((DependencyObject)e.OriginalSource, ToggleButton.IsCheckedProperty)?.UpdateSource();
             CheckedChanged?.Invoke(this, new CheckListBoxCheckedChangedEventArgs());
         }
     }
