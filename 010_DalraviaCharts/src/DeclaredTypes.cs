@@ -72,14 +72,6 @@ namespace Dalravia.Charts
         public IDataPoint DataPoint { get; private set; }
     }
 
-    public class PropertyChangedRelayerEventArgs : PropertyChangedEventArgs
-    {
-        public PropertyChangedRelayerEventArgs(string propertyName)
-            : base(propertyName)
-        {
-        }
-    }
-
     internal class ToggleDraggingArgs : EventArgs
     {
     }
