@@ -12,7 +12,10 @@ namespace Dalravia.Charts
     /// </summary>
     public abstract class ChartBase : Control, IInvalidatable
     {
-        private static readonly ThemeLoader _themeLoader = new ThemeLoader();
+        /// <summary>
+        /// One loader per chart: a loader clears the theme it loaded before when it loads again.
+        /// </summary>
+        private readonly ThemeLoader _themeLoader = new ThemeLoader();
 
         protected ChartBase()
         {
