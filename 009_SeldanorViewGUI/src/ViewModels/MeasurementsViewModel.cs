@@ -63,10 +63,7 @@ namespace Seldanor.View.GUI.ViewModels
 
         public void DeleteSelectedMeasurements()
         {
-            foreach (var measurement in SessionController.SelectedMeasurements.ToList())
-                SessionController.Session.Measurements.Remove(measurement);
-            SessionController.SelectedMeasurements.Clear();
-            SessionController.SelectedMeasurement = null;
+            SessionController.RemoveMeasurements(SessionController.SelectedMeasurements.ToList());
         }
 
         private void SessionControllerOnPropertyChanged(object sender, PropertyChangedEventArgs e)
