@@ -123,8 +123,10 @@ namespace Seldanor.View.Domain.Device
             AvailableInstrumentsChanged?.Invoke(AvailableInstruments);
         }
 
+        /// <summary>Disconnects the instruments, without searching for them again.</summary>
         public void Dispose()
         {
+            x2Controller.PreferredBaseUnitName = string.Empty;
             x2Controller.Dispose();
         }
     }
