@@ -791,6 +791,9 @@ namespace Seldanor.View.GUI.ViewModels
 
             LeaveWelcomeScreen();
 
+            Domain.FileIO.TaskCompleted += FileIOOnTaskCompleted;
+            Domain.FileIO.ErrorOccurred += FileIOOnErrorOccurred;
+
             // import file to selected session
             SelectedSession.ImportFile(filename);
 
