@@ -9,29 +9,33 @@ using ReputationLib;
 namespace ReputationLib.Tests
 {
     /// <summary>
-    /// Starts the stand-in site (stubs/RepSite) on its own port and points Globals at it and at
-    /// the local MariaDB that .ci/run starts.
+    /// Starts the stand-in site (stubs/RepSite) on a port of each test assembly's own and points
+    /// Globals at it and at the local MariaDB that .ci/run starts. ReputationScraper.Tests
+    /// compiles this file too.
     /// </summary>
-    public sealed class RepSiteFixture : IDisposable
+    public class RepSiteFixture : IDisposable
     {
-        public const int Port = 8766;
         private readonly Process m_site;
 
-        public RepSiteFixture()
+        public RepSiteFixture() : this(8766)
+        {
+        }
+
+        protected RepSiteFixture(int port)
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Solution.slnx")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
 
             m_site = Process.Start(new ProcessStartInfo("python3",
-                string.Format("\"{0}\" {1}", Path.Combine(root, "stubs", "RepSite", "repsite.py"), Port)) { UseShellExecute = false });
+                string.Format("\"{0}\" {1}", Path.Combine(root, "stubs", "RepSite", "repsite.py"), port)) { UseShellExecute = false });
             for (int i = 0; i < 100; i++)
             {
-                try { new TcpClient("127.0.0.1", Port).Close(); break; }
+                try { new TcpClient("127.0.0.1", port).Close(); break; }
                 catch (SocketException) { Thread.Sleep(100); }
             }
 
-            Globals.SiteUrl = string.Format("http://127.0.0.1:{0}/", Port);
+            Globals.SiteUrl = string.Format("http://127.0.0.1:{0}/", port);
             Globals.ProviderName = "MySqlConnector";
             Globals.ConnectionString = "Server=127.0.0.1;Port=3306;Database=Reputationator;User ID=rep;Password=rep;";
         }
@@ -63,6 +67,4 @@ namespace ReputationLib.Tests
         }
     }
 
-    [Xunit.CollectionDefinition("RepSite")]
-    public class RepSiteCollection : Xunit.ICollectionFixture<RepSiteFixture> { }
 }

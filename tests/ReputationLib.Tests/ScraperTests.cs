@@ -7,6 +7,9 @@ using static ReputationLib.Tests.RepSiteFixture;
 
 namespace ReputationLib.Tests
 {
+    [CollectionDefinition("RepSite")]
+    public class RepSiteCollection : ICollectionFixture<RepSiteFixture> { }
+
     [Collection("RepSite")]
     public class ScraperTests
     {

@@ -114,6 +114,28 @@ namespace ReputationScraper
             }
         }
 
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("System.Data.SqlClient")]
+        public string ProviderName
+        {
+            get
+            {
+                return ((string)(this["ProviderName"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://www.codeproject.com/")]
+        public string SiteUrl
+        {
+            get
+            {
+                return ((string)(this["SiteUrl"]));
+            }
+        }
+
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("7741")]
         [global::System.Configuration.ApplicationScopedSettingAttribute()]

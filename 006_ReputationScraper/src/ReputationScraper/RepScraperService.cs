@@ -40,7 +40,7 @@ namespace ReputationScraper
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			ServiceName = "RepScraperService";
+			ServiceName = "Reputationator_Service";
 		}
 
 		public RepScraperService()
@@ -56,7 +56,11 @@ namespace ReputationScraper
 			CanStop = true;
 		}
 
-		public void OnStart()
+		/// <summary>
+		/// Starts the service in-process; named apart from OnStart so mono-service's look-up of
+		/// OnStart by name finds only the override.
+		/// </summary>
+		public void Start()
 		{
 			OnStart(null);
 		}
@@ -114,6 +118,8 @@ namespace ReputationScraper
 			// still be transfered to the settings if the user deletes the user config file.
 			// We won't have to re-create the user settings by stopping, uninstalling, etc.
 			Globals.ConnectionString = RepSettings.Default.ConnectionString;
+			Globals.ProviderName = RepSettings.Default.ProviderName;
+			Globals.SiteUrl = RepSettings.Default.SiteUrl;
 			Globals.UserID = RepSettings.Default.UserID;
 			Globals.TimeToScrape = RepSettings.Default.ScrapeTime;
 			Globals.Interval = RepSettings.Default.Interval;
