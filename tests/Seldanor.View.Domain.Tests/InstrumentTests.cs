@@ -172,10 +172,8 @@ namespace Seldanor.View.Domain.Tests
         {
             var file = Path.GetTempFileName();
             File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
-            var done = false;
-            x2.TaskCompleted += () => done = true;
             x2.UpdateFirmwareVersion(new FileStream(file, FileMode.Open));
-            WaitUntil(() => done);
+            WaitUntil(() => unit.Files.ContainsKey("/file/mnt/sdcard/update.zip"));
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, unit.Files["/file/mnt/sdcard/update.zip"]);
             File.Delete(file);
 
