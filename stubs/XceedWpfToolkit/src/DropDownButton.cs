@@ -31,6 +31,7 @@ namespace Xceed.Wpf.Toolkit
             popup.SetBinding(Popup.IsOpenProperty, new System.Windows.Data.Binding("IsOpen") { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
             popup.Child = new ContentPresenter();
             ((ContentPresenter)popup.Child).SetBinding(ContentPresenter.ContentProperty, new System.Windows.Data.Binding("DropDownContent") { Source = this });
+            ((ContentPresenter)popup.Child).SetBinding(DataContextProperty, new System.Windows.Data.Binding("DataContext") { Source = this });
             SetBinding(IsCheckedProperty, new System.Windows.Data.Binding("IsOpen") { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
         }
 

@@ -48,7 +48,6 @@ namespace Seldanor.View.GUI.Views.Chart
                 if (series?.OriginalDataSeries != null)
                     chart.Series.Add(new LineSeries { DataSeries = series });
             }
-            chart.Title = viewModel.TimeLabel;
         }
     }
 }
