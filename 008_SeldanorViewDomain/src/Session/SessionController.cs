@@ -11,6 +11,10 @@ using Seldanor.View.Domain.Utilities;
 
 namespace Seldanor.View.Domain.Session
 {
+    /// <summary>
+    /// Changes to the measurements, and the events the window answers with dialogs, run on the
+    /// window's dispatcher, since measurements arrive on the instrument's and the workers' threads.
+    /// </summary>
     public sealed class SessionController : ISessionController
     {
         private readonly DomainDispatcher dispatcher;
@@ -66,8 +70,11 @@ namespace Seldanor.View.Domain.Session
                     return;
                 }
                 sessionDirty = value;
-                OnPropertyChanged(nameof(SessionDirty));
-                SessionDirtyChanged?.Invoke();
+                dispatcher.Invoke(() =>
+                {
+                    OnPropertyChanged(nameof(SessionDirty));
+                    SessionDirtyChanged?.Invoke();
+                });
             }
         }
 
@@ -125,11 +132,11 @@ namespace Seldanor.View.Domain.Session
                 {
                     SessionDirty = true;
                 }
+                if (fromInstrument)
+                {
+                    MeasurementReceivedFromInstrument?.Invoke(measurement);
+                }
             });
-            if (fromInstrument)
-            {
-                MeasurementReceivedFromInstrument?.Invoke(measurement);
-            }
         }
 
         /// <summary>
@@ -186,13 +193,16 @@ namespace Seldanor.View.Domain.Session
         /// </summary>
         public void RemoveLastIncompleteMeasurement()
         {
-            var last = Session.Measurements.LastOrDefault();
-            if (last == null || last.Type != MeasurementType.Progressed)
+            dispatcher.Invoke(() =>
             {
-                return;
-            }
-            RemoveMeasurements(new[] { last });
-            IncompleteMeasurementRemovedAtDisconnect?.Invoke(last);
+                var last = Session.Measurements.LastOrDefault();
+                if (last == null || last.Type != MeasurementType.Progressed)
+                {
+                    return;
+                }
+                RemoveMeasurements(new[] { last });
+                IncompleteMeasurementRemovedAtDisconnect?.Invoke(last);
+            });
         }
 
         public void SelectAnotherMeasurement(IMeasurement measurement)
