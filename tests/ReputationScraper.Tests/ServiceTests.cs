@@ -59,14 +59,20 @@ namespace ReputationScraper.Tests
 
             Run("mono-service", string.Format("-l:{0} -d:{1} ReputationScraper.exe", lockFile, folder), log);
             int rows = 0;
-            for (int i = 0; i < 100 && rows < 8; i++)
+            try
             {
-                Thread.Sleep(1000);
-                rows = Convert.ToInt32(RepSiteFixture.Sql("SELECT COUNT(*) FROM Reputations WHERE rep_member_id = @p0", 7741));
+                for (int i = 0; i < 100 && rows < 8; i++)
+                {
+                    Thread.Sleep(1000);
+                    rows = Convert.ToInt32(RepSiteFixture.Sql("SELECT COUNT(*) FROM Reputations WHERE rep_member_id = @p0", 7741));
+                }
             }
-            Run("kill", "-TERM " + File.ReadAllText(lockFile).Trim(), log);
-            for (int i = 0; i < 50 && File.Exists(lockFile); i++)
-                Thread.Sleep(200);
+            finally
+            {
+                Run("kill", "-TERM " + File.ReadAllText(lockFile).Trim(), log);
+                for (int i = 0; i < 50 && File.Exists(lockFile); i++)
+                    Thread.Sleep(200);
+            }
 
             Assert.Equal(8, rows);
             Assert.Equal(18010, Convert.ToInt32(RepSiteFixture.Sql("SELECT rep_value FROM Reputations WHERE rep_member_id = @p0 AND rep_category = 'Total'", 7741)));
@@ -76,6 +82,7 @@ namespace ReputationScraper.Tests
                 .Where(e => e.Source == "Reputationator_Service").Select(e => e.Message).ToList();
             Assert.StartsWith("First scrape on", messages.First());
             Assert.Contains("Scrape Complete!", messages);
+            Directory.Delete(folder, true);
         }
     }
 }
