@@ -1343,8 +1343,8 @@ namespace Seldanor.View.GUI.ViewModels
 
                 associatedApplication = arrayString.ToString();
 
-                // When the .pdf handler's friendly name is a substring of one of the browser names
-                // in lockingApps, the manual is opened with the reader executable found under App
+                // When one of the browser names in lockingApps is a substring of the .pdf handler's
+                // friendly name (e.g. "Chrome" in "Google Chrome"), the manual is opened with the reader executable found under App
                 // Paths, with the file as a quoted argument, instead of through the browser.
                 if (Array.Exists(lockingApps, app => associatedApplication.Contains(app)))
                 {
