@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using System.Windows.Threading;
 using Seldanor.View.Domain.Utilities;
-using Seldanor.View.GUI.Utilities;
 
 namespace Seldanor.View.GUI
 {
@@ -56,7 +54,6 @@ namespace Seldanor.View.GUI
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            DispatcherUnhandledException += OnDispatcherUnhandledException;
 
             if (File.Exists(RecentFilesPath))
                 RecentFilePaths.AddRange(File.ReadAllLines(RecentFilesPath).Where(it => !string.IsNullOrWhiteSpace(it)));
@@ -67,16 +64,6 @@ namespace Seldanor.View.GUI
 
             if (e.Args.Length > 0)
                 window.VmMainWindow.OpenExternallyLoadedFile(e.Args[0]);
-        }
-
-        /// <summary>
-        /// An error nothing else caught is logged and told; the program goes on.
-        /// </summary>
-        private static void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
-        {
-            RsVLogger.Log("Unhandled exception", e.Exception);
-            DialogManager.ShowCustomMessageBox(e.Exception.Message, Language.Strings.Error_UnknownErrorOccurred, System.Windows.Forms.MessageBoxButtons.OK);
-            e.Handled = true;
         }
     }
 }
