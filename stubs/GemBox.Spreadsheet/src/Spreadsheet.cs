@@ -13,13 +13,10 @@ namespace GemBox.Spreadsheet
     public static class SpreadsheetInfo
     {
         /// <summary>
-        /// The key is kept; the stand-in has no licence check of its own.
+        /// The stand-in neither checks nor uses the key.
         /// </summary>
-        public static string LicenseKey { get; private set; }
-
         public static void SetLicense(string key)
         {
-            LicenseKey = key;
         }
     }
 
@@ -37,7 +34,7 @@ namespace GemBox.Spreadsheet
             using (XSSFWorkbook workbook = new XSSFWorkbook())
             {
                 Dictionary<string, ICellStyle> styles = new Dictionary<string, ICellStyle>();
-                foreach (ExcelWorksheet ws in Worksheets)
+                foreach (ExcelWorksheet ws in Worksheets.Items)
                 {
                     ws.WriteTo(workbook, styles);
                 }
@@ -49,12 +46,14 @@ namespace GemBox.Spreadsheet
         }
     }
 
-    public class ExcelWorksheetCollection : List<ExcelWorksheet>
+    public class ExcelWorksheetCollection
     {
+        internal readonly List<ExcelWorksheet> Items = new List<ExcelWorksheet>();
+
         public ExcelWorksheet Add(string name)
         {
             ExcelWorksheet ws = new ExcelWorksheet(name);
-            base.Add(ws);
+            Items.Add(ws);
             return ws;
         }
     }
@@ -64,14 +63,14 @@ namespace GemBox.Spreadsheet
         private readonly SortedDictionary<long, ExcelCell> cells = new SortedDictionary<long, ExcelCell>();
         private readonly Dictionary<int, ExcelColumn> columns = new Dictionary<int, ExcelColumn>();
 
-        public ExcelWorksheet(string name)
+        internal ExcelWorksheet(string name)
         {
             Name = name;
             Cells = new CellRange(this);
             Columns = new ColumnCollection(this);
         }
 
-        public string Name { get; private set; }
+        internal string Name { get; private set; }
         public CellRange Cells { get; private set; }
         public ColumnCollection Columns { get; private set; }
 
@@ -249,7 +248,7 @@ namespace GemBox.Spreadsheet
 
     public class CellStyle
     {
-        public CellStyle()
+        internal CellStyle()
         {
             Font = new ExcelFont();
         }
@@ -266,10 +265,10 @@ namespace GemBox.Spreadsheet
 
     public class ExcelFont
     {
-        public const int NormalWeight = 400;
+        internal const int NormalWeight = 400;
         public const int BoldWeight = 700;
 
-        public ExcelFont()
+        internal ExcelFont()
         {
             Weight = NormalWeight;
         }
