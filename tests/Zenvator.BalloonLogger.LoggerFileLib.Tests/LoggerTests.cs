@@ -63,8 +63,11 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Tests
             Assert.False(dump.isEmpty);
             Assert.True(new ErrorDump(new byte[] { 0xFF, 0xFF, 1, 2 }).isEmpty);
 
-            dump.SaveDump(IgcFiles.Dir, "ABC");
-            string file = Path.Combine(IgcFiles.Dir, ErrorDump.GetFileName("ABC"));
+            // A folder of its own: the file is named by the day, which may change meanwhile.
+            string dir = Directory.CreateDirectory(Path.Combine(IgcFiles.Dir, Guid.NewGuid().ToString())).FullName;
+            dump.SaveDump(dir, "ABC");
+            string file = Assert.Single(Directory.GetFiles(dir));
+            Assert.StartsWith("Logger[ABC]ErrorLog[", Path.GetFileName(file));
             Assert.Equal(new[] { "0102; 0aff" }, File.ReadAllLines(file)); // stops at FF FF
         }
 
