@@ -15,11 +15,11 @@ namespace ReputationLib
 
         private static readonly object m_lock = new object();
 
-        public static string Source { get; private set; }
+        private static string Source { get; set; }
 
-        public static LogLevel Level { get; private set; }
+        private static LogLevel Level { get; set; }
 
-        public static bool Started { get; private set; }
+        private static bool Started { get; set; }
 
         /// <summary>
         /// Resets the log to its unset state; a service calls this before anything else runs.

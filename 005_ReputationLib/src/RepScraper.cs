@@ -13,7 +13,7 @@ namespace ReputationLib
     /// </summary>
     public class RepScraper
     {
-        public Thread ScraperThread { get; private set; }
+        private Thread ScraperThread { get; set; }
         public RepItemCollection Reputations { get; private set; }
 
         // the handlers are initialized with empty delegates, avoiding nulls
