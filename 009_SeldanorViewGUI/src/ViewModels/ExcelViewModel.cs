@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Windows;
 using System.Windows.Input;
 using Seldanor.View.Domain;
 using Seldanor.View.Domain.ExcelConnection;
@@ -17,8 +15,8 @@ namespace Seldanor.View.GUI.ViewModels
 {
     /// <summary>
     /// The live spreadsheet export of a session: connecting to the spreadsheet program, choosing the
-    /// workbook, worksheet and format, exporting the session or chosen measurements, and exporting each
-    /// measurement as it arrives from the instrument while connected.
+    /// workbook, worksheet and format, and exporting each measurement as it arrives from the
+    /// instrument while connected.
     /// </summary>
     public sealed class ExcelViewModel : ViewModelBase, IDisposable
     {
@@ -39,14 +37,11 @@ namespace Seldanor.View.GUI.ViewModels
             sessionController.MeasurementReceivedFromInstrument += SessionControllerOnMeasurementReceivedFromInstrument;
 
             Connect = new RelayCommand(o => spreadsheetController.Connect());
-            ExportSession = new RelayCommand(o => ExportSessionExecuted(), o => Connected);
         }
 
         public ExcelExportFormatSelectionHelper FormatSelection { get; }
 
         public ICommand Connect { get; }
-
-        public ICommand ExportSession { get; }
 
         public bool Connected => spreadsheetController.Connected;
 
@@ -88,23 +83,6 @@ namespace Seldanor.View.GUI.ViewModels
                 instrumentX2Connected = value;
                 OnPropertyChanged(nameof(InstrumentX2Connected));
             }
-        }
-
-        /// <summary>
-        /// Appends the measurements not yet exported to the chosen worksheet.
-        /// </summary>
-        public void ExportMeasurements(IList<IMeasurement> measurements)
-        {
-            FormatSelection.SaveExcelExportFormatSelectedState();
-            spreadsheetController.ExportMeasurements(measurements, sessionController.Session);
-            ProgressManager.Show(Application.Current.MainWindow, Strings.ProgressManager_ExportToExcelMessage, false);
-        }
-
-        private void ExportSessionExecuted()
-        {
-            FormatSelection.SaveExcelExportFormatSelectedState();
-            spreadsheetController.ExportSession(sessionController);
-            ProgressManager.Show(Application.Current.MainWindow, Strings.ProgressManager_ExportToExcelMessage, false);
         }
 
         private void SessionControllerOnMeasurementReceivedFromInstrument(IMeasurement measurement)
