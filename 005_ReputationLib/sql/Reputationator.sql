@@ -1,6 +1,6 @@
 -- The reputation store: one row per member, category and scrape. Written in SQL that both
 -- SQL Server and MariaDB/MySQL accept. rep_points_earned is the change from the member's
--- previous scrape of the same category.
+-- last value of the same category on an earlier day.
 CREATE TABLE Reputations (
     rep_member_id INT NOT NULL,
     rep_category VARCHAR(20) NOT NULL,

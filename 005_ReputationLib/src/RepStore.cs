@@ -34,7 +34,8 @@ namespace ReputationLib
 
         /// <summary>
         /// Stores the items in one transaction, each with its points earned since the member's
-        /// last stored value of its category (which also becomes the item's ChangeValue).
+        /// last stored value of its category on an earlier day, as CalcChangedValues works it out
+        /// (which also becomes the item's ChangeValue).
         /// </summary>
         public static void Save(IList<RepItem> items)
         {
@@ -44,8 +45,8 @@ namespace ReputationLib
                 foreach (RepItem item in items)
                 {
                     DbCommand last = Command(connection,
-                        "SELECT rep_value FROM Reputations WHERE rep_member_id = @member AND rep_category = @category ORDER BY rep_time_scraped DESC",
-                        "@member", item.CPUserID, "@category", item.Category.ToString());
+                        "SELECT rep_value FROM Reputations WHERE rep_member_id = @member AND rep_category = @category AND rep_time_scraped < @day ORDER BY rep_time_scraped DESC",
+                        "@member", item.CPUserID, "@category", item.Category.ToString(), "@day", item.TimeScraped.Date);
                     last.Transaction = transaction;
                     object lastValue = last.ExecuteScalar();
                     item.ChangeValue = (lastValue == null || lastValue is DBNull) ? 0 : item.Value - Convert.ToInt32(lastValue);

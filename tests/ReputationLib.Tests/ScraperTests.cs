@@ -42,11 +42,13 @@ namespace ReputationLib.Tests
             Globals.UserID = 1001;
             Sql("DELETE FROM Reputations WHERE rep_member_id = @p0", 1001);
             Sql("INSERT INTO Reputations VALUES (@p0, 'Total', 3800, 0, @p1)", 1001, DateTime.Now.AddDays(-1));
+            Sql("INSERT INTO Reputations VALUES (@p0, 'Total', 3850, 0, @p1)", 1001, DateTime.Now.Date);
             var scraper = new RepScraper(false);
 
             Assert.Null(Scrape(scraper));
 
-            Assert.Equal(8, Stored("SELECT COUNT(*) FROM Reputations WHERE rep_member_id = @p0 AND rep_time_scraped > @p1", 1001, DateTime.Now.AddHours(-1)));
+            // points earned count from the previous day, not from today's earlier scrape
+            Assert.Equal(8, Stored("SELECT COUNT(*) FROM Reputations WHERE rep_member_id = @p0 AND rep_time_scraped > @p1", 1001, DateTime.Now.Date));
             Assert.Equal(2000, Stored("SELECT MAX(rep_value) FROM Reputations WHERE rep_member_id = @p0 AND rep_category = 'Participant'", 1001));
             Assert.Equal(65, Stored("SELECT MAX(rep_points_earned) FROM Reputations WHERE rep_member_id = @p0 AND rep_category = 'Total'", 1001));
             Assert.Equal(8, scraper.Reputations.Count);
