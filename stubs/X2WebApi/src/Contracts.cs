@@ -1,6 +1,5 @@
 // Stand-in for the instrument maker's web API client (not served): the service contracts that the
 // viewer calls, answered through WebService<T>.
-using System.Collections.Generic;
 using RaySafe.X2.WebAPI.Models;
 
 namespace RaySafe.X2.WebAPI.Contracts
@@ -12,11 +11,7 @@ namespace RaySafe.X2.WebAPI.Contracts
 
     public interface IInstrumentsWebService
     {
-        void AddInstrument(AddInstrumentRequest request);
-        void ApproveInstrumentSoftware(ApproveInstrumentRequest request);
         IsInstrumentUpdateAvailableResponse IsUpdateAvailable(IsInstrumentUpdateAvailableRequest request);
-        List<InstrumentSoftwareVersionResponse> ListInstrumentsSoftware(List<string> serialNumbers);
-        void AutomaticallyApproveSoftware(string serialNumber, bool allowLatest);
     }
 
     public interface ISoftwareWebService

@@ -2,21 +2,17 @@
 // viewer sends and reads, as plain data contracts.
 namespace RaySafe.X2.WebAPI.Models
 {
+    // Named by X2OnlineCommunication's members that are not called (they throw NotSupportedException).
     public class AddInstrumentRequest
     {
-        public string SerialNumber { get; set; }
     }
 
     public class ApproveInstrumentRequest
     {
-        public string SerialNumber { get; set; }
-        public string Version { get; set; }
     }
 
     public class InstrumentSoftwareVersionResponse
     {
-        public string SerialNumber { get; set; }
-        public string Version { get; set; }
     }
 
     public class IsInstrumentUpdateAvailableRequest

@@ -15,14 +15,13 @@ namespace RaySafe.X2.WebAPI.Client
 {
     public sealed class WebService<T> where T : class
     {
+        private const int timeoutMilliseconds = 10000;
         private readonly string address;
 
         public WebService(string address)
         {
             this.address = address;
         }
-
-        public int TimeoutMilliseconds { get; set; } = 10000;
 
         public TResult Call<TResult>(Func<T, TResult> call)
         {
@@ -36,7 +35,7 @@ namespace RaySafe.X2.WebAPI.Client
 
         private T CreateChannel()
         {
-            return (T)new HttpChannel(address, TimeoutMilliseconds).GetTransparentProxy();
+            return (T)new HttpChannel(address, timeoutMilliseconds).GetTransparentProxy();
         }
 
         private sealed class HttpChannel : RealProxy
@@ -76,11 +75,11 @@ namespace RaySafe.X2.WebAPI.Client
                 request.Timeout = timeout;
 
                 var parameterTypes = Array.ConvertAll(method.GetParameters(), p => p.ParameterType);
-                using (var body = request.GetRequestStream())
-                    new DataContractSerializer(typeof(object[]), parameterTypes).WriteObject(body, args);
-
                 try
                 {
+                    using (var body = request.GetRequestStream())
+                        new DataContractSerializer(typeof(object[]), parameterTypes).WriteObject(body, args);
+
                     using (var response = request.GetResponse())
                     using (var stream = response.GetResponseStream())
                     {
