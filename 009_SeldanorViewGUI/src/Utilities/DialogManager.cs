@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Forms;
 using Seldanor.View.Domain;
 using Seldanor.View.Domain.Session;
@@ -52,37 +50,13 @@ namespace Seldanor.View.GUI.Utilities
         }
 
         /// <summary>
-        /// Shows where the logs and the instruments' log archives were saved, to be sent with a report.
+        /// Tells where the logs and the instruments' log archives were saved, to be sent with a report.
         /// </summary>
         public static void ShowErrorReportWindow()
         {
-            OnUiThread(() =>
-            {
-                var folder = AssemblyInfoRetriever.GetUserStoragePath();
-                var openFolder = new System.Windows.Controls.Button { Content = "Open folder", MinWidth = 90, Margin = new Thickness(0, 0, 6, 0) };
-                openFolder.Click += (s, e) => Process.Start(folder);
-                var openLog = new System.Windows.Controls.Button { Content = "Open log", MinWidth = 90, Margin = new Thickness(0, 0, 6, 0) };
-                openLog.Click += (s, e) => Domain?.OpenLogFile();
-                var window = CreateWindow("Error report", 460);
-                var close = new System.Windows.Controls.Button { Content = "Close", MinWidth = 90, IsCancel = true };
-                close.Click += (s, e) => window.Close();
-
-                var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
-                buttons.Children.Add(openFolder);
-                buttons.Children.Add(openLog);
-                buttons.Children.Add(close);
-                var panel = new StackPanel { Margin = new Thickness(16) };
-                panel.Children.Add(new TextBlock
-                {
-                    Text = "The program's log and the logs of the connected instruments are saved in the folder below. Send them with a description of the error.",
-                    TextWrapping = TextWrapping.Wrap
-                });
-                panel.Children.Add(new System.Windows.Controls.TextBox { Text = folder, IsReadOnly = true, Margin = new Thickness(0, 8, 0, 12) });
-                panel.Children.Add(buttons);
-                window.Content = panel;
-                window.ShowDialog();
-                return true;
-            });
+            ShowCustomMessageBox("The program's log and the logs of the connected instruments are saved in "
+                + AssemblyInfoRetriever.GetUserStoragePath() + ". Send them with a description of the error.",
+                "Error report", MessageBoxButtons.OK);
         }
 
         /// <summary>
@@ -143,24 +117,6 @@ namespace Seldanor.View.GUI.Utilities
             var instrument = sessionController?.InstrumentController?.DisplayName;
             ShowRsViewError(string.IsNullOrEmpty(instrument) ? AssemblyInfoRetriever.Title : instrument,
                 $"{measurement.DateTime}: {measurement.ErrorName}", null, true);
-        }
-
-        internal static Window CreateWindow(string title, double width)
-        {
-            var window = new Window
-            {
-                Title = title,
-                Width = width,
-                SizeToContent = SizeToContent.Height,
-                ShowInTaskbar = false,
-                ResizeMode = ResizeMode.NoResize
-            };
-            if (MainWindow != null && MainWindow.IsVisible)
-            {
-                window.Owner = MainWindow;
-                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
-            return window;
         }
 
         private static T OnUiThread<T>(Func<T> show)
