@@ -10,9 +10,6 @@ namespace Seldanor.View.GUI.Utilities
     {
         public NeedsRefactoringAttribute(string reason)
         {
-            Reason = reason;
         }
-
-        public string Reason { get; }
     }
 }

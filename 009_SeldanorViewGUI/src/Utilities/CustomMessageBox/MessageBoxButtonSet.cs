@@ -16,9 +16,6 @@ namespace Seldanor.View.GUI.Utilities.CustomMessageBox
             CustomDialogResult[] results;
             switch (buttons)
             {
-                case MessageBoxButtons.OKCancel:
-                    results = new[] { CustomDialogResult.OK, CustomDialogResult.Cancel };
-                    break;
                 case MessageBoxButtons.YesNo:
                     results = new[] { CustomDialogResult.Yes, CustomDialogResult.No };
                     break;
