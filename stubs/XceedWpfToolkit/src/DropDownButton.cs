@@ -3,11 +3,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
 
 namespace Xceed.Wpf.Toolkit
 {
-    [ContentProperty("Content")]
     public class DropDownButton : ToggleButton
     {
         public static readonly DependencyProperty DropDownContentProperty =
@@ -15,7 +13,7 @@ namespace Xceed.Wpf.Toolkit
 
         public static readonly DependencyProperty IsOpenProperty =
             DependencyProperty.Register("IsOpen", typeof(bool), typeof(DropDownButton),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnIsOpenChanged));
+                new PropertyMetadata(false, OnIsOpenChanged));
 
         public static readonly RoutedEvent OpenedEvent =
             EventManager.RegisterRoutedEvent("Opened", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(DropDownButton));
