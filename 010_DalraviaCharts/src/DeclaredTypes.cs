@@ -2,47 +2,32 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 
-// Types that the interfaces of Dalravia.Charts.cs name for parts of the library left out of this
-// build (gesture behaviours, annotations, data labels, radial axes, XAML string converters). They
-// carry only what those declarations need; nothing in the build creates them.
+// Types that Dalravia.Charts.cs names and no file of this build defines (the gesture behaviours,
+// annotations, data labels and radial axes are left out; the XAML string converters are missing).
+// They are declared only, with nothing but what those declarations need; nothing creates them.
 
 namespace Dalravia.Charts
 {
-    /// <summary>
-    /// Context of a pointer, key or gesture event handed to an IBehaviour.
-    /// </summary>
-    public class PointerEventContext : IEventContext
+    public class PointerEventContext
     {
-        public PointerEventContext AsPointerEventContext() { return this; }
-        public KeyEventContext AsKeyEventContext() { return null; }
-        public GestureEventContext AsGestureEventContext() { return null; }
     }
 
-    public class KeyEventContext : IEventContext
+    public class KeyEventContext
     {
-        public PointerEventContext AsPointerEventContext() { return null; }
-        public KeyEventContext AsKeyEventContext() { return this; }
-        public GestureEventContext AsGestureEventContext() { return null; }
     }
 
-    public class GestureEventContext : IEventContext
+    public class GestureEventContext
     {
-        public PointerEventContext AsPointerEventContext() { return null; }
-        public KeyEventContext AsKeyEventContext() { return null; }
-        public GestureEventContext AsGestureEventContext() { return this; }
     }
 
     public interface IAnnotation
     {
     }
 
-    public interface IRadialAxis : IAxisCommon
+    public interface IRadialAxis
     {
     }
 
-    /// <summary>
-    /// Settings of the ticks, labels and line of an IAxisElementContainer.
-    /// </summary>
     public class TickProperties
     {
     }
@@ -55,21 +40,12 @@ namespace Dalravia.Charts
     {
     }
 
-    public class DataLabel : System.Windows.Controls.ContentControl
+    public class DataLabel
     {
     }
 
     public class PointRenderedEventArgs<T> : EventArgs where T : FrameworkElement
     {
-        public PointRenderedEventArgs(T element, IDataPoint dataPoint)
-        {
-            Element = element;
-            DataPoint = dataPoint;
-        }
-
-        public T Element { get; private set; }
-
-        public IDataPoint DataPoint { get; private set; }
     }
 
     internal class ToggleDraggingArgs : EventArgs
