@@ -21,10 +21,6 @@ namespace Dalravia.Charts
         private Binding _yValueBinding;
         private List<IDataPoint> _points;
 
-        public BindableDataSeries()
-        {
-        }
-
         public BindableDataSeries(string title)
         {
             Title = title;

@@ -14,10 +14,6 @@ namespace Dalravia.Charts
         private TX _x;
         private TY _y;
 
-        public DataPoint()
-        {
-        }
-
         public DataPoint(TX x, TY y)
         {
             _x = x;

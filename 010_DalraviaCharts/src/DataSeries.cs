@@ -12,15 +12,6 @@ namespace Dalravia.Charts
         where TX : IComparable
         where TY : IComparable
     {
-        public DataSeries()
-        {
-        }
-
-        public DataSeries(string title)
-        {
-            Title = title;
-        }
-
         public string Title { get; set; }
 
         public ISearchableSeries GetSearchableSeries()
