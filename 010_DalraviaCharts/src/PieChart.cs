@@ -11,15 +11,12 @@ namespace Dalravia.Charts
 {
     /// <summary>
     /// Pie of one data series: point i becomes a PiePiece whose angle is its share of the sum of
-    /// the Y values, styled by Palette[i] (the theme's palette when Palette is empty), with the
-    /// ToolTipTemplate over it. Slices are drawn clockwise from twelve o'clock on the template's
-    /// "PlotArea" canvas.
+    /// the Y values, styled by Palette[i], with the ToolTipTemplate over it. Slices are drawn
+    /// clockwise from twelve o'clock on the template's "PlotArea" canvas.
     /// </summary>
     [TemplatePart(Name = "PlotArea", Type = typeof(Canvas))]
     public class PieChart : ChartBase, IPaletteAware
     {
-        private const string DefaultPaletteKey = "DalraviaDefaultPalette";
-
         private Canvas _plotArea;
 
         public PieChart()
@@ -149,7 +146,6 @@ namespace Dalravia.Charts
                 return;
             }
 
-            IList<Style> palette = Palette != null && Palette.Count > 0 ? Palette : DefaultPalette();
             var centre = new Point(_plotArea.ActualWidth / 2, _plotArea.ActualHeight / 2);
             double angle = 0.0;
             for (int i = 0; i < points.Count; i++)
@@ -162,9 +158,9 @@ namespace Dalravia.Charts
                     StartAngle = angle,
                     SweepAngle = sweep
                 };
-                if (palette.Count > 0)
+                if (Palette != null && Palette.Count > 0)
                 {
-                    piece.Style = palette[i % palette.Count];
+                    piece.Style = Palette[i % Palette.Count];
                 }
                 if (ToolTipEnabled)
                 {
@@ -191,14 +187,6 @@ namespace Dalravia.Charts
             }
             double value = Convert.ToDouble(y, CultureInfo.InvariantCulture);
             return double.IsNaN(value) || value < 0 ? 0.0 : value;
-        }
-
-        /// <summary>
-        /// The palette of the default theme (generic.DefaultTheme.xaml).
-        /// </summary>
-        private IList<Style> DefaultPalette()
-        {
-            return TryFindResource(DefaultPaletteKey) as IList<Style> ?? new List<Style>();
         }
 
         #endregion
