@@ -1344,8 +1344,9 @@ namespace Seldanor.View.GUI.ViewModels
                 associatedApplication = arrayString.ToString();
 
                 // When one of the browser names in lockingApps is a substring of the .pdf handler's
-                // friendly name (e.g. "Chrome" in "Google Chrome"), the manual is opened with the reader executable found under App
-                // Paths, with the file as a quoted argument, instead of through the browser.
+                // friendly name (e.g. "Chrome" in "Google Chrome"), the manual is opened with the
+                // reader executable found under App Paths, with the file as a quoted argument,
+                // instead of through the browser.
                 if (Array.Exists(lockingApps, app => associatedApplication.Contains(app)))
                 {
                     try
