@@ -2,6 +2,7 @@ using System;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using ReputationLib;
@@ -9,20 +10,20 @@ using ReputationLib;
 namespace ReputationLib.Tests
 {
     /// <summary>
-    /// Starts the stand-in site (stubs/RepSite) on a port of each test assembly's own and points
-    /// Globals at it and at the local MariaDB that .ci/run starts. ReputationScraper.Tests
-    /// compiles this file too.
+    /// Starts the stand-in site (stubs/RepSite) on a free port and points Globals at it and at
+    /// the local MariaDB that .ci/run starts. ReputationScraper.Tests compiles this file too.
     /// </summary>
     public class RepSiteFixture : IDisposable
     {
         private readonly Process m_site;
 
-        public RepSiteFixture() : this(8766)
+        public RepSiteFixture()
         {
-        }
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
 
-        protected RepSiteFixture(int port)
-        {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Solution.slnx")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));

@@ -9,19 +9,12 @@ using Xunit;
 
 namespace ReputationScraper.Tests
 {
-    public class ServiceSiteFixture : RepSiteFixture
-    {
-        public ServiceSiteFixture() : base(8767)
-        {
-        }
-    }
-
     /// <summary>
     /// Runs the service as the README does, under mono-service, from a copy of the test's folder
-    /// whose ReputationScraper.exe.config names the stand-in site's port and a scrape due at the
+    /// whose ReputationScraper.exe.config names the stand-in site's address and a scrape due at the
     /// next whole minute.
     /// </summary>
-    public class ServiceTests : IClassFixture<ServiceSiteFixture>
+    public class ServiceTests : IClassFixture<RepSiteFixture>
     {
         private static string Folder()
         {
@@ -32,7 +25,7 @@ namespace ReputationScraper.Tests
             XDocument config = XDocument.Load(Path.Combine(root, "006_ReputationScraper", "App.config"));
             Action<string, string> set = (name, value) => config.Descendants("setting")
                 .Single(s => (string)s.Attribute("name") == name).Element("value").Value = value;
-            set("SiteUrl", "http://127.0.0.1:8767/");
+            set("SiteUrl", ReputationLib.Globals.SiteUrl);
             set("ScrapeTime", new TimeSpan(0, DateTime.Now.AddMinutes(1).Minute, 0).ToString());
             set("Interval", "1");
 
