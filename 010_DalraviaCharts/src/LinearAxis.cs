@@ -63,7 +63,7 @@ namespace Dalravia.Charts
         }
 
         /// <summary>
-        /// The nice step that gives about TargetTickCount ticks: 0..9000 gives 1000.
+        /// The nice step that gives about TargetTickCount ticks: 0..8000 gives 1000, 0..9000 gives 2000.
         /// </summary>
         private static double GetStep(double min, double max)
         {
