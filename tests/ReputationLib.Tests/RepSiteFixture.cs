@@ -10,8 +10,8 @@ using ReputationLib;
 namespace ReputationLib.Tests
 {
     /// <summary>
-    /// Starts the stand-in site (stubs/RepSite) on a free port and points Globals at it and at
-    /// the local MariaDB that .ci/run starts. ReputationScraper.Tests compiles this file too.
+    /// Starts the local MariaDB (mariadb.sh) and the stand-in site (stubs/RepSite) on a free port
+    /// and points Globals at them. ReputationScraper.Tests compiles this file too.
     /// </summary>
     public class RepSiteFixture : IDisposable
     {
@@ -28,6 +28,8 @@ namespace ReputationLib.Tests
             while (!File.Exists(Path.Combine(root, "Solution.slnx")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
 
+            Process.Start(new ProcessStartInfo("bash",
+                string.Format("\"{0}\"", Path.Combine(root, "tests", "ReputationLib.Tests", "mariadb.sh"))) { UseShellExecute = false }).WaitForExit();
             m_site = Process.Start(new ProcessStartInfo("python3",
                 string.Format("\"{0}\" {1}", Path.Combine(root, "stubs", "RepSite", "repsite.py"), port)) { UseShellExecute = false });
             for (int i = 0; i < 100; i++)
