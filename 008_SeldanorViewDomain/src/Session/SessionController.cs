@@ -29,7 +29,7 @@ namespace Seldanor.View.Domain.Session
         public SessionController(DomainDispatcher dispatcher, ISpreadsheetController spreadsheetController,
             Action<SessionController, string, ConnectionType> connectInstrument)
         {
-            this.dispatcher = dispatcher ?? new DomainDispatcher(null);
+            this.dispatcher = dispatcher;
             SpreadsheetController = spreadsheetController;
             this.connectInstrument = connectInstrument;
             Session.Measurements.CollectionChanged += (sender, args) =>
