@@ -80,10 +80,14 @@ namespace Seldanor.View.Domain.Tests
         {
             var received = new List<IMeasurement>();
             session.MeasurementReceivedFromInstrument += received.Add;
+            LiveValue live = null;
+            x2.LiveValueReceived += it => live = it;
 
             unit.SendMeasurement(Live("L1", MeasurementState.Progressed, 1m));
             var running = Assert.Single(session.Session.Measurements);
             Assert.Equal(MeasurementType.StartTrigger, running.Type);
+            WaitUntil(() => live != null);
+            Assert.Equal("Dose: 1 Gy", live.ToString());
             unit.SendMeasurement(Live("L1", MeasurementState.Completed, 1.25m));
 
             var measurement = Assert.Single(session.Session.Measurements);

@@ -861,6 +861,12 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             }
             UpdateIconAndPanelForMeasurement(measurement);
             mySessionController.AddMeasurement(MeasurementParserSdk.ParseMeasurementFromBaseUnit(measurement), true);
+            // A measurement in progress carries the sensor's current reading; its first value is the live value.
+            var live = measurement.State == MeasurementState.Progressed ? measurement.Items.FirstOrDefault(it => it.ScaledValue != null) : null;
+            if (live != null && LiveValueReceived != null)
+            {
+                myDispatcher.BeginInvoke(LiveValueReceived, new LiveValue(live.Name, live.ScaledValue.Value, live.ScaledValue.Unit));
+            }
         }
         private void UpdateIconAndPanelForMeasurement(X2Sdk.Models.Measurement measurement)
         {
