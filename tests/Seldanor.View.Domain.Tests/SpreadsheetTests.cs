@@ -34,6 +34,13 @@ namespace Seldanor.View.Domain.Tests
             ExcelApplication.Quit();
         }
 
+        /// <summary>The values of a row, from column 1 to its last used column.</summary>
+        private static object[] Row(Worksheet sheet, int row)
+        {
+            var last = Enumerable.Range(1, 20).LastOrDefault(column => sheet[row, column] != null);
+            return Enumerable.Range(1, last).Select(column => sheet[row, column]).ToArray();
+        }
+
         private void Run(Action export)
         {
             var done = new ManualResetEventSlim();
@@ -59,27 +66,29 @@ namespace Seldanor.View.Domain.Tests
 
             Run(() => spreadsheet.ExportX2GraphToSpreadsheet(session.SelectedMeasurement));
             var waveformSheet = ExcelApplication.Running.Workbooks[0].Worksheets[1];
-            Assert.Equal(new object[] { "Time [ms]", "Dose rate [Gy/s]" }, waveformSheet.Row(1));
-            Assert.Equal(new object[] { 100f, 5f }, waveformSheet.Row(3));
+            Assert.Equal(new object[] { "Time [ms]", "Dose rate [Gy/s]" }, Row(waveformSheet, 1));
+            Assert.Equal(new object[] { 100f, 5f }, Row(waveformSheet, 3));
 
-            Run(() => spreadsheet.ExportSession(session));
-            Run(() => spreadsheet.ExportSession(session));
-            Assert.Equal(new object[] { "No", "Sensor", "Date", "Time", "Dose", "Unit", "S/N", "Comment" }, sheet.Row(1));
-            Assert.Equal(new object[] { 1, "Probe", date.ToShortDateString(), date.ToLongTimeString(), 1.5m, "Gy", "", "note" }, sheet.Row(2));
+            Run(() => spreadsheet.ExportMeasurements(session.Session.Measurements, session.Session));
+            Run(() => spreadsheet.ExportMeasurements(session.Session.Measurements, session.Session));
+            Assert.Equal(new object[] { "No", "Sensor", "Date", "Time", "Dose", "Unit", "S/N", "Comment" }, Row(sheet, 1));
+            Assert.Equal(new object[] { 1, "Probe", date.ToShortDateString(), date.ToLongTimeString(), 1.5m, "Gy", "", "note" }, Row(sheet, 2));
             Assert.Equal(2, sheet.UsedRows);
 
             spreadsheet.ExportFormat = ExcelExportFormat.XiView;
             spreadsheet.ClearExportHistory();
-            Run(() => spreadsheet.ExportSession(session));
-            Assert.Equal(new object[] { date.ToShortDateString(), date.ToLongTimeString(), "Probe", "Dose", 1.5m, "Gy" }, sheet.Row(4));
+            Run(() => spreadsheet.ExportMeasurements(session.Session.Measurements, session.Session));
+            Assert.Equal(new object[] { date.ToShortDateString(), date.ToLongTimeString(), "Probe", "Dose", 1.5m, "Gy" }, Row(sheet, 4));
 
             spreadsheet.ExportFormat = ExcelExportFormat.Custom;
+            var offered = CustomExportItemHelpers.CreateCustomExportDynamicItems(null, session.Session);
+            Assert.Equal(new[] { "No", "Sensor", "Date", "Time", "S/N", "Comment", "dose" }, offered.Select(it => it.Key));
             spreadsheet.ColumnsToExportKeys = new[] { "Comment", "dose" };
             spreadsheet.UnitsExcelExport = UnitsExcelExport.InHeader;
             spreadsheet.ClearExportHistory();
-            Run(() => spreadsheet.ExportSession(session));
-            Assert.Equal(new object[] { "Comment", "Dose [Gy]" }, sheet.Row(5));
-            Assert.Equal(new object[] { "note", 1.5m }, sheet.Row(6));
+            Run(() => spreadsheet.ExportMeasurements(session.Session.Measurements, session.Session));
+            Assert.Equal(new object[] { "Comment", "Dose [Gy]" }, Row(sheet, 5));
+            Assert.Equal(new object[] { "note", 1.5m }, Row(sheet, 6));
         }
     }
 }

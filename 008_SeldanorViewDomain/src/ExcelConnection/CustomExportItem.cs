@@ -51,14 +51,9 @@ namespace Seldanor.View.Domain.ExcelConnection
             return item.IsStatic;
         }
 
-        public static IEnumerable<CustomExportItem> CreateCustomExportStaticItems()
-        {
-            return StaticKeys.Select(key => new CustomExportItem(key, key, true));
-        }
-
         /// <summary>
-        /// The value columns: the instrument's parameters, then any other value of the session's
-        /// measurements.
+        /// The columns the Custom format offers: the fixed ones, then the values: the instrument's
+        /// parameters and any other value of the session's measurements.
         /// </summary>
         public static IEnumerable<CustomExportItem> CreateCustomExportDynamicItems(Dictionary<string, string> parameterKeyNames,
             Session.Session session)
@@ -75,7 +70,8 @@ namespace Seldanor.View.Domain.ExcelConnection
                     items[value.Key] = value.Label;
                 }
             }
-            return items.Select(it => new CustomExportItem(it.Key, it.Value, false));
+            return StaticKeys.Select(key => new CustomExportItem(key, key, true))
+                .Concat(items.Select(it => new CustomExportItem(it.Key, it.Value, false)));
         }
     }
 }

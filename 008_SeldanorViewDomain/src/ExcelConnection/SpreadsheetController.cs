@@ -36,8 +36,6 @@ namespace Seldanor.View.Domain.ExcelConnection
         void ClearExportHistory();
         /// <summary>Appends the measurements not yet exported to the selected worksheet, in the export format.</summary>
         void ExportMeasurements(IEnumerable<IMeasurement> measurements, Session.Session session);
-        /// <summary>Exports the session's completed measurements.</summary>
-        void ExportSession(ISessionController sessionController);
         /// <summary>Writes the measurement's waveforms into a new worksheet.</summary>
         void ExportX2GraphToSpreadsheet(IMeasurement measurement);
     }
@@ -116,12 +114,6 @@ namespace Seldanor.View.Domain.ExcelConnection
         public void ClearExportHistory()
         {
             exportedIds.Clear();
-        }
-
-        public void ExportSession(ISessionController sessionController)
-        {
-            ExportMeasurements(sessionController.Session.Measurements.Where(it => it.Type == MeasurementType.Completed).ToList(),
-                sessionController.Session);
         }
 
         public void ExportMeasurements(IEnumerable<IMeasurement> measurements, Session.Session session)

@@ -102,15 +102,5 @@ namespace ExcelHost
         {
             get { lock (cells) return cells.Count == 0 ? 0 : cells.Keys.Max(x => x.Row); }
         }
-
-        /// <summary>The values of a row, from column 1 to its last used column.</summary>
-        public List<object> Row(int row)
-        {
-            lock (cells)
-            {
-                var last = cells.Keys.Where(x => x.Row == row).Select(x => x.Column).DefaultIfEmpty(0).Max();
-                return Enumerable.Range(1, last).Select(column => this[row, column]).ToList();
-            }
-        }
     }
 }
