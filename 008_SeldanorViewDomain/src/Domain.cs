@@ -40,11 +40,10 @@ namespace Seldanor.View.Domain
 
         /// <param name="dispatcher">The window's dispatcher; events reach the window on it.</param>
         /// <param name="settings">The program's settings; "ConnectionMode" chooses Bluetooth or Ethernet.</param>
-        /// <param name="fileFormatGeneration">The session file version the program writes.</param>
+        /// <param name="fileFormatGeneration">The session file version the program writes; the window hands it to FileIO.ExportSession.</param>
         public SelvoDorDomain(Dispatcher dispatcher, SettingsBase settings, int fileFormatGeneration)
         {
             var domainDispatcher = new DomainDispatcher(dispatcher);
-            FileFormatGeneration = fileFormatGeneration;
             var sessionsHandler = new SessionsHandler(
                 () => new SessionController(domainDispatcher, new SpreadsheetController(),
                     (sessionController, name, type) => connectionsHandler.ConnectInstrument(sessionController, name, type)),
@@ -57,7 +56,6 @@ namespace Seldanor.View.Domain
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public int FileFormatGeneration { get; }
         public ISessionsHandler SessionsHandler { get; }
         public IConnectionsHandler ConnectionsHandler => connectionsHandler;
         public IFileIO FileIO { get; } = new SessionFileIO();

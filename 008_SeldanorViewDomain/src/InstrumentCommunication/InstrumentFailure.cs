@@ -6,8 +6,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
     public enum Failure
     {
         ConnectionFailUnknownReason,
-        ConnectionLost,
-        BaseUnitNotCompatible
+        ConnectionLost
     }
 
     public class InstrumentFailureArgs : EventArgs
@@ -31,8 +30,6 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             {
                 case Failure.ConnectionFailUnknownReason:
                     return Strings.X2Controller_base_unit_connect_fail;
-                case Failure.BaseUnitNotCompatible:
-                    return Strings.X2Controller_OnInitCompleted_Base_unit_not_compatible_with_X2_View;
                 default:
                     return Strings.Error_BU_DisconnectedDuringTransfer;
             }

@@ -108,17 +108,11 @@ namespace Seldanor.View.Domain.InstrumentCommunication
     }
 
     /// <summary>
-    /// The base unit's answer in /update/check.xml: whether a firmware update can be installed.
+    /// The base unit's answer in /update/check.xml about a firmware update.
     /// </summary>
     [XmlRoot("UpdateCheck")]
     public class UpdateCheck
     {
-        [XmlAttribute("possible")]
-        public bool Possible { get; set; }
-
-        [XmlAttribute("reason")]
-        public string Reason { get; set; }
-
         public static UpdateCheck Deserialize(string xml)
         {
             return (UpdateCheck)new XmlSerializer(typeof(UpdateCheck)).Deserialize(new StringReader(xml));
