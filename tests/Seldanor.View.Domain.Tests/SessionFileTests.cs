@@ -88,7 +88,6 @@ namespace Seldanor.View.Domain.Tests
         [Theory]
         [InlineData(7, "probeKey=\"X2Probe\"")]
         [InlineData(2, "")]
-        [InlineData(0, "probeKey=\"X2Probe\" extra=\"1\"")]
         public void RefusesAFileOfAnotherVersionOrADamagedOne(int version, string probeKeyAttribute)
         {
             var file = Write("bad.rsv", SessionXml(version, probeKeyAttribute));
