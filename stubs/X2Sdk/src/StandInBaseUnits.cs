@@ -18,7 +18,7 @@ namespace X2Sdk
 		/// <summary>How long a Bluetooth discovery takes (default none).</summary>
 		public static TimeSpan DiscoveryTime { get; set; }
 
-		public static ReadOnlyCollection<BaseUnit> All
+		internal static ReadOnlyCollection<BaseUnit> All
 		{
 			get { lock (units) return units.ToList().AsReadOnly(); }
 		}
@@ -52,16 +52,14 @@ namespace X2Sdk
 			lock (units) units.Add(unit);
 		}
 
-		/// <summary>Takes a unit out of range; a connected one is disconnected.</summary>
-		public static void Remove(BaseUnit unit)
-		{
-			lock (units) units.Remove(unit);
-			unit.Disconnect();
-		}
-
+		/// <summary>Takes all units out of range; connected ones are disconnected.</summary>
 		public static void Clear()
 		{
-			foreach (var unit in All) Remove(unit);
+			foreach (var unit in All)
+			{
+				lock (units) units.Remove(unit);
+				unit.Disconnect();
+			}
 		}
 	}
 }

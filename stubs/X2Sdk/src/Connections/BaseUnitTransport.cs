@@ -1,6 +1,5 @@
 // Stand-in for the instrument SDK's transport (the SDK is not served): searches the stand-in base
 // units registered in StandInBaseUnits and connects to them.
-using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using X2Sdk.Devices;
@@ -11,16 +10,11 @@ namespace X2Sdk.Connections
 {
 	public class BaseUnitTransport
 	{
-		/// <summary>Raised by Search with the base units found (same signature as SearchFinishedHandler).</summary>
-		public event Action<ReadOnlyCollection<IDiscoveredBaseUnit>> SearchFinished;
-
-		/// <summary>Searches for base units, raises SearchFinished and returns them.</summary>
+		/// <summary>Searches for base units and returns them.</summary>
 		public ReadOnlyCollection<IDiscoveredBaseUnit> Search()
 		{
-			var found = StandInBaseUnits.All
+			return StandInBaseUnits.All
 				.Select(x => (IDiscoveredBaseUnit)new DiscoveredBaseUnit(x)).ToList().AsReadOnly();
-			SearchFinished?.Invoke(found);
-			return found;
 		}
 
 		/// <summary>Connects to the base unit at this address; throws FileException when none answers.</summary>

@@ -174,13 +174,12 @@ namespace X2Sdk.Devices
 		}
 
 		/// <summary>
-		/// The sensor's own layout, else one listing the items of the sensor's latest measurement.
+		/// A layout listing the items of the sensor's latest measurement.
 		/// </summary>
 		public SensorPanelLayout GetPanelLayout(string sensorKey)
 		{
 			CheckConnected();
 			var sensor = Sensors.FirstOrDefault(x => x.Key == sensorKey);
-			if (sensor?.PanelLayout != null) return sensor.PanelLayout;
 			Measurement latest;
 			lock (sync)
 			{
@@ -220,20 +219,6 @@ namespace X2Sdk.Devices
 				sensors.Add(sensor);
 			}
 			SensorConnected?.Invoke(sensor);
-		}
-
-		/// <summary>Detaches a sensor, closes its open session and raises SensorDisconnected.</summary>
-		public void DisconnectSensor(string sensorKey)
-		{
-			Sensor sensor;
-			lock (sync)
-			{
-				sensor = sensors.FirstOrDefault(x => x.Key == sensorKey);
-				if (sensor == null) return;
-				sensors.Remove(sensor);
-				openSessions.Remove(sensorKey);
-			}
-			SensorDisconnected?.Invoke(sensor);
 		}
 
 		/// <summary>Hands the unit a live measurement; a connected unit sends it on.</summary>

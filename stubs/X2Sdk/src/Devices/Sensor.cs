@@ -1,6 +1,5 @@
 // Stand-in for the instrument SDK's X2Sdk.Devices.Sensor (the SDK is not served).
 using System.ComponentModel;
-using X2Sdk.Models;
 
 namespace X2Sdk.Devices
 {
@@ -24,9 +23,6 @@ namespace X2Sdk.Devices
 		public string Key { get; }
 		public string Name { get; }
 
-		/// <summary>Layout of the sensor's values; null lets the base unit build one.</summary>
-		public SensorPanelLayout PanelLayout { get; set; }
-
 		public SensorSettings Settings
 		{
 			get { return settings; }
@@ -40,7 +36,7 @@ namespace X2Sdk.Devices
 		public string Status
 		{
 			get { return status; }
-			set
+			protected set
 			{
 				if (status == value) return;
 				status = value;

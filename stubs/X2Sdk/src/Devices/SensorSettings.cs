@@ -10,7 +10,7 @@ namespace X2Sdk.Devices
 	/// </summary>
 	public class SensorSettings
 	{
-		public SensorSettings(string sensorKey)
+		internal SensorSettings(string sensorKey)
 		{
 			SensorKey = sensorKey;
 		}

@@ -37,7 +37,7 @@ namespace X2Sdk.Devices
 
 		public class Mode
 		{
-			public Mode(Trigger trigMode, RecordState state)
+			internal Mode(Trigger trigMode, RecordState state)
 			{
 				TrigMode = trigMode;
 				State = state;
@@ -49,7 +49,7 @@ namespace X2Sdk.Devices
 
 		public class SurveyModeChangedArgs : EventArgs
 		{
-			public SurveyModeChangedArgs(Mode surveyMode)
+			internal SurveyModeChangedArgs(Mode surveyMode)
 			{
 				SurveyMode = surveyMode;
 			}

@@ -1,5 +1,4 @@
 // Stand-in for the instrument SDK's X2Sdk.Exceptions.FileException (the SDK is not served).
-using System;
 using System.IO;
 
 namespace X2Sdk.Exceptions
@@ -10,10 +9,6 @@ namespace X2Sdk.Exceptions
 	public class FileException : IOException
 	{
 		public FileException(string message) : base(message)
-		{
-		}
-
-		public FileException(string message, Exception inner) : base(message, inner)
 		{
 		}
 	}

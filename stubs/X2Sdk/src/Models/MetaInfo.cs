@@ -12,9 +12,6 @@ namespace X2Sdk.Models
 	/// <summary>An application package installed on the base unit.</summary>
 	public class Apk
 	{
-		public string Name { get; set; }
-		public int VersionCode { get; set; }
-		public string VersionName { get; set; }
 		public int InterfaceGeneration { get; set; }
 	}
 }

@@ -21,9 +21,6 @@ namespace X2Sdk.Translators
 			var info = new MetaInfo();
 			info.Apks.AddRange(root.Elements("Apk").Select(e => new Apk
 			{
-				Name = (string)e.Attribute("name"),
-				VersionCode = (int)e.Attribute("versionCode"),
-				VersionName = (string)e.Attribute("versionName"),
 				InterfaceGeneration = (int)e.Attribute("interfaceGeneration")
 			}));
 			return info;
@@ -35,9 +32,6 @@ namespace X2Sdk.Translators
 		internal static string ApkXml(Firmware firmware)
 		{
 			return new XElement("MetaInfo", new XElement("Apk",
-				new XAttribute("name", firmware.Name),
-				new XAttribute("versionCode", firmware.VersionCode),
-				new XAttribute("versionName", firmware.VersionName),
 				new XAttribute("interfaceGeneration", firmware.PcInterfaceGeneration ?? 0))).ToString();
 		}
 	}
