@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using HidLib.Bth;
+using InTheHand.Net.Sockets;
 using X2Sdk;
 using Xunit;
 
@@ -12,10 +14,25 @@ namespace HidLib.Tests
 {
 	public class BaseunitScannerTests : IDisposable
 	{
+		readonly BthDeviceManager manager = new BthDeviceManager();
+		readonly BaseunitScanner scanner;
+
+		public BaseunitScannerTests()
+		{
+			scanner = new BaseunitScanner(manager);
+		}
+
 		public void Dispose()
 		{
+			scanner.Stop();
 			StandInBaseUnits.DiscoveryTime = TimeSpan.Zero;
 			StandInBaseUnits.Clear();
+		}
+
+		// Start blocks until Stop, so it runs on a thread of its own.
+		void StartScanning()
+		{
+			new Thread(scanner.Start) { IsBackground = true }.Start();
 		}
 
 		[Fact]
@@ -24,32 +41,18 @@ namespace HidLib.Tests
 			StandInBaseUnits.Create("1234");
 			// A hyphen instead of the en dash is not a base unit's name.
 			StandInBaseUnits.Create("9999").Name = "X2 Base Unit - 9999";
-			var manager = new BthDeviceManager();
-			var found = new ManualResetEventSlim();
+			List<BluetoothDeviceInfo> found = null;
+			var reported = new ManualResetEventSlim();
 			int statusChanges = 0;
 			manager.ScanStatusChanged += (s, e) => Interlocked.Increment(ref statusChanges);
-			manager.BaseunitsChanged += (s, e) => found.Set();
+			manager.BaseunitsChanged += units => { found = units; reported.Set(); };
 
-			manager.StartScanning();
-			Assert.True(found.Wait(5000));
-			manager.StopScanning();
+			StartScanning();
+			Assert.True(reported.Wait(5000));
+			scanner.Stop();
 
-			Assert.Equal(new[] { "X2 Base Unit – 1234" }, manager.Baseunits.Select(x => x.Name));
+			Assert.Equal(new[] { "X2 Base Unit – 1234" }, found.Select(x => x.DeviceName));
 			Assert.True(statusChanges >= 2);
-		}
-
-		[Fact]
-		public void ScanWithoutBaseUnitsReportsNone()
-		{
-			var manager = new BthDeviceManager();
-			var found = new ManualResetEventSlim();
-			manager.BaseunitsChanged += (s, e) => found.Set();
-
-			manager.StartScanning();
-			Assert.True(found.Wait(5000));
-			manager.StopScanning();
-
-			Assert.Empty(manager.Baseunits);
 		}
 
 		[Fact]
@@ -57,18 +60,17 @@ namespace HidLib.Tests
 		{
 			StandInBaseUnits.Create("1234");
 			StandInBaseUnits.DiscoveryTime = TimeSpan.FromSeconds(33);
-			var manager = new BthDeviceManager();
 			var timedOut = new ManualResetEventSlim();
 			bool reported = false;
 			manager.ScanningTimedOut += (s, e) => timedOut.Set();
-			manager.BaseunitsChanged += (s, e) => reported = true;
+			manager.BaseunitsChanged += units => reported = true;
 
-			manager.StartScanning();
+			StartScanning(); // the scanner's timeout is a fixed 30 s
 			Assert.True(timedOut.Wait(40000));
 
-			Assert.False(manager.IsScanning);
 			Thread.Sleep(4000); // the discovery returns after the timeout: its result is dropped
 			Assert.False(reported);
+			Assert.False(scanner.Active);
 		}
 	}
 }

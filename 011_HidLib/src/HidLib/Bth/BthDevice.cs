@@ -1,15 +1,9 @@
 namespace HidLib.Bth
 {
 	/// <summary>
-	/// A paired base unit found by a Bluetooth scan.
+	/// A paired base unit (the one CheckAvailability watches).
 	/// </summary>
 	public class BthDevice
 	{
-		public BthDevice(string name)
-		{
-			Name = name;
-		}
-
-		public string Name { get; private set; }
 	}
 }
