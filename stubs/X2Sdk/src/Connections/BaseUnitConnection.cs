@@ -31,10 +31,6 @@ namespace X2Sdk.Connections
 
 		public void WriteFile(string path, byte[] data, ProgressCallback progress = null, int timeout = 0)
 		{
-			if (data == null)
-			{
-				throw new ArgumentNullException(nameof(data));
-			}
 			var copy = new byte[data.Length];
 			for (int done = 0; done < data.Length; done += chunkSize)
 			{

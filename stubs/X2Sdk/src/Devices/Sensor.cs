@@ -26,7 +26,7 @@ namespace X2Sdk.Devices
 		public SensorSettings Settings
 		{
 			get { return settings; }
-			set
+			internal set
 			{
 				settings = value;
 				OnPropertyChanged(nameof(Settings));
