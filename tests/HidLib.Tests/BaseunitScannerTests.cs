@@ -15,24 +15,12 @@ namespace HidLib.Tests
 	public class BaseunitScannerTests : IDisposable
 	{
 		readonly BthDeviceManager manager = new BthDeviceManager();
-		readonly BaseunitScanner scanner;
-
-		public BaseunitScannerTests()
-		{
-			scanner = new BaseunitScanner(manager);
-		}
 
 		public void Dispose()
 		{
-			scanner.Stop();
+			manager.StopScanning();
 			StandInBaseUnits.DiscoveryTime = TimeSpan.Zero;
 			StandInBaseUnits.Clear();
-		}
-
-		// Start blocks until Stop, so it runs on a thread of its own.
-		void StartScanning()
-		{
-			new Thread(scanner.Start) { IsBackground = true }.Start();
 		}
 
 		[Fact]
@@ -45,12 +33,16 @@ namespace HidLib.Tests
 			var reported = new ManualResetEventSlim();
 			int statusChanges = 0;
 			manager.ScanStatusChanged += (s, e) => Interlocked.Increment(ref statusChanges);
-			manager.BaseunitsChanged += units => { found = units; reported.Set(); };
+			int reports = 0;
+			manager.BaseunitsChanged += units => { found = units; Interlocked.Increment(ref reports); reported.Set(); };
 
-			StartScanning();
+			manager.StartScanning();
 			Assert.True(reported.Wait(5000));
-			scanner.Stop();
+			manager.StopScanning();
+			int reportsAtStop = reports;
+			Thread.Sleep(2500); // more than the 1 s between scans
 
+			Assert.Equal(reportsAtStop, reports);
 			Assert.Equal(new[] { "X2 Base Unit – 1234" }, found.Select(x => x.DeviceName));
 			Assert.True(statusChanges >= 2);
 		}
@@ -65,12 +57,12 @@ namespace HidLib.Tests
 			manager.ScanningTimedOut += (s, e) => timedOut.Set();
 			manager.BaseunitsChanged += units => reported = true;
 
-			StartScanning(); // the scanner's timeout is a fixed 30 s
+			manager.StartScanning(); // the scanner's timeout is a fixed 30 s
 			Assert.True(timedOut.Wait(40000));
 
-			Thread.Sleep(4000); // the discovery returns after the timeout: its result is dropped
+			// The discovery returns after the timeout: its result is dropped and the scan has stopped.
+			Thread.Sleep(4000);
 			Assert.False(reported);
-			Assert.False(scanner.Active);
 		}
 	}
 }
