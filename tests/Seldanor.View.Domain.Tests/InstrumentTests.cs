@@ -67,6 +67,13 @@ namespace Seldanor.View.Domain.Tests
             Assert.Same(x2, domain.InstrumentController);
             Assert.True(domain.ConnectionsHandler.AvailableInstruments.Single().IsConnected);
 
+            // Picked in another session, a connected unit stays where it is, after the link comes back too.
+            var other = domain.SessionsHandler.AddSessionController(string.Empty, null);
+            other.ConnectInstrument(unit.Name, ConnectionType.Bluetooth);
+            unit.Disconnect();
+            WaitUntil(() => session.InstrumentController == x2 && x2.ProbeStatus.Count == 1);
+            Assert.Null(other.InstrumentController);
+
             x2.DisconnectBu();
 
             Assert.False(unit.IsConnected);
@@ -118,7 +125,10 @@ namespace Seldanor.View.Domain.Tests
         {
             unit.SendMeasurement(Live("L1", MeasurementState.Progressed, 3m));
             x2.PerformAction("X2Probe", "Store");
-            Assert.Equal(MeasurementType.Completed, session.Session.Measurements.Last().Type);
+            // The stored measurement replaces its in-progress entry.
+            var stored = Assert.Single(session.Session.Measurements);
+            Assert.Equal(MeasurementType.Completed, stored.Type);
+            Assert.Equal(3m, stored.ScaledValues.Single().Value);
             Assert.Single(x2.GetSessionList());
 
             var survey = new SurveySensor("Survey meter");

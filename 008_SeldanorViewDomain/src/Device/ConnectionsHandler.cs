@@ -89,7 +89,8 @@ namespace Seldanor.View.Domain.Device
         /// </summary>
         public void ConnectInstrument(ISessionController sessionController, string name, ConnectionType connectionType)
         {
-            sessionToConnect = sessionController;
+            // A unit that is already connected is not connected again, so no session waits for it.
+            sessionToConnect = ConnectionHelper.IsConnectedTo(name, x2Controller) ? null : sessionController;
             x2Controller.ConnectionMode = connectionType == ConnectionType.Ethernet ? ConnectionMode.Ethernet : ConnectionMode.Normal;
             x2Controller.ConnectBu(name, null);
         }

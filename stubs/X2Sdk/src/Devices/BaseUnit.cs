@@ -121,7 +121,7 @@ namespace X2Sdk.Devices
 
 		/// <summary>
 		/// Stores the last measurement received in the open session of its sensor and sends the
-		/// stored (Completed) measurement.
+		/// stored (Completed) measurement, under the id of the one it stores.
 		/// </summary>
 		public void StoreMeasurement()
 		{
@@ -141,7 +141,6 @@ namespace X2Sdk.Devices
 				}
 				completed = lastReceived.Copy();
 				completed.State = MeasurementState.Completed;
-				completed.Id = "M" + ++nextId;
 				completed.SessionId = sessionId;
 				completed.SessionStartDate = sessions.FirstOrDefault(x => x.Id == sessionId)?.StartDate ?? completed.DateTime;
 				AddStoredMeasurement(completed);
