@@ -60,10 +60,10 @@ namespace ReputationLib
                 string url = string.Format("{0}script/Membership/View.aspx?mid={1}", Globals.SiteUrl, Globals.UserID);
                 ScrapeProgress(this, new ScrapeEventArgs("Loading " + url));
 
-                HtmlWeb web = new HtmlWeb() { UseCookies = false, UsingCache = false };
-                HtmlDocument hdoc = web.Load(url);
-                if (web.StatusCode != HttpStatusCode.OK)
-                    throw new WebException(string.Format("{0} answered {1}", url, web.StatusCode));
+                // loaded as the leader's page is, with its user agent and timeout
+                HtmlDocument hdoc = new ScrapeLeader().BrowseToUrl(url);
+                if (hdoc == null)
+                    throw new WebException(url + " could not be loaded");
 
                 // whole seconds, as the database keeps them
                 DateTime now = DateTime.Now;
