@@ -68,7 +68,7 @@ namespace Dalravia.Charts
                     double top = positions[i].Y - slot / 2 + index * width;
                     shape.SetFromPoints(Math.Min(basePosition, positions[i].X), top, Math.Max(basePosition, positions[i].X), top + width);
                 }
-                AttachToolTip(shape, points[i]);
+                AttachToolTip(shape, points[i], ToolTipEnabled, ToolTipTemplate);
                 RootZoomCanvas.Children.Add(shape);
             }
         }

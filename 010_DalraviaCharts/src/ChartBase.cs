@@ -27,12 +27,9 @@ namespace Dalravia.Charts
         }
 
         /// <summary>
-        /// True in a designer, where nothing is redrawn.
+        /// True in a designer, where nothing is redrawn; read once, as the handler asks every frame.
         /// </summary>
-        public static bool IsInDesignMode
-        {
-            get { return DesignerProperties.GetIsInDesignMode(new DependencyObject()); }
-        }
+        public static bool IsInDesignMode { get; } = DesignerProperties.GetIsInDesignMode(new DependencyObject());
 
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title",
             typeof(object), typeof(ChartBase), new PropertyMetadata(null));

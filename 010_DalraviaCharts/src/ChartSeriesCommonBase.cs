@@ -277,18 +277,18 @@ namespace Dalravia.Charts
         public event EventHandler InvalidationEnded;
 
         /// <summary>
-        /// Gives the element a ToolTip over the point when tooltips are on.
+        /// Gives the element a ToolTip over the point when tooltips are on; the pie's slices use it too.
         /// </summary>
-        protected void AttachToolTip(FrameworkElement element, IDataPoint dataPoint)
+        internal static void AttachToolTip(FrameworkElement element, IDataPoint dataPoint, bool enabled, ControlTemplate template)
         {
-            if (!ToolTipEnabled)
+            if (!enabled)
             {
                 return;
             }
             var toolTip = new ToolTip { DataContext = dataPoint, Content = dataPoint };
-            if (ToolTipTemplate != null)
+            if (template != null)
             {
-                toolTip.Template = ToolTipTemplate;
+                toolTip.Template = template;
             }
             element.ToolTip = toolTip;
         }

@@ -89,7 +89,7 @@ namespace Dalravia.Charts
                 marker.Height = PointSize;
                 marker.Fill = ShowPoints ? PointFill : Brushes.Transparent;
                 ZoomCanvas.SetElementPosition(marker, new Point(positions[i].X - PointSize / 2, positions[i].Y - PointSize / 2));
-                AttachToolTip(marker, points[i]);
+                AttachToolTip(marker, points[i], ToolTipEnabled, ToolTipTemplate);
                 RootZoomCanvas.Children.Add(marker);
             }
         }

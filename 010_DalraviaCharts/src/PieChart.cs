@@ -162,15 +162,7 @@ namespace Dalravia.Charts
                 {
                     piece.Style = Palette[i % Palette.Count];
                 }
-                if (ToolTipEnabled)
-                {
-                    var toolTip = new ToolTip { DataContext = points[i], Content = points[i] };
-                    if (ToolTipTemplate != null)
-                    {
-                        toolTip.Template = ToolTipTemplate;
-                    }
-                    piece.ToolTip = toolTip;
-                }
+                ChartSeriesCommonBase.AttachToolTip(piece, points[i], ToolTipEnabled, ToolTipTemplate);
                 _plotArea.Children.Add(piece);
                 angle += sweep;
             }

@@ -28,12 +28,8 @@ namespace Dalravia.Charts.Primitives
 
         public void Sort()
         {
-            // A stable sort keeps points of equal value in their given order.
-            List<IDataPoint> sorted = _points.Select((p, i) => new { p, i })
-                .OrderBy(x => x.p, Comparer<IDataPoint>.Create(Comparison))
-                .ThenBy(x => x.i)
-                .Select(x => x.p)
-                .ToList();
+            // OrderBy is a stable sort: points of equal value keep their given order.
+            List<IDataPoint> sorted = _points.OrderBy(p => p, Comparer<IDataPoint>.Create(Comparison)).ToList();
             _points.Clear();
             _points.AddRange(sorted);
         }
