@@ -68,8 +68,6 @@ namespace Seldanor.View.Domain.InstrumentCommunication
     /// <summary>An action a sensor offers, performed through IInstrumentController.PerformAction.</summary>
     public class SensorAction
     {
-        private object image;
-
         public SensorAction(string key, string sensorKey, string name)
         {
             Key = key;
@@ -83,11 +81,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
         public bool Available { get; set; } = true;
 
         /// <summary>The action's picture; none for the X2's actions.</summary>
-        public BitmapImage Image
-        {
-            get => image as BitmapImage;
-            set => image = value;
-        }
+        public BitmapImage Image => null;
     }
 
     /// <summary>An action that is switched on and off, such as recording.</summary>
