@@ -117,6 +117,7 @@ namespace Seldanor.View.Domain.Tests
 
             Assert.Empty(session.Session.Measurements);
             Assert.Equal("L1", removed.Id);
+            Assert.False(session.SessionDirty);
             WaitUntil(() => x2.InstrumentStatus.InstrumentState == InstrumentStates.Connected);
         }
 

@@ -165,15 +165,20 @@ namespace Seldanor.View.Domain.Session
             {
                 foreach (var measurement in measurements.ToList())
                 {
-                    Session.Measurements.Remove(measurement);
-                    SelectedMeasurements.Remove(measurement);
-                    if (SelectedMeasurement == measurement)
-                    {
-                        SelectedMeasurement = null;
-                    }
+                    RemoveMeasurement(measurement);
                 }
                 SessionDirty = true;
             });
+        }
+
+        private void RemoveMeasurement(IMeasurement measurement)
+        {
+            Session.Measurements.Remove(measurement);
+            SelectedMeasurements.Remove(measurement);
+            if (SelectedMeasurement == measurement)
+            {
+                SelectedMeasurement = null;
+            }
         }
 
         public void ClearMeassurements()
@@ -189,7 +194,8 @@ namespace Seldanor.View.Domain.Session
         }
 
         /// <summary>
-        /// Removes the last measurement when it is still in progress, and tells so.
+        /// Removes the last measurement when it is still in progress, and tells so. The session stays
+        /// as dirty as it was, since an entry in progress never made it dirty.
         /// </summary>
         public void RemoveLastIncompleteMeasurement()
         {
@@ -200,7 +206,7 @@ namespace Seldanor.View.Domain.Session
                 {
                     return;
                 }
-                RemoveMeasurements(new[] { last });
+                RemoveMeasurement(last);
                 IncompleteMeasurementRemovedAtDisconnect?.Invoke(last);
             });
         }
@@ -224,19 +230,9 @@ namespace Seldanor.View.Domain.Session
         /// </summary>
         public void CreateColumns(IEnumerable<IMeasurement> measurements)
         {
-            var list = measurements.ToList();
-            var keys = new List<string>(columns);
-            foreach (var detectorKey in list.Select(it => it.DetectorKey).Distinct())
-            {
-                var panel = Session.PanelLayouts.FirstOrDefault(it => it.DetectorKey == detectorKey);
-                if (panel != null)
-                {
-                    keys.AddRange(panel.ExpandedKeys.Where(it => !string.IsNullOrEmpty(it)));
-                }
-            }
-            keys.AddRange(list.SelectMany(it => it.UnscaledValues).Select(it => it.Key));
+            var keys = columns.Concat(X2FormatRowLogic.GetValueKeys(measurements, Session)).Distinct().ToList();
             columns.Clear();
-            columns.AddRange(keys.Distinct());
+            columns.AddRange(keys);
             ColumnLoaded = true;
             OnPropertyChanged(nameof(Columns));
         }
