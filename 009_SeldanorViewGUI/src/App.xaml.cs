@@ -42,7 +42,6 @@ namespace Seldanor.View.GUI
 
             try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(RecentFilesPath));
                 File.WriteAllLines(RecentFilesPath, RecentFilePaths);
             }
             catch (IOException e)

@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using Seldanor.View.Domain.Utilities;
+using Seldanor.View.GUI.Utilities;
 
 namespace Seldanor.View.GUI.Dialogs
 {
@@ -12,11 +13,7 @@ namespace Seldanor.View.GUI.Dialogs
     {
         public About(Window owner)
         {
-            if (owner != null && owner.IsVisible)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
+            DialogManager.CenterOver(this, owner);
             Title = "About " + AssemblyInfoRetriever.Title;
             Width = 360;
             SizeToContent = SizeToContent.Height;

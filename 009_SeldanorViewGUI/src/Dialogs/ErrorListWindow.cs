@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Seldanor.View.GUI.Utilities;
 
 namespace Seldanor.View.GUI.Dialogs
 {
@@ -17,11 +18,7 @@ namespace Seldanor.View.GUI.Dialogs
             Width = 460;
             Height = 260;
             ShowInTaskbar = false;
-            if (owner != null && owner.IsVisible)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
+            DialogManager.CenterOver(this, owner);
 
             var close = new Button { Content = "Close", MinWidth = 80, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 8, 0, 0) };
             close.Click += (s, e) => Close();

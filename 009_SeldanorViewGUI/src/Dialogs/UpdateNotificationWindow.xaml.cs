@@ -1,5 +1,6 @@
 using System.Windows;
 using Seldanor.View.GUI.ViewModels;
+using Seldanor.View.GUI.Utilities;
 
 namespace Seldanor.View.GUI.Dialogs
 {
@@ -12,11 +13,7 @@ namespace Seldanor.View.GUI.Dialogs
         {
             InitializeComponent();
             DataContext = viewModel;
-            if (owner != null && owner.IsVisible)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
+            DialogManager.CenterOver(this, owner);
         }
 
         private void CloseClick(object sender, RoutedEventArgs e)

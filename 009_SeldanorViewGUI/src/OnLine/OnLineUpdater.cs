@@ -64,7 +64,8 @@ namespace Seldanor.View.GUI.OnLine
         {
             Task.Run(() =>
             {
-                if (!CheckAlive())
+                // the timer keeps Alive; when it turns true the main window asks again
+                if (!Alive)
                     return;
 
                 var response = communication.IsUpdateAvailable(new IsSoftwareUpdateAvailableRequest
@@ -98,7 +99,8 @@ namespace Seldanor.View.GUI.OnLine
 
             Task.Run(() =>
             {
-                if (!CheckAlive())
+                // the timer keeps Alive; when it turns true the main window asks again
+                if (!Alive)
                     return;
 
                 var response = communication.IsUpdateAvailable(new IsInstrumentUpdateAvailableRequest

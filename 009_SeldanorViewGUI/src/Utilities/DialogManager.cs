@@ -26,6 +26,18 @@ namespace Seldanor.View.GUI.Utilities
 
         private static Window MainWindow => Application.Current?.MainWindow;
 
+        /// <summary>
+        /// Centres a dialog over its owner while the owner is shown; otherwise it opens where Windows puts it.
+        /// </summary>
+        internal static void CenterOver(Window window, Window owner)
+        {
+            if (owner != null && owner != window && owner.IsVisible)
+            {
+                window.Owner = owner;
+                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+        }
+
         private static IDomain Domain => (MainWindow as MainWindow)?.VmMainWindow?.Domain;
 
         public static CustomDialogResult ShowCustomMessageBox(string message, MessageBoxButtons buttons)

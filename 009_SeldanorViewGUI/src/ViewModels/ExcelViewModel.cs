@@ -109,10 +109,8 @@ namespace Seldanor.View.GUI.ViewModels
         /// </summary>
         private void SpreadsheetControllerOnErrorOccurred(Exception exception, string message)
         {
-            ProgressManager.Close();
             FormatSelection.RestoreExcelExportFormatSelectedState();
-            RsVLogger.Log(message, exception);
-            DialogManager.ShowCustomMessageBox(message, Strings.Error_UnknownErrorOccurred, WinForms.MessageBoxButtons.OK);
+            MainWindowViewModel.ErrorOccurred(exception, message);
         }
 
         public void Dispose()

@@ -1461,7 +1461,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// Show an error message task dialog containing the specified message string
         /// </summary>
         /// <param name="message"></param>
-        private static void ErrorOccurred(Exception exception,string message)
+        internal static void ErrorOccurred(Exception exception,string message)
         {
             // Make sure progress window is closed.
             ProgressManager.Close();

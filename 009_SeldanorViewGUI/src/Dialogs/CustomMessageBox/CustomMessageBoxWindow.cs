@@ -2,15 +2,17 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
+using Seldanor.View.GUI.Utilities;
 using Seldanor.View.GUI.Utilities.CustomMessageBox;
 
 namespace Seldanor.View.GUI.Dialogs.CustomMessageBox
 {
     /// <summary>
-    /// The program's message box: a text, a caption and one button per answer. A SignalClose closes
-    /// it from another thread with no answer (None).
+    /// The program's message box: a text, a caption and one button per answer. Closed without one,
+    /// it answers Cancel if it offers Cancel, else None (as when a SignalClose closes it from another
+    /// thread).
     /// </summary>
-    public sealed class CustomMessageBoxWindow : Window
+    public class CustomMessageBoxWindow : Window
     {
         public CustomMessageBoxWindow(string message, string caption, MessageBoxButtons buttons, string[] buttonTexts, bool topmost, SignalClose signalClose)
         {
@@ -20,18 +22,19 @@ namespace Seldanor.View.GUI.Dialogs.CustomMessageBox
             SizeToContent = SizeToContent.Height;
             ResizeMode = ResizeMode.NoResize;
             ShowInTaskbar = false;
-            var owner = System.Windows.Application.Current?.MainWindow;
-            if (owner != null && owner != this && owner.IsVisible)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
+            DialogManager.CenterOver(this, System.Windows.Application.Current?.MainWindow);
 
             var buttonPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, HorizontalAlignment = System.Windows.HorizontalAlignment.Right };
             foreach (var pair in MessageBoxButtonSet.Create(buttons, buttonTexts))
             {
                 var result = pair.Key;
                 var button = new System.Windows.Controls.Button { Content = pair.Value, MinWidth = 80, Margin = new Thickness(6, 0, 0, 0) };
+                if (result == CustomDialogResult.Cancel)
+                {
+                    // Closed with the title bar's X or Escape, a box that offers Cancel answers Cancel.
+                    button.IsCancel = true;
+                    Result = result;
+                }
                 button.Click += (s, e) =>
                 {
                     Result = result;

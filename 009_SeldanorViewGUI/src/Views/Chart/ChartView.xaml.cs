@@ -7,7 +7,8 @@ using Seldanor.View.GUI.ViewModels;
 namespace Seldanor.View.GUI.Views.Chart
 {
     /// <summary>
-    /// Draws the chart view model's three series as lines; the chart is rebuilt when a series is replaced.
+    /// Draws the chart view model's three series as lines; the chart is rebuilt each time the view
+    /// model sets Loading, which it does after it replaces or clears the series.
     /// </summary>
     public partial class ChartView : UserControl
     {
@@ -32,7 +33,7 @@ namespace Seldanor.View.GUI.Views.Chart
 
         private void ViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.EndsWith("ChartSerie") || e.PropertyName == nameof(ChartViewModel.Loading))
+            if (e.PropertyName == nameof(ChartViewModel.Loading))
                 Dispatcher.BeginInvoke(new System.Action(UpdateSeries));
         }
 
