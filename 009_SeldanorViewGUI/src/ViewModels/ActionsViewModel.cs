@@ -90,6 +90,7 @@ namespace Seldanor.View.GUI.ViewModels
             OnPropertyChanged("ZeroAdjustEnabled");
             OnPropertyChanged("ShouldShowZeroAdjustmentButton");
             OnPropertyChanged("ToolTip");
+            OnPropertyChanged("ControlVisible");
             OnPropertyChanged("DataContext");
         }
 

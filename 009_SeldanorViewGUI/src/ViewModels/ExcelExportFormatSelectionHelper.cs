@@ -189,11 +189,11 @@ namespace Seldanor.View.GUI.ViewModels
                 new CustomExportFormatViewModel(new ObservableCollection<CustomExportItem>(exportItemList)))
             {
                 // Null means no columns are set yet, so the saved program settings are tried
-                // instead.
+                // instead, if there is a controller to take them.
                 var exportItems = mySpreadsheetController?.ColumnsToExportKeys?.ToList();
 
                 // Configuration from the program not the session
-                if (exportItems == null)
+                if (exportItems == null && mySpreadsheetController != null)
                 {
                     // Only this line depends on noEdit. The next line always runs, and in edit
                     // mode exportItems stays null, so the window opens with nothing preselected.
