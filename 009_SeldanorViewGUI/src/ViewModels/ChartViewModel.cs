@@ -272,7 +272,7 @@ namespace Seldanor.View.GUI.ViewModels
 
                 // The selection may have changed during the 600 ms wait. Only the measurement that
                 // is still selected replaces the bound series.
-                if (measurement == SessionController.SelectedMeasurement)
+                if (measurement == SessionController?.SelectedMeasurement)
                 {
                     if (primarySerie?.OriginalDataSeries != null) PrimaryChartSerie = primarySerie;
                     if (secondarySerie?.OriginalDataSeries != null) SecondaryChartSerie = secondarySerie;
@@ -280,7 +280,12 @@ namespace Seldanor.View.GUI.ViewModels
                 }
             }
 
-            internalMeasurement = null;
+            lock (mutex)
+            {
+                // A newer request the polling thread has taken meanwhile is kept.
+                if (internalMeasurement == measurement)
+                    internalMeasurement = null;
+            }
             Loading = false;
             OnPropertyChanged("TimeLabel");
             OnPropertyChanged("CanShowXDateTime");
@@ -356,7 +361,7 @@ namespace Seldanor.View.GUI.ViewModels
 
             // Selecting null and then the measurement again makes the selection change twice, so
             // the handler above runs again now that the waveforms are fetched.
-            if (measurement == SessionController.SelectedMeasurement)
+            if (measurement == SessionController?.SelectedMeasurement)
             {
                 Loading = false;
                 SessionController.SelectedMeasurement = null;

@@ -237,6 +237,7 @@ namespace Seldanor.View.GUI.ViewModels
         public void Dispose()
         {
             sessionViewModel.PropertyChanged -= SessionViewModelOnPropertyChanged;
+            sessionViewModel.MeasurementsChanged -= SessionViewModelMeasurementsChanged;
             // Setting the controller to null detaches its four handlers and clears ProbeStatus and
             // ActionVms.
             InstrumentController = null;

@@ -538,6 +538,11 @@ namespace Seldanor.View.GUI.ViewModels
 
             myDomain.SessionsHandler.ActiveSessionChanged -= SessionsHandlerActiveSessionChanged;
 
+            View?.UnregisterViewEvent(this);
+            View = null;
+            VmExcel?.Dispose();
+            VmExcel = null;
+
             if (SessionController == null)
             {
                 return;
@@ -549,11 +554,6 @@ namespace Seldanor.View.GUI.ViewModels
             ((INotifyPropertyChanged)SessionController).PropertyChanged -= SessionControllerOnPropertyChanged;
             SessionController.Session.PropertyChanged -= SessionPropertyChanged;
             SessionController.Session.PropertyChanging -= SessionPropertyChanging;
-
-            View?.UnregisterViewEvent(this);
-            View = null;
-            VmExcel?.Dispose();
-            VmExcel = null;
         }
 
         public void ConnectInstrument(string name, ConnectionType connectionType)
@@ -576,6 +576,7 @@ namespace Seldanor.View.GUI.ViewModels
             SessionController.Session.Measurements.CollectionChanged -= MeasurementsOnCollectionChanged;
 
             SessionController.IncompleteMeasurementRemovedAtDisconnect -= SessionControllerIncompleteMeasurementRemovedAtDisconnect;
+            ((INotifyPropertyChanged)SessionController).PropertyChanged -= SessionControllerOnPropertyChanged;
 
             SessionController = null;
         }

@@ -48,7 +48,6 @@ namespace Seldanor.View.GUI.ViewModels
 
             timer = new Timer(interval);
             timer.Elapsed += OnTimeElapsed;
-            timer.Enabled = true;
 
             Reset();
             UpdateText();
