@@ -683,7 +683,7 @@ namespace Dalravia.Charts
                         {
                             var union =
                                 currentSeriesBaseValues.Except(seriesBaseValues).Union
-                                    (seriesBaseValues.Except(currentSeriesBaseValues));
+                                    (seriesBaseValues.Except(currentSeriesBaseValues)).ToList();
                             foreach (IComparable value in union)
                             {
                                 // Range bounds are converted to the value's own type using the

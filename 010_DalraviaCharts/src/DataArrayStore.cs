@@ -120,8 +120,8 @@ namespace Dalravia.Charts
 
         public bool MoveNext()
         {
-            // The first call always returns true.
-            if (_currentIndex == -1)
+            // The first call returns true when a point is stored.
+            if (_currentIndex == -1 && _filledSize > 0)
             {
                 _currentIndex = 0;
             }

@@ -32,7 +32,7 @@ namespace Dalravia.Charts
             // at the end.
             if (_dataPoint == null)
             {
-                if (other!= null)
+                if (other != null && other._dataPoint != null)
                 {
                     return 1;
                 }
@@ -41,6 +41,12 @@ namespace Dalravia.Charts
                     // if both null, equal
                     return 0;
                 }
+            }
+
+            // Likewise this wrapper sorts before one with no point.
+            if (other != null && other._dataPoint == null)
+            {
+                return -1;
             }
 
             // With nothing to compare, report a tie rather than throw.

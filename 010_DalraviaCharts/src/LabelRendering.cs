@@ -76,7 +76,7 @@ namespace Dalravia.Charts
             {
                 // The stagger distance is the tallest label's perpendicular extent, so labels in
                 // the second row clear every label in the first row.
-                perpendicularOffset += GetAlternatingOffset(label, MaxElementPerpendicularLength, _collidableElementsCounter);
+                perpendicularOffset += GetAlternatingOffset(elementPerpendicularLength, MaxElementPerpendicularLength, _collidableElementsCounter);
                 _collidableElementsCounter++;
             }
 
@@ -114,9 +114,9 @@ namespace Dalravia.Charts
 
         /// <summary>
         /// The offset argument is the stagger distance, meaning the largest label's perpendicular
-        /// length.
+        /// length; elementPerpendicularLength is this label's own.
         /// </summary>
-        private double GetAlternatingOffset(FrameworkElement child, double offset, int collidableElementsCounter)
+        private double GetAlternatingOffset(double elementPerpendicularLength, double offset, int collidableElementsCounter)
         {
             // The first label and every DisplayDiscontinuity-th label after it stay in the base
             // row, and the others move to the staggered row. For example, with
@@ -135,11 +135,11 @@ namespace Dalravia.Charts
             }
             else
             {
-                // On the secondary side the rows grow the other way, so the label's own Height is
-                // subtracted to keep its far edge against the row.
-                if (alternate == false) { return offset - child.Height; }
+                // On the secondary side the rows grow the other way, so the label's own
+                // perpendicular length is subtracted to keep its far edge against the row.
+                if (alternate == false) { return offset - elementPerpendicularLength; }
 
-                return -child.Height;
+                return -elementPerpendicularLength;
             }
         }
 

@@ -178,8 +178,9 @@ namespace Dalravia.Charts
                     // A closed figure starts with a leading straight segment and ends with closing
                     // segments. Taking off the leading one and the last one here leaves only the
                     // data curve, so the indexes below line up with the bezier list.
-                    // CloseEndPoints then re-adds the closing segments.
-                    figure.StartPoint = (segments[0] as BezierSegment).Point3;
+                    // CloseEndPoints then re-adds the closing segments. The start is the first data
+                    // point, which is the new one after an add at the front.
+                    figure.StartPoint = list[0];
                     segments.RemoveAt(0);
                     segments.RemoveAt(segments.Count - 1);
                 }

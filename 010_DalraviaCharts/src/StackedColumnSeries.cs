@@ -64,8 +64,8 @@ namespace Dalravia.Charts
         {
             get 
             {
-                //Return the highest MinBarWidth of the dependent series.
-                return GetSeries().OfType<IBarOrColumnSeries>().Max(series => series.MinBarWidth); 
+                //Return the highest MinBarWidth of the dependent series, or 0 when there are none.
+                return GetSeries().OfType<IBarOrColumnSeries>().Select(series => series.MinBarWidth).DefaultIfEmpty().Max(); 
             }
         }
 

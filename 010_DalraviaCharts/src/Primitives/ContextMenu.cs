@@ -161,6 +161,7 @@ namespace Dalravia.Charts.Primitives
             {
                 // Leaves an already closed menu untouched, so this can be called any number of
                 // times.
+                _contextMenu.IsOpen = false;
                 RootElement.Children.Remove(_contextMenu);
                 _menuPanel.Children.Clear();
 

@@ -33,6 +33,26 @@ namespace Dalravia.Charts.Primitives
             ShadowedCollection.RemoveAt(index);
         }
 
+        protected override void SetItem(int index, T item)
+        {
+            // A replacement is held to the same rules as an insert.
+            if (item == null || Contains(item))
+            {
+                return;
+            }
+
+            base.SetItem(index, item);
+            ShadowedCollection[index] = item;
+        }
+
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            base.MoveItem(oldIndex, newIndex);
+            T item = ShadowedCollection[oldIndex];
+            ShadowedCollection.RemoveAt(oldIndex);
+            ShadowedCollection.Insert(newIndex, item);
+        }
+
         protected override void ClearItems()
         {
             base.ClearItems();
