@@ -847,13 +847,12 @@ namespace Dalravia.Charts {
             double element2Center = GetCenterCoordinate(this, element2);
 
             if(Orientation == Orientation.Vertical) {
-                // The overlap test uses element1's size for the lower element and element2's size
-                // for the higher one, whichever of the two is actually lower.
+                // The overlap test uses each element's own size.
                 var lowerElement = (element1Center < element2Center) ? element1 : element2;
                 var higherElement = ((object)lowerElement == (object)element1) ? element2 : element1;
 
-                var lowerSize = GetCorrectedDesiredSize(element1);
-                var higherSize = GetCorrectedDesiredSize(element2);
+                var lowerSize = GetCorrectedDesiredSize(lowerElement);
+                var higherSize = GetCorrectedDesiredSize(higherElement);
 
                 double lowerCoordinate = ((object)lowerElement == (object)element1) ? element1Center : element2Center;
                 double higherCoordinate = ((object)higherElement == (object)element1) ? element1Center : element2Center;
@@ -879,8 +878,8 @@ namespace Dalravia.Charts {
                 var lowerElement = (element1Center > element2Center) ? element1 : element2;
                 var higherElement = ((object)lowerElement == (object)element1) ? element2 : element1;
 
-                var lowerSize = GetCorrectedDesiredSize(element1);
-                var higherSize = GetCorrectedDesiredSize(element2);
+                var lowerSize = GetCorrectedDesiredSize(lowerElement);
+                var higherSize = GetCorrectedDesiredSize(higherElement);
 
                 double lowerCoordinate = ((object)lowerElement == (object)element1) ? element1Center : element2Center;
                 double higherCoordinate = ((object)higherElement == (object)element1) ? element1Center : element2Center;

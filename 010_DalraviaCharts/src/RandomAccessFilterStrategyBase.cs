@@ -99,7 +99,7 @@ namespace Dalravia.Charts
 
     bool System.Collections.IList.IsFixedSize
     {
-      get { throw new System.NotSupportedException(); }
+      get { return true; }
     }
 
     void System.Collections.IList.Remove(object value)

@@ -96,8 +96,12 @@ namespace Dalravia.Charts.Primitives
             // Ticks are 100-nanosecond units. Entries with equal stamps are chosen in dictionary
             // enumeration order.
             TimeStampedObject<TValue> tso = new TimeStampedObject<TValue>() { Object = value, TimeStamp = DateTime.Now.Ticks  };
-            // Trimmed before inserting so the new entry can never be the one evicted.
-            TrimToSize(true);
+            // Trimmed before inserting so the new entry can never be the one evicted. A key already
+            // present is left to the dictionary's duplicate-key exception, with nothing evicted.
+            if (!_dictionary.ContainsKey(key))
+            {
+                TrimToSize(true);
+            }
             _dictionary.Add(key, tso);
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace Dalravia.Charts.Primitives
 {
@@ -17,7 +18,7 @@ namespace Dalravia.Charts.Primitives
 
         public int GetHashCode(T x)
         {
-            return x.GetHashCode();
+            return RuntimeHelpers.GetHashCode(x);
         }
         #endregion
     }
