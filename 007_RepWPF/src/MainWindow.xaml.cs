@@ -158,10 +158,9 @@ namespace RepWPF
             // both become 12345; a decimal part is therefore not kept but merged into the whole
             // number.
             string pointsTextBoxValue = StatedGoalPanel.textBoxGoalPoints.Text.Replace(comma, "").Replace(",", "").Replace(".", "");
-            if (int.TryParse(pointsTextBoxValue, out pointsValue))
+            // Nothing is rated without a number, nor with the goal date cleared from its picker.
+            if (int.TryParse(pointsTextBoxValue, out pointsValue) && StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.HasValue)
             {
-               // Assumes a selected date, which InitControls sets; clearing the picker would make
-               // Value throw.
                var goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value;
                 DateTime date2 = goalDate.Date;
                 DateTime date1 = DateTime.Now.Date;
@@ -176,13 +175,12 @@ namespace RepWPF
 
                 int differentialFromTarget = reptaPointsProjected - pointsValue;
 
-                // A margin of exactly 1000 is neither above 1000 nor below it, so it falls through
-                // to "Poor".
+                // A margin of exactly 1000 rates "Good".
                 if (differentialFromTarget > 1000)
                 {
                     StatedGoalPanel.labelGoalStatus.Content = "Excellent";
                 }
-                else if ((differentialFromTarget > -1000) && (differentialFromTarget < 1000))
+                else if ((differentialFromTarget > -1000) && (differentialFromTarget <= 1000))
                 {
                     StatedGoalPanel.labelGoalStatus.Content = "Good";
                 }
@@ -209,7 +207,7 @@ namespace RepWPF
             {
                 // Only the last character is checked, since typing appends one character at a
                 // time; pasted text with an invalid character elsewhere is passed on to
-                // Convert.ToInt32 unchanged.
+                // int.TryParse unchanged.
                 char lastchar = text.Last();
                 if (!validText.Contains(lastchar))
                 {
@@ -217,11 +215,11 @@ namespace RepWPF
                 }
                 if (!String.IsNullOrEmpty(text))
                 {
-                    // Convert.ToInt32 throws when the digits exceed int range or when a non-digit
-                    // remains before the last character.
-                    newValue = Convert.ToInt32(text);
+                    // Digits beyond int range or a non-digit before the last character fail to
+                    // parse; the text then stays ungrouped and the button disabled.
                     // "#,#" formats zero as an empty string, so a typed 0 clears the box.
-                    text = String.Format("{0:#,#}", newValue);
+                    if (int.TryParse(text, out newValue))
+                        text = String.Format("{0:#,#}", newValue);
                 }
                 // Assigning Text raises TextChanged again; the comparison stops the second pass
                 // once the text is already in its formatted form.
@@ -230,8 +228,8 @@ namespace RepWPF
                     tb.Text = text;
                     if (!String.IsNullOrEmpty(text))
                     {
-                        // Puts the caret before the last character, not after it.
-                        tb.SelectionStart = text.Length - 1;
+                        // Puts the caret after the last character.
+                        tb.SelectionStart = text.Length;
                     }
                 }
             }
@@ -267,7 +265,7 @@ namespace RepWPF
                     tb.Text = text;
                     if (!String.IsNullOrEmpty(text))
                     {
-                        tb.SelectionStart = text.Length - 1;
+                        tb.SelectionStart = text.Length;
                     }
                 }
             }
