@@ -250,7 +250,9 @@ namespace Dalravia.Charts
 
         protected sealed override void InitInternalBase()
         {
-            //axis relays already exist from designer prop changed handler
+            //axis relays already exist from designer prop changed handler, so they are released first
+            _xAxisRelay.IfNotNull(r => r.UnSubscribe());
+            _yAxisRelay.IfNotNull(r => r.UnSubscribe());
             _xAxisRelay = SubscribeToAxisRelay(XAxis);
             _yAxisRelay = SubscribeToAxisRelay(YAxis);
 

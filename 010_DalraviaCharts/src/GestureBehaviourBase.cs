@@ -410,12 +410,12 @@ namespace Dalravia.Charts
         /// <param name="propertyName">Name of the property.</param>
         protected void OnPropertyChanged(string propertyName)
         {
-            // The field is read twice, once for the test and once for the call, so an unsubscribe
-            // on another thread between the two reads could leave it null at the point of
-            // invocation.
-            if (_propertyChangedHandler != null)
+            // The field is read once, so an unsubscribe on another thread cannot leave it null at
+            // the point of invocation.
+            PropertyChangedEventHandler handler = _propertyChangedHandler;
+            if (handler != null)
             {
-                _propertyChangedHandler(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 

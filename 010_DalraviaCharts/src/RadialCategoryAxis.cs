@@ -94,8 +94,8 @@ namespace Dalravia.Charts
         {
             // Unlike the angle, the ratio divides by Count - 1 so the first category is 0 and the
             // last is 1: with 5 categories the ratios are 0, 0.25, 0.5, 0.75 and 1. A single
-            // category divides by zero and yields NaN.
-            double divisor = Categories.Count < 1 ? 1 : Categories.Count - 1;
+            // category divides by 1, so its ratio is 0.
+            double divisor = Categories.Count < 2 ? 1 : Categories.Count - 1;
             return Categories.IndexOf(dataValue) / divisor;
         }
 

@@ -75,9 +75,10 @@ namespace Dalravia.Charts
             {
                 _initialising = true;
 
-                // Detaching before attaching means a repeated Init with the same series does not
-                // subscribe each point twice.
-                RemovePropertyChangeHandlers(initialData);
+                // Detaching every tracked point before attaching means a repeated Init with the same
+                // series does not subscribe each point twice, and one with another series leaves no
+                // old point subscribed.
+                RemovePropertyChangeHandlers(new List<INotifyPropertyChanged>(_inpcTargets));
                 AddPropertyChangeHandlers(initialData);
 
                 _originalSeries = initialData;

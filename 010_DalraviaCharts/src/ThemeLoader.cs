@@ -60,6 +60,11 @@ namespace Dalravia.Charts
                     AddKeyToResource(ownerDictionary);
                 }
             }
+            else if (ownerDictionary != null)
+            {
+                // Another theme replaces the default one, so the next LoadDefaultTheme call reloads it.
+                ownerDictionary.Remove(DALRAVIA_DEFAULT_THEME);
+            }
 
             // The lock is static, so loads are serialized across every ThemeLoader instance.
             lock (_resourceLock)

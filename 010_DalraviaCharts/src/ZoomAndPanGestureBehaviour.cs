@@ -103,9 +103,7 @@ namespace Dalravia.Charts
         {
             get
             {
-                // This multiplies seconds by 100, not 1000, so the default 0.3 s becomes 30 rather
-                // than 300 where ZoomTo expects milliseconds.
-                return (int)Math.Round(ZoomOutAnimationDuration*100f);
+                return (int)Math.Round(ZoomOutAnimationDuration*1000f);
             }
         }
 
@@ -420,9 +418,9 @@ namespace Dalravia.Charts
         public override void Dragging(Point startPoint, double horizontalChange,
                                    double verticalChange)
         {
-            // The point is built from the saved drag point plus the total change reported since
-            // the drag started, not from startPoint.
-            var newPoint = new Point(_originalDragPoint.X + horizontalChange, _originalDragPoint.Y + verticalChange);
+            // The point is built from startPoint plus the total change reported since the drag
+            // started; the saved drag point is the last one applied, so only the rest is panned.
+            var newPoint = new Point(startPoint.X + horizontalChange, startPoint.Y + verticalChange);
             ChangeZoomOffsetOnDrag(newPoint);
         }
 

@@ -427,17 +427,17 @@ namespace Dalravia.Charts
         {
             _zoomNull = XZoom == null || YZoom == null;
 
-            if (_zoomNull)
+            // Without a zoom the transform below is identity, so children still get their
+            // positions and lose any earlier scale.
+            if (!_zoomNull)
             {
-                return;
+                // Size is cached because the transforms and ComputeUnZoomedCoordinate read these
+                // fields, not ActualWidth and ActualHeight.
+                _actualHeight = ActualHeight;
+                _actualWidth = ActualWidth;
+                _xZoomScale = XZoom.Scale;
+                _yZoomScale = YZoom.Scale;
             }
-
-            // Size is cached because the transforms and ComputeUnZoomedCoordinate read these
-            // fields, not ActualWidth and ActualHeight.
-            _actualHeight = ActualHeight;
-            _actualWidth = ActualWidth;
-            _xZoomScale = XZoom.Scale;
-            _yZoomScale = YZoom.Scale;
 
             ScaleTransform tg = ComputeScaleTransform();
 
@@ -462,15 +462,14 @@ namespace Dalravia.Charts
         {
             _zoomNull = XZoom == null || YZoom == null;
 
-            if (_zoomNull)
+            // Without a zoom the translate below is identity, so any earlier offset is taken off.
+            if (!_zoomNull)
             {
-                return;
+                _actualHeight = ActualHeight;
+                _actualWidth = ActualWidth;
+                _xZoomOffset = XZoom.Offset;
+                _yZoomOffset = YZoom.Offset;
             }
-
-            _actualHeight = ActualHeight;
-            _actualWidth = ActualWidth;
-            _xZoomOffset = XZoom.Offset;
-            _yZoomOffset = YZoom.Offset;
 
             TranslateTransform tg = ComputeOffsetTransform();
             if (!TransformationsAreEqual(tg, _offsetTransform))
@@ -487,13 +486,17 @@ namespace Dalravia.Charts
         {
             if (GetIsScaledPath(path))
             {
-                // Data and Clip get the same frozen transform. Assigning Transform to a frozen
-                // geometry throws, and a geometry shared between paths is rescaled for all of
-                // them.
+                // Data and Clip get the same frozen transform. A frozen geometry (such as one given
+                // in path markup) is replaced by a copy that can take it; a geometry shared between
+                // paths is rescaled for all of them.
                 Geometry data = path.Data;
 
                 if (data != null)
                 {
+                    if (data.IsFrozen)
+                    {
+                        path.Data = data = data.Clone();
+                    }
                     data.Transform = tg;
                 }
 
@@ -501,6 +504,10 @@ namespace Dalravia.Charts
 
                 if (clip != null)
                 {
+                    if (clip.IsFrozen)
+                    {
+                        path.Clip = clip = clip.Clone();
+                    }
                     clip.Transform = tg;
                 }
             }

@@ -56,8 +56,8 @@ namespace Dalravia.Charts.Primitives
             // axis is passed.
             _axisToScale = _axisToScale ?? axisToScale;
 
-            // Each point is tested against every limiting range on its own, so a point inside any
-            // one of them grows the range.
+            // Each point grows the range only when it lies inside every limiting range that can be
+            // compared with it.
             foreach (IDataPoint item in dataSeries)
             {
                 ScaleRangeToVisibleDataPoint(item);
@@ -70,13 +70,38 @@ namespace Dalravia.Charts.Primitives
 
         private void ScaleRangeToVisibleDataPoint(IDataPoint dataPoint)
         {
-            IterateOverLimitingRangesAndAdjustRange(XRangesToLimitBy, dataPoint, AxisDirection.X);
-            IterateOverLimitingRangesAndAdjustRange(YRangesToLimitBy, dataPoint, AxisDirection.Y);
-            IterateOverLimitingRangesAndAdjustRange(ZRangesToLimitBy, dataPoint, AxisDirection.Z);
+            // Stays null while no range could be compared; one range that leaves the point out
+            // makes it false for good.
+            bool? visible = null;
+            IterateOverLimitingRangesAndAdjustRange(XRangesToLimitBy, dataPoint, AxisDirection.X, ref visible);
+            IterateOverLimitingRangesAndAdjustRange(YRangesToLimitBy, dataPoint, AxisDirection.Y, ref visible);
+            IterateOverLimitingRangesAndAdjustRange(ZRangesToLimitBy, dataPoint, AxisDirection.Z, ref visible);
+
+            if (visible == true)
+            {
+                IComparable valueMinimumToSet;
+                IComparable valueMaximumToSet;
+
+                //Get the minimum and maximum value of the datapoint in the direction of the axis to scale
+                GetMaximumMinimumOfDataPointInDirection(dataPoint, _rangeDirection, out valueMinimumToSet, out valueMaximumToSet);
+
+                // The first visible point sets both ends; later points only widen the range.
+                if (_rangeToScale == null)
+                {
+                    _rangeToScale = _axisToScale.CreateRange();
+                    _rangeToScale.Minimum = valueMinimumToSet;
+                    _rangeToScale.Maximum = valueMaximumToSet;
+                }
+                else
+                {
+                    _rangeToScale.Grow(valueMinimumToSet);
+                    _rangeToScale.Grow(valueMaximumToSet);
+                }
+            }
         }
 
         private void IterateOverLimitingRangesAndAdjustRange(IEnumerable<IRange> rangesToLimitBy, 
-            IDataPoint dataPoint, AxisDirection axisDirection)
+            IDataPoint dataPoint, AxisDirection axisDirection, ref bool? visible)
         {
             // A null collection for an axis adds no limit on that axis.
             if (rangesToLimitBy != null)
@@ -90,17 +115,12 @@ namespace Dalravia.Charts.Primitives
                         {
                             IComparable valueMinimum;
                             IComparable valueMaximum;
-                            IComparable valueMinimumToSet;
-                            IComparable valueMaximumToSet;
 
                             //Get the minimum and maximum value of the datapoint in the direction of this axis
                             GetMaximumMinimumOfDataPointInDirection(dataPoint, axisDirection, out valueMinimum, out valueMaximum);
 
-                            //Get the minimum and maximum value of the datapoint in the direction of the axis to scale
-                            GetMaximumMinimumOfDataPointInDirection(dataPoint, _rangeDirection, out valueMinimumToSet, out valueMaximumToSet);
-
-                            //If the values are greater than the limiting range, set the new scaled range
-                            CompareDataPointValueSetRange(valueMinimum, valueMaximum, valueMinimumToSet, valueMaximumToSet, range);
+                            //Check whether the values lie inside the limiting range
+                            CompareDataPointValueSetRange(valueMinimum, valueMaximum, range, ref visible);
                         }
                     }
                     catch (ArgumentException)
@@ -149,30 +169,19 @@ namespace Dalravia.Charts.Primitives
         }
 
         /// <summary>
-        /// Grows the scaled range by the point's values on the scaled axis when its values on the
-        /// limiting axis fall inside the range, bounds included.
+        /// Sets visible to whether the point's values on the limiting axis fall inside the range,
+        /// bounds included, unless an earlier range already left the point out.
         /// </summary>
         private void CompareDataPointValueSetRange(IComparable dataPointValueMinimumToCompare, IComparable dataPointValueMaximumToCompare,
-            IComparable dataPointValueMinimumToSet, IComparable dataPointValueMaximumToSet, IRange axisRange)
+            IRange axisRange, ref bool? visible)
         {
             // We only want to limit to visible data in Data space
             if (AreTypesComparable(dataPointValueMinimumToCompare, axisRange.Minimum) && 
                 AreTypesComparable(dataPointValueMaximumToCompare, axisRange.Maximum) &&
-                dataPointValueMinimumToCompare.CompareTo(axisRange.Minimum) >= 0 &&
-                dataPointValueMaximumToCompare.CompareTo(axisRange.Maximum) <= 0)
+                visible != false)
             {
-                // The first visible point sets both ends; later points only widen the range.
-                if (_rangeToScale == null)
-                {
-                    _rangeToScale = _axisToScale.CreateRange();
-                    _rangeToScale.Minimum = dataPointValueMinimumToSet;
-                    _rangeToScale.Maximum = dataPointValueMaximumToSet;
-                }
-                else
-                {
-                    _rangeToScale.Grow(dataPointValueMinimumToSet);
-                    _rangeToScale.Grow(dataPointValueMaximumToSet);
-                }
+                visible = dataPointValueMinimumToCompare.CompareTo(axisRange.Minimum) >= 0 &&
+                    dataPointValueMaximumToCompare.CompareTo(axisRange.Maximum) <= 0;
             }
         }
 
@@ -182,7 +191,12 @@ namespace Dalravia.Charts.Primitives
         /// </summary>
         private bool AreTypesComparable(IComparable a, IComparable b)
         {
-            // A null value or range bound throws here, which the caller does not catch.
+            // A null value (such as the Z of a 2D point) or range bound cannot be compared.
+            if (a == null || b == null)
+            {
+                return false;
+            }
+
             Type typeA = a.GetType();
             Type typeB = b.GetType();
 
