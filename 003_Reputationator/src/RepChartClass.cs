@@ -369,9 +369,10 @@ namespace Reputationator {
                     percent = (int)val;
                     used += percent;
                 } else {
-                    // The last slice takes the remainder so the labels always add up to exactly
-                    // 100. For example, three equal values give 33, 33 and 34.
-                    percent = 100 - used;
+                    // The last slice takes the remainder so the labels add up to exactly 100,
+                    // unless the 1% minimum of small slices leaves less than 1% for it. For
+                    // example, three equal values give 33, 33 and 34.
+                    percent = Math.Max( 100 - used, 1 );
                 }
                 series.Points.Add( CreateDataPoint( percent, m_seriesColors[repItem.Category], repItem.Category.ToString() ) );
                 // add border
@@ -439,12 +440,11 @@ namespace Reputationator {
                     // RaiseNoDataEvent from being raised.
                     dataFound = dataFound || (seriesList.Count > 0);
                     Series series = CreateSeries( category, seriesList );
+                    ChartObj.Series[category.ToString()] = series;
                     if (ShowTrendLine) {
                         // Calcualte trend line
                         if (seriesList.Count > 1)
                             CalculateTrendLine( series, categories.Count );
-                    } else {
-                        ChartObj.Series[category.ToString()] = series;
                     }
                 }
             }
@@ -581,12 +581,11 @@ namespace Reputationator {
                                                               ((comboTimePeriod == "Specified Period") ? dateFrom : new DateTime( 0 )),
                                                               dateTo );
                     Series series = CreateSeries( category, seriesList );
+                    ChartObj.Series[category.ToString()] = series;
                     if (ShowTrendLine) {
                         // Calcualte trend line
                         if (seriesList.Count > 1)
                             CalculateTrendLine( series, categories.Count );
-                    } else {
-                        ChartObj.Series[category.ToString()] = series;
                     }
                 }
             }
