@@ -130,9 +130,8 @@ namespace CoordinateLib
         {
             get
             {
-                // A null Zone is not equal to "", so it would give a leading "null " join;
-                // converters set Zone to "" when there is none.
-                if (Zone != "")
+                // A null Zone (left so by the decimal-degree passthrough) is joined like "".
+                if (!string.IsNullOrEmpty(Zone))
                 {
                     return Zone + " " + Line1;
                 }

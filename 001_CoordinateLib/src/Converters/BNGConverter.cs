@@ -77,9 +77,9 @@ namespace CoordinateLib.Converters
 
             CoordFunctions.coord_transverse_mercator_convert(coordDatumParams, coordTmParams, temp_lat, temp_long, out temp_easting, out temp_northing);
 
-            // The cast truncates toward zero, so values from -99999 m up to 0 still give square 0.
-            zone_e = (long)(temp_easting / 100000.0);
-            zone_n = (long)(temp_northing / 100000.0);
+            // Floor, so a point west or south of the origin gives square -1 and falls outside.
+            zone_e = (long)Math.Floor(temp_easting / 100000.0);
+            zone_n = (long)Math.Floor(temp_northing / 100000.0);
 
             if (zone_e < 0 || zone_e > 7 || zone_n < 0 || zone_n > 12)
             {

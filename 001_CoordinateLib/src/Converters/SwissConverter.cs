@@ -44,12 +44,12 @@ namespace CoordinateLib.Converters
             string northing_string = "";
             northing_string = FormatFunctions.ItoaFormat(converted_swiss.Northing, northing_string, 10, 6);
           
-            // Line1 takes the Northing field and Line2 takes the Easting field.
+            // Line1 takes the Easting field and Line2 takes the Northing field.
             var coordinatesData = new CoordinatesData() 
             {
                 Zone = converted_swiss.Sign,
-                Line1 = northing_string,
-                Line2 = easting_string
+                Line1 = easting_string,
+                Line2 = northing_string
             };
             return coordinatesData;
         }
@@ -60,8 +60,8 @@ namespace CoordinateLib.Converters
             var coordinatesNumericData = new CoordinatesNumericData()
             {
                 Sign = converted_swiss.Sign,
-                Easting = converted_swiss.Northing,
-                Northing = converted_swiss.Easting
+                Easting = converted_swiss.Easting,
+                Northing = converted_swiss.Northing
             };
             return coordinatesNumericData;
         }
@@ -90,13 +90,13 @@ namespace CoordinateLib.Converters
             var Nord  = (long)(200147.07 + 308807.95 * La + 3745.25 * Lo2 + 76.63 * La2 -194.56 * Lo2 * La + 119.79 * La3);
             var North = (long)Light;
 
-            // The Easting field gets the value from the 200147-based series, and the Northing
-            // field gets the value from the 600072-based series.
+            // The Easting field gets the value from the 600072-based series, and the Northing
+            // field gets the value from the 200147-based series.
             var swissCoordinates = new SwissCoordinates()
             {
                 Sign = "SUI",
-                Easting = Nord,
-                Northing = North
+                Easting = North,
+                Northing = Nord
             };
 
             return swissCoordinates;

@@ -181,11 +181,11 @@ namespace CoordinateLib.Converters
             }
             else
             {
-                // A latitude of 47 gives floor(5.875)=5, which is index 15 ('T'). At 80 or above,
-                // the index reaches 20 and the access throws. An equator latitude of 0 maps to
+                // A latitude of 47 gives floor(5.875)=5, which is index 15 ('T'). Band 'X' spans
+                // 72 to 84, so 80 or above stays at index 19. An equator latitude of 0 maps to
                 // 'N'.
                 nlettnum = (int)Math.Floor((latitude) / 8);
-                utmZone.nzone = nzones[nlettnum + 10];
+                utmZone.nzone = nzones[Math.Min(nlettnum + 10, 19)];
             }
             /* Take care of exceptional Zone 32V */
             if ((latitude >= 56.0 && latitude < 64.0) && (longitude > 3.0 && longitude < 12.0))

@@ -67,7 +67,7 @@ namespace CoordinateLib.Core
 				else if (this.formula == COORD_DATTRANS_HELMERT)
 				{
 					return string.Format(CultureInfo.InvariantCulture, "{0:F3},{1:F3},{2:F3},{3:F4},{4:F20},{5:F4},{6:F4},{7:F4},{8:F4}",
-								-1 * dX, -1 * dY, -1 * dZ, -1 * d_a, -1 * d_f, rx * -1 * 3600 / Math.PI * 180, ry * -1 * 3600 / Math.PI * 180, rz * -1 * 3600 / Math.PI * 180, (s1 - 1) * 1000000);
+								-1 * dX, -1 * dY, -1 * dZ, -1 * d_a, -1 * d_f, rx * -1 * 3600 / Math.PI * 180, ry * -1 * 3600 / Math.PI * 180, rz * -1 * 3600 / Math.PI * 180, (s1 - 1) * -1 * 1000000);
 				}
 				else
 				{
