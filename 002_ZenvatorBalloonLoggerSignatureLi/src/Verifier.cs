@@ -103,7 +103,7 @@ namespace Zenvator.BalloonLogger.SignatureLib
                             for (int i = 1; i < line.Length; i += 2)
                             {
                                 byte b;
-                                if (!byte.TryParse(line.Substring(i, 2), System.Globalization.NumberStyles.HexNumber, null, out b))
+                                if (i + 1 == line.Length || !byte.TryParse(line.Substring(i, 2), System.Globalization.NumberStyles.HexNumber, null, out b))
                                     throw new VerifierException("Parsing signature failed!");
                                 sig.Add(b);
                             }
