@@ -183,6 +183,31 @@ namespace Seldanor.View.Domain.Tests
         }
 
         [Fact]
+        public void AnImportWhoseReadsAllFailKeepsTheSessionsMeasurements()
+        {
+            unit.SendMeasurement(Live("L1", MeasurementState.Completed, 5m));
+
+            x2.RetrieveMeasurements(new List<MeasurementIdentifyer> { new MeasurementIdentifyer("S1", "gone") });
+            WaitUntil(() => errors.Any());
+
+            Assert.Equal(5m, Assert.Single(session.Session.Measurements).ScaledValues.Single().Value);
+        }
+
+        [Fact]
+        public void ASessionGivenBeforeTheBaseUnitConnectsGetsItsMeasurements()
+        {
+            x2.DisconnectBu();
+            var other = domain.SessionsHandler.AddSessionController(string.Empty, null);
+
+            x2.SessionController = other;
+            x2.ConnectBu(unit.Name, unit.Address);
+            WaitUntil(() => other.InstrumentController == x2 && x2.ProbeStatus.Count == 1);
+            unit.SendMeasurement(Live("L1", MeasurementState.Completed, 5m));
+
+            Assert.Single(other.Session.Measurements);
+        }
+
+        [Fact]
         public void UpdatesTheFirmwareAndSavesTheLogsAsZip()
         {
             var file = Path.GetTempFileName();

@@ -160,5 +160,33 @@ namespace Seldanor.View.Domain.Tests
             Assert.Equal(new[] { "1", "Probe", "1.5", "Gy", "", "c1", "a1", "", "" }, rows[1].Take(2).Concat(rows[1].Skip(4)));
             Assert.Equal(new[] { "2", "Probe", "2.5", "Gy", "Probe: 77", "c2", "a2", "b2", "P2" }, rows[2].Take(2).Concat(rows[2].Skip(4)));
         }
+
+        [Fact]
+        public void ExportsASessionOfTwoSensorsToCsvWithTheSameColumns()
+        {
+            var sessionController = domain.SessionsHandler.AddSessionController(string.Empty, null);
+            var probe = new PanelLayout { DetectorKey = "X2Probe" };
+            probe.Keys.Add("dose");
+            var survey = new PanelLayout { DetectorKey = "Survey" };
+            survey.Keys.Add("rate;peak");
+            sessionController.AddPanelLayout(probe);
+            sessionController.AddPanelLayout(survey);
+            sessionController.AddMeasurement(Measurement("1", 1.5m, new Dictionary<string, string> { ["A"] = "a1" }, null), false);
+            var values = new List<MeasurementValue> { new MeasurementValue("Rate", "rate", "Gy/s", 0.5m, 2, default(KeyValuePair<string, string>), null, false),
+                new MeasurementValue("Peak", "peak", "Gy/s", 0.75m, 2, default(KeyValuePair<string, string>), null, false) };
+            sessionController.AddMeasurement(new X2Measurement("2", 2, MeasurementType.Completed, new DateTime(2024, 1, 2, 3, 4, 6), "Survey", "Survey",
+                new MeasurementContext("S1", "2", new DateTime(2024, 1, 2)), values, values, null, new Metadata(),
+                new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("A", "a2") }, null, default(KeyValuePair<string, string>), false, "c2"), false);
+            var file = Path.Combine(folder, "s.csv");
+
+            Assert.True(domain.FileIO.ExportCsvSession(file, sessionController));
+
+            var separator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+            var rows = File.ReadAllText(file, Encoding.GetEncoding(1252)).Split(new[] { Environment.NewLine }, StringSplitOptions.None).Take(3)
+                .Select(row => row.Substring(1, row.Length - 2).Split(new[] { "\"" + separator + "\"" }, StringSplitOptions.None)).ToList();
+            Assert.Equal(new[] { "Peak", "", "S/N", "Comment", "A" }, rows[0].Skip(6));
+            Assert.Equal(new[] { "1", "Probe", "1.5", "Gy", "", "", "", "c1", "a1" }, rows[1].Take(2).Concat(rows[1].Skip(4)));
+            Assert.Equal(new[] { "2", "Survey", "0.5", "Gy/s", "0.75", "Gy/s", "", "c2", "a2" }, rows[2].Take(2).Concat(rows[2].Skip(4)));
+        }
     }
 }

@@ -21,6 +21,9 @@ namespace Seldanor.View.Domain.FileIO
 			List<string> headerRow = new List<string>();
 			Dictionary<string, List<string>> settings = new Dictionary<string, List<string>>();
 			Dictionary<string, List<string>> metaData = new Dictionary<string, List<string>>();
+			// Every row gets the columns of the sensor with the most expanded keys, so that S/N,
+			// Comment, settings and metadata stay in the same columns when sensors are mixed.
+			int keyColumns = session.Measurements.Select(m => session.PanelLayouts.FirstOrDefault(it => it.DetectorKey == m.DetectorKey).ExpandedKeys.Count(it => !string.IsNullOrEmpty(it))).DefaultIfEmpty().Max();
 
 			for (int i = 0; i < session.Measurements.Count; ++i)
 			{
@@ -29,9 +32,9 @@ namespace Seldanor.View.Domain.FileIO
 				var expandedKeys = panel.ExpandedKeys.Where(it => !string.IsNullOrEmpty(it)).ToList();
 
 				// Four fixed columns (No, Sensor, Date, Time) plus a value and a unit column per
-				// expanded key. With 3 keys that is 4 + 3*2 = 10 cells before S/N and Comment are
-				// appended.
-				List<string> sessionRow = Enumerable.Repeat(string.Empty, 2 + 2 + expandedKeys.Count * 2).ToList();
+				// expanded key of the widest sensor. With 3 keys that is 4 + 3*2 = 10 cells before
+				// S/N and Comment are appended.
+				List<string> sessionRow = Enumerable.Repeat(string.Empty, 2 + 2 + keyColumns * 2).ToList();
 				List<string> measurementRow = new List<string>(sessionRow);
 				// A change of session start date closes the current block, so rows must be ordered
 				// by session for blocks to stay together.

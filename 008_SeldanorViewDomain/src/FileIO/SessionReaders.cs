@@ -171,7 +171,7 @@ namespace Seldanor.View.Domain.FileIO
 												}
 
 												float factor = sec_to_hz_factor / sec_to_ms_factor;
-												for (int i = 0; i < data.Length; i += 4)
+												for (int i = 0; i + 4 <= data.Length; i += 4)
 												{
 													int irf = i / 4;
 													xSamples[irf] = factor * i - startOffset;

@@ -395,8 +395,8 @@ namespace Seldanor.View.Domain.InstrumentCommunication
                         ? allMeasurements.Aggregate((i1, i2) => i1.DateTime > i2.DateTime ? i1 : i2)
                         : null;
                     // When nothing new was read (all reads failed or all parsed as Empty), the
-                    // session is left cleared rather than refilled with the existing measurements.
-                    if (allMeasurements.Any())
+                    // session is refilled with the existing measurements alone.
+                    if (allMeasurements.Any() || existingMeasurements.Any())
                     {
                         allMeasurements.AddRange(existingMeasurements);
 
@@ -1015,13 +1015,12 @@ namespace Seldanor.View.Domain.InstrumentCommunication
 
                 mySessionController?.RemoveLastIncompleteMeasurement();
                 mySessionController = value as SessionController;
-                if (mySessionController == null)
+                // Without a connected base unit there is nothing to subscribe to yet; the
+                // controller is bound again when a base unit is initialized.
+                if (mySessionController == null || buConnectionHandler.ConnectedBu == null)
                 {
                     return;
                 }
-                // This requires a connected base unit. Assigning a non-null controller while
-                // ConnectedBu is null throws here, after the previous controller has already been
-                // replaced.
                 buConnectionHandler.ConnectedBu.SensorConnected += ConnectedBuSensorConnected;
                 buConnectionHandler.ConnectedBu.SensorDisconnected += ConnectedBuSensorDisconnected;
                 buConnectionHandler.ConnectedBu.MeasurementReceived += ConnectedBuOnMeasurementReceived;
