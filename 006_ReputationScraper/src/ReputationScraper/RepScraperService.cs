@@ -181,8 +181,10 @@ namespace ReputationScraper
 			else
 			{
 				// Later scrapes are spaced from the last planned time, not from when the scrape
-				// finished.
+				// finished; slots already past (a pause, a long scrape) are skipped.
 				nextScrape = lastScrape.AddHours(hours);
+				while (nextScrape <= DateTime.Now)
+					nextScrape = nextScrape.AddHours(hours);
 			}
 
 			return nextScrape;

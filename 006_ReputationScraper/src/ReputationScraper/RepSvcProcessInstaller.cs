@@ -49,13 +49,14 @@ namespace ReputationScraper
 						try
 						{
 							// If the rollback also fails, the rollback error is wrapped and
-							// reported. A successful rollback leaves the first failure unreported.
+							// reported. After a successful rollback the first failure is reported.
 							inst.Rollback(state);
 						}
 						catch (Exception ex)
 						{
 							throw new Exception("Exception encountered while rolling back service install attempt", ex);
 						}
+						throw;
 					}
 				}
 			}

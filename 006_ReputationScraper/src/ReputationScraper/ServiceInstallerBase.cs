@@ -12,8 +12,14 @@ namespace ReputationScraper
 			// Starts the service straight after the install is committed, so no manual start is
 			// needed.
 			ServiceController s = new ServiceController(this.ServiceName);
-			s.Start();
-			s.Close();
+			try
+			{
+				s.Start();
+			}
+			finally
+			{
+				s.Close();
+			}
 		}
 	}
 }
