@@ -401,8 +401,8 @@ namespace RepWPF
         }
 
         /// <summary>
-        /// All date pickers start at today, which guarantees SelectedDate.Value is set when the
-        /// goal and chart code read it.
+        /// All date pickers start at today; the user may clear them, so the goal and chart code
+        /// check SelectedDate before reading it.
         /// </summary>
         private void InitControls()
         {
@@ -432,6 +432,8 @@ namespace RepWPF
 
             string graphtype = ( ChartConfigPanel.comboChart.SelectedItem as ComboBoxItem ).Content.ToString();
             string period = (ChartConfigPanel.comboTimePeriod.SelectedItem as ComboBoxItem).Content.ToString();
+            // A cleared date picker, or a From date after the To date, leaves no period to chart.
+            if (period == "Specified Period" && !(ChartConfigPanel.datePickerFrom.SelectedDate <= ChartConfigPanel.datePickerTo.SelectedDate)) return;
             // Outside "Specified Period" the range is DateTime's minimum up to now, so the period
             // name alone bounds the data.
             DateTime datefrom = (period == "Specified Period") ? ChartConfigPanel.datePickerFrom.SelectedDate.Value : new DateTime();
