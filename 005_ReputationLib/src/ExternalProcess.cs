@@ -100,6 +100,9 @@ namespace ReputationLib
             Process.StartInfo.Arguments = arguments;
             Process.StartInfo.RedirectStandardError = CaptureStdErr;
             Process.StartInfo.RedirectStandardOutput = CaptureStdOut;
+            // Shell execute and the verb are set on every run, so an admin run leaves neither behind.
+            Process.StartInfo.UseShellExecute = UseShellExecute;
+            Process.StartInfo.Verb = "";
             // The runas verb needs shell execute, and shell execute cannot redirect streams, so
             // both redirects are forced off whatever CaptureStdOut and CaptureStdErr say.
             if (asAdmin)
@@ -110,7 +113,10 @@ namespace ReputationLib
                 Process.StartInfo.RedirectStandardOutput = false;
             }
 
-            // Hook events based on options set prior to calling this Run function.
+            // Hook events based on options set prior to calling this Run function; each handler is
+            // unhooked first so that it is hooked once however many runs there are.
+            Process.OutputDataReceived -= new DataReceivedEventHandler(StdOutputHandler);
+            Process.ErrorDataReceived -= new DataReceivedEventHandler(StdErrorHandler);
             if (Process.StartInfo.RedirectStandardOutput)
                 Process.OutputDataReceived += new DataReceivedEventHandler(StdOutputHandler);
             if (Process.StartInfo.RedirectStandardError)
@@ -136,6 +142,17 @@ namespace ReputationLib
                 if (Process.StartInfo.RedirectStandardOutput)
                     Process.BeginOutputReadLine();
 
+                // A run that captures output waits for the child and the end of its output, then
+                // ends the reads so that the next run can begin them again. Any other run leaves
+                // the child running, and Process keeps it for KillProcess until the next Run
+                // starts another.
+                if (Process.StartInfo.RedirectStandardError || Process.StartInfo.RedirectStandardOutput)
+                    Process.WaitForExit();
+                if (Process.StartInfo.RedirectStandardError)
+                    Process.CancelErrorRead();
+                if (Process.StartInfo.RedirectStandardOutput)
+                    Process.CancelOutputRead();
+
                 retVal = true;
             }
             catch ( Exception ex )
@@ -144,11 +161,9 @@ namespace ReputationLib
                 // InnerException.
                 throw new Exception("ExternalProcess Run Exception",ex);
             }
-            finally
-            {
-                Process.Close();
-            }
 
+            // The run's duration for a run that waits for its child, else the launch's.
+            StopTime = DateTime.Now;
             ExecutionTime = StopTime - StartTime;
 
             return retVal;

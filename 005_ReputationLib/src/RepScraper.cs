@@ -39,7 +39,7 @@ namespace ReputationLib
         public void ScrapeWebPage()
         {
             // a scrape still running is abandoned for the new one
-            if (ScraperThread != null && ScraperThread.ThreadState == ThreadState.Running)
+            if (ScraperThread != null && ScraperThread.IsAlive)
                 ScraperThread.Abort();
 
             ScraperThread = new Thread(new ThreadStart(ScrapeUser));

@@ -62,7 +62,7 @@ namespace ReputationLib
             }
             catch (Exception)
             {
-                RaiseEventThreadFail();
+                // the document stays null and the caller reports the failure
             }
 
             return document;
@@ -94,12 +94,13 @@ namespace ReputationLib
             // if the thread exists and state is running, kill it
             if (ScraperThread != null)
             {
-                if (ScraperThread.ThreadState == ThreadState.Running)
+                if (ScraperThread.IsAlive)
                 {
                     try
                     {
-                        // The abort is delivered as ThreadAbortException inside FindLeader, whose
-                        // catch then raises ScrapeFail before the exception continues.
+                        // The abort is delivered as ThreadAbortException: while the page loads it
+                        // ends the thread without an event; while it is read, FindLeader's catch
+                        // raises ScrapeFail before the exception continues.
                         ScraperThread.Abort();
                     }
                     catch (Exception)
@@ -127,7 +128,7 @@ namespace ReputationLib
         public void Abort ()
         {
             if ( ScraperThread != null )
-                if ( ScraperThread.ThreadState == ThreadState.Running )
+                if ( ScraperThread.IsAlive )
                     ScraperThread.Abort();
         }
         #endregion

@@ -28,6 +28,26 @@ namespace ReputationLib.Tests
         }
 
         [Fact]
+        public void ExternalProcessCapturesEachRunAfterAnAdminRun()
+        {
+            Assert.True(ExternalProcess.Run("/bin/true", "", true));
+            ExternalProcess.CaptureStdOut = true;
+            try
+            {
+                for (int run = 0; run < 2; run++)
+                {
+                    Assert.True(ExternalProcess.Run("/bin/sh", "-c \"sleep 0.5; echo out\""));
+                    Assert.Equal("out\r\n", ExternalProcess.StdOut.ToString());
+                    Assert.InRange(ExternalProcess.ExecutionTime, TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(30));
+                }
+            }
+            finally
+            {
+                ExternalProcess.CaptureStdOut = false;
+            }
+        }
+
+        [Fact]
         public void AppEventLogWritesToTheEventLogAtItsLevel()
         {
             string folder = Path.Combine(Path.GetTempPath(), "replib-eventlog-" + Guid.NewGuid().ToString("N"));
