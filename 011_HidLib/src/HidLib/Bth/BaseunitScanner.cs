@@ -160,11 +160,13 @@ namespace HidLib.Bth
 			try
 			{
 				log.Debug("DiscoverDevices");
-				var client = new BluetoothClient();
-				// Find assigned Bluetooth devices
-				BluetoothDeviceInfo[] devices = client.DiscoverDevices(maxDevices);
-				log.Debug("DiscoverDevices ready");
-				return devices;
+				using (var client = new BluetoothClient())
+				{
+					// Find assigned Bluetooth devices
+					BluetoothDeviceInfo[] devices = client.DiscoverDevices(maxDevices);
+					log.Debug("DiscoverDevices ready");
+					return devices;
+				}
 			}
 			catch (Exception)
 			{
