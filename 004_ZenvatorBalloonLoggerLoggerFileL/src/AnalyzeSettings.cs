@@ -59,7 +59,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             qnh = 1013.25;
             // The local offset from UTC in seconds, taken once at construction, so a later
             // daylight-saving change is not tracked.
-            utcOffset = (int)((DateTime.Now - DateTime.UtcNow).TotalSeconds);
+            utcOffset = (int)Math.Round((DateTime.Now - DateTime.UtcNow).TotalSeconds);
             instrError = new InstrumentError();
             coordSystem = new CoordinateLib.CoordSystems.CoordSystem();
             altitudeMode = new AltitudeMode();

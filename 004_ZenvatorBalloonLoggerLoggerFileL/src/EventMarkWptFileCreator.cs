@@ -34,6 +34,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
             foreach (EventDeclaration decl in track.Declarations)
             {
+                // A declaration read before any point, or without points loaded, has no position.
+                if (decl.DeclPosition == null) continue;
                 String name = "DeclPos " + decl.GoalNo;
 
                 int altitude = (int)Math.Round(decl.DeclPosition.GetAltitude(altMode, track.AnalyzeSettings.QNH, track.GetInstrumentError(), track.LoggerType));

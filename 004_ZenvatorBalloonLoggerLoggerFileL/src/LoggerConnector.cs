@@ -29,8 +29,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         }
 
         /// <summary>
-        /// Reuses the one instance: the old port is closed before it is renamed and reopened. Open
-        /// throws if the port is unavailable, and the parser is then not replaced.
+        /// Reuses the one instance: the old port is closed before it is renamed and reopened. The
+        /// parser is set before Open, so data arriving at once goes to it; Open throws if the port
+        /// is unavailable.
         /// </summary>
         public static LoggerConnector Create(String portName, NMEAParser parser)
         {
@@ -41,8 +42,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             instance.port.PortName = portName;
             instance.comPort = portName;
 
-            instance.Open();
             instance.parser = parser;
+            instance.Open();
             
             return instance;
         }

@@ -264,12 +264,12 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                         double dm = Math.Sqrt((dn * dn) + (de * de));
                         double dt = (p.UTCTime - lastTime).TotalSeconds;
 
-                        // Two points with the same time give 0/0 = NaN and reuse the previous
-                        // speed. A positive distance gives infinity, which is kept. For example,
-                        // 10 m in 1 s gives 36 km/h.
+                        // Two points with the same time give 0/0 = NaN, or infinity for a
+                        // positive distance, and reuse the previous speed. For example, 10 m in
+                        // 1 s gives 36 km/h.
                         speed = (dm / dt) * 3.6;//m/s tp km/h
 
-                        if (double.IsNaN(speed))
+                        if (double.IsNaN(speed) || double.IsInfinity(speed))
                         {
                             speed = lastSpeedKmh;
                         }

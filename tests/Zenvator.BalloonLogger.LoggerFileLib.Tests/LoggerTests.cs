@@ -69,6 +69,11 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Tests
             string file = Assert.Single(Directory.GetFiles(dir));
             Assert.StartsWith("Logger[ABC]ErrorLog[", Path.GetFileName(file));
             Assert.Equal(new[] { "0102; 0aff" }, File.ReadAllLines(file)); // stops at FF FF
+
+            // Without the end marker, a trailing part shorter than an entry ends the dump.
+            dir = Directory.CreateDirectory(Path.Combine(IgcFiles.Dir, Guid.NewGuid().ToString())).FullName;
+            new ErrorDump(new byte[] { 1, 2, 3, 4, 5, 6 }).SaveDump(dir, "ABC");
+            Assert.Equal(new[] { "0102; 0304" }, File.ReadAllLines(Assert.Single(Directory.GetFiles(dir))));
         }
 
         [Fact]

@@ -77,6 +77,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Tests
             Assert.Equal(t.Marks[0].Position.Latitude, wpt.Waypoints[0].Latitude, 9);
             Assert.Equal("8.5", wpt.Waypoints[0].Coord2); // converted to the settings' lat/long
 
+            // Without points the declaration has no position and gives no waypoint.
+            WptFile np = new EventMarkWptFileCreator(new IgcTrack(IgcFiles.Write("np.igc"), TrackTests.Settings(), false)).Create();
+            Assert.Equal(new[] { "Mark 1" }, np.Waypoints.Select(w => w.Name));
+
             File.AppendAllText(Out("flight.wpt"), "5,Short,47.1,8.5,45419.5,0,1,3,0,255,,0\r\n");
             Exception e = Assert.Throws<Exception>(() => new WptFile().Load(Out("flight.wpt"), t.AnalyzeSettings));
             Assert.Contains("invalid number of elements", e.Message);

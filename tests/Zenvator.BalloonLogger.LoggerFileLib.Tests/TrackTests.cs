@@ -49,6 +49,13 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Tests
             Assert.Equal("1234/5678", d.DeclaredGoal);
             Assert.Equal("1000ft", d.DeclaredAltitude);
             Assert.Same(t.Points[160], d.DeclPosition);
+
+            // Reading another file on the same instance starts afresh.
+            t.Read(IgcFiles.Write("hop.igc", cruise: 10), true);
+            Assert.Equal(240, t.Points.Count);
+            Assert.Equal(151, Assert.Single(t.Marks).PID);
+            Assert.Single(t.Declarations);
+            Assert.Single(t.Header.Split('\n'), l => l.StartsWith("HFDTE"));
         }
 
         [Fact]
@@ -133,6 +140,16 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Tests
             Assert.True(t.GroundSpeedAvailable);
             Assert.Equal(0, t.Points[10].GroundSpeed_kmh, 6);
             Assert.InRange(t.Points[200].GroundSpeed_kmh, 19.5, 20.5); // 3/1000 minute a second
+
+            // Two fixes with the same time, 3/1000 minute apart: the second keeps the speed
+            // before it, so no speed is infinite.
+            string file = IgcFiles.Write("same.igc");
+            string[] lines = File.ReadAllLines(file);
+            int i = Array.FindIndex(lines, l => l.StartsWith("B090320"));
+            lines[i] = "B090319" + lines[i].Substring(7);
+            File.WriteAllLines(file, lines);
+            t = new IgcTrack(file, Settings(), true);
+            Assert.All(t.Points.Values, q => Assert.InRange(q.GroundSpeed_kmh, 0, 20.5));
         }
     }
 }

@@ -117,6 +117,23 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 			extensionsEXL1Record = null;
 
 			currentDGPS = -2;
+			currentPID = 0;
+			currentDate = new DateTime();
+			header = new StringBuilder();
+			logbook = new StringBuilder();
+			points = new Dictionary<int, Position>();
+			marks = new List<EventMark>();
+			definitions = new List<EventDeclaration>();
+			pilotId = 0;
+			pilotQNH = 0;
+			instrError = 0;
+			loggingInterval = 1;
+			version = null;
+			loggerId = null;
+			signatureState = Verifier.SignatureState.Invalid;
+			trackLoaded = false;
+			pointsLoaded = false;
+			groundSpeedAvailable = false;
 
 			// Set logger type to unkown
 			this.loggerType = LoggerTypeEnum.Unknown;
@@ -551,6 +568,11 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 						double pad = double.Parse(line.Substring(this.extensionsEXX0Record["PAD"].StartZeroBased, this.extensionsEXX0Record["PAD"].Length), NumberFormatInfo.InvariantInfo) / 10;
 						pressAlt += Math.Sign(pressAlt) * pad;
 					}
+				}
+				else if (this.extensionsBRecord.ContainsKey("PAD"))
+				{
+					double pad = double.Parse(line.Substring(this.extensionsBRecord["PAD"].StartZeroBased + 5, this.extensionsBRecord["PAD"].Length), NumberFormatInfo.InvariantInfo) / 10;
+					pressAlt += Math.Sign(pressAlt) * pad;
 				}
 				double gpsAlt = double.Parse(line.Substring(35, 5), NumberFormatInfo.InvariantInfo);
 				int satellites = 0;

@@ -33,22 +33,21 @@ namespace BalloonLoggerManagement.model
         /// </summary>
         public void SaveDump(string folder, string loggerId)
         {
-            TextWriter writer = new StreamWriter(Path.Combine(folder, GetFileName(loggerId)));
-
-            int currentPos = 0;
-            // parseDump returns -1 at the end marker or when fewer than two bytes remain, which
-            // ends the loop.
-            while (currentPos >= 0)
+            using (TextWriter writer = new StreamWriter(Path.Combine(folder, GetFileName(loggerId))))
             {
-                byte[] sentence;
-                currentPos = parseDump(currentPos, dump, out sentence);
-                if (sentence != null)
+                int currentPos = 0;
+                // parseDump returns -1 at the end marker or when fewer than four bytes remain,
+                // which ends the loop.
+                while (currentPos >= 0)
                 {
-                    writer.WriteLine(formatLine(sentence));
+                    byte[] sentence;
+                    currentPos = parseDump(currentPos, dump, out sentence);
+                    if (sentence != null)
+                    {
+                        writer.WriteLine(formatLine(sentence));
+                    }
                 }
             }
-
-            writer.Close();
         }
 
         public static string GetFileName(string loggerId)
@@ -60,9 +59,9 @@ namespace BalloonLoggerManagement.model
 
         private int parseDump(int start, byte[] dump, out byte[] sentence)
         {
-            // Reads four bytes per entry but only checks that two remain, so a dump whose length
-            // is not a multiple of four reaches past its end.
-            if (start >= dump.Length-1 || (dump[start] == 0xFF) && (dump[start + 1] == 0xFF))
+            // Reads four bytes per entry, so a trailing part of fewer than four bytes is not an
+            // entry and ends the dump.
+            if (start > dump.Length-4 || (dump[start] == 0xFF) && (dump[start + 1] == 0xFF))
             {
                 sentence = null;
                 return -1;
