@@ -15,18 +15,18 @@ namespace CoordinateLib.Core
         {
             var d_user = coordDattransParams;
             double SECS_TO_RAD = 4.848136811076368E-06;
-            double long_diff_rad;
-            double Rm, Re, dLat, temp;
+            double long_rad;
+            double Rm, Re, lat_rad, temp;
             double clat0, clong0, slat0, slong0;
             double slat02;
             var wgs84 = coordDatumParamsWgs84;
 
-            long_diff_rad = longitude / 180 * Math.PI;
-            dLat = latitude / 180 * Math.PI;
-            slat0 = Math.Sin(dLat);
-            clat0 = Math.Cos(dLat);
-            clong0 = Math.Cos(long_diff_rad);
-            slong0 = Math.Sin(long_diff_rad);
+            long_rad = longitude / 180 * Math.PI;
+            lat_rad = latitude / 180 * Math.PI;
+            slat0 = Math.Sin(lat_rad);
+            clat0 = Math.Cos(lat_rad);
+            clong0 = Math.Cos(long_rad);
+            slong0 = Math.Sin(long_rad);
 
             slat02 = slat0 * slat0;
 
@@ -40,7 +40,7 @@ namespace CoordinateLib.Core
                                 (-1 * d_user.dX * slat0 * clong0) -
                                 (d_user.dY * slat0 * slong0) +
                                 (d_user.dZ * clat0) +
-                                ((wgs84.a * d_user.d_f + wgs84.f * d_user.d_a) * Math.Sin(2.0 * dLat))
+                                ((wgs84.a * d_user.d_f + wgs84.f * d_user.d_a) * Math.Sin(2.0 * lat_rad))
                                 ) / (Rm * SECS_TO_RAD);
 
             // clat0 is zero at the poles, so dLong_calc divides by zero at latitude ±90.
@@ -114,16 +114,15 @@ namespace CoordinateLib.Core
             out double easting, 
             out double northing)
         {
-			double long_diff_rad = longitude / 180.0 * Math.PI;
+			double long_rad = longitude / 180.0 * Math.PI;
 			double lat_rad = latitude / 180.0 * Math.PI;
 			double clat = Math.Cos(lat_rad);
 			double slat = Math.Sin(lat_rad);
 			double tlat = Math.Tan(lat_rad);
-			// Despite the name, clat2 holds sin² of the latitude.
-			double clat2 = slat * slat;
+			double slat2 = slat * slat;
 
-			double rn_rho = d_params.a * tm_params.k0 / Math.Sqrt(1.0 - d_params.e2 * clat2);
-			double rm_rho = d_params.a * tm_params.k0 * (1 - d_params.e2) / Math.Pow(1 - d_params.e2 * clat2, 1.5);
+			double rn_rho = d_params.a * tm_params.k0 / Math.Sqrt(1.0 - d_params.e2 * slat2);
+			double rm_rho = d_params.a * tm_params.k0 * (1 - d_params.e2) / Math.Pow(1 - d_params.e2 * slat2, 1.5);
 			// eta2 = nu/rho - 1, the ratio of the two curvature radii minus one.
 			double eta2 = rn_rho / rm_rho - 1;
 
@@ -150,7 +149,7 @@ namespace CoordinateLib.Core
 			double east_3 = rn_rho / 6.0 * clat3 * (rn_rho / rm_rho - tlat2);
 			double east_45 = rn_rho / 120.0 * clat5 * (5.0 - 18.0 * tlat2 + tlat4 + 14.0 * eta2 - 58.0 * tlat2 * eta2);
 
-			double diff_lon = long_diff_rad - tm_params.long0_rad;
+			double diff_lon = long_rad - tm_params.long0_rad;
 			double diff_lon2 = diff_lon * diff_lon;
 			double diff_lon3 = diff_lon2 * diff_lon;
 			double diff_lon4 = diff_lon3 * diff_lon;
