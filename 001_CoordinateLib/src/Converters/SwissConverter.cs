@@ -45,25 +45,23 @@ namespace CoordinateLib.Converters
             northing_string = FormatFunctions.ItoaFormat(converted_swiss.Northing, northing_string, 10, 6);
           
             // Line1 takes the Easting field and Line2 takes the Northing field.
-            var coordinatesData = new CoordinatesData() 
+            return new CoordinatesData() 
             {
                 Zone = converted_swiss.Sign,
                 Line1 = easting_string,
                 Line2 = northing_string
             };
-            return coordinatesData;
         }
 
         public CoordinatesNumericData ConvertNumeric(double latitude, double longitude, double altitude = 0.00)
         {
             var converted_swiss = Convert(latitude, longitude, altitude);
-            var coordinatesNumericData = new CoordinatesNumericData()
+            return new CoordinatesNumericData()
             {
                 Sign = converted_swiss.Sign,
                 Easting = converted_swiss.Easting,
                 Northing = converted_swiss.Northing
             };
-            return coordinatesNumericData;
         }
 
         public SwissCoordinates Convert(double latitude, double longitude, double altitude = 0.00)
@@ -84,22 +82,19 @@ namespace CoordinateLib.Converters
             var Lo3 = Lo2 * Lo;
 
             // At La = Lo = 0 this yields 600072.37, and the following value yields 200147.07.
-            var Light = 600072.37 + 211455.93 * Lo - 10938.51 * Lo * La - 0.36 * Lo * La2 - 44.54 * Lo3;
+            var east = 600072.37 + 211455.93 * Lo - 10938.51 * Lo * La - 0.36 * Lo * La2 - 44.54 * Lo3;
             // The cast to long truncates toward zero, so the fractional metres are dropped rather
             // than rounded.
-            var Nord  = (long)(200147.07 + 308807.95 * La + 3745.25 * Lo2 + 76.63 * La2 -194.56 * Lo2 * La + 119.79 * La3);
-            var North = (long)Light;
+            var north = (long)(200147.07 + 308807.95 * La + 3745.25 * Lo2 + 76.63 * La2 -194.56 * Lo2 * La + 119.79 * La3);
 
             // The Easting field gets the value from the 600072-based series, and the Northing
             // field gets the value from the 200147-based series.
-            var swissCoordinates = new SwissCoordinates()
+            return new SwissCoordinates()
             {
                 Sign = "SUI",
-                Easting = North,
-                Northing = Nord
+                Easting = (long)east,
+                Northing = north
             };
-
-            return swissCoordinates;
         }
 
        
