@@ -53,13 +53,12 @@ namespace CoordinateLib.Converters
                 };
             }
             var converted_tm = Convert(latitude, longitude, altitude);
-            var coordinatesData = new CoordinatesData()
+            return new CoordinatesData()
             {
                 Zone = "",
                 Line1 = string.Format("{0} {1}", converted_tm.EastWestHemisphere, ((long)(converted_tm.EastWestCoordinate)).ToString("00000000")),
                 Line2 = string.Format("{0} {1}", converted_tm.NorthSouthHemisphere, ((long)(converted_tm.NorthSouthCoordinate)).ToString("00000000"))
             };
-            return coordinatesData;
         }
 
 
@@ -70,12 +69,11 @@ namespace CoordinateLib.Converters
         CoordinatesNumericData IConverter.ConvertNumeric(double latitude, double longitude, double altitude)
         {
             var converted_tm = Convert(latitude, longitude, altitude);
-            var coordinatesNumericData = new CoordinatesNumericData()
+            return new CoordinatesNumericData()
             {
                 Easting = converted_tm.EastWestCoordinate,
                 Northing = converted_tm.NorthSouthCoordinate
             };
-            return coordinatesNumericData;
         }
 
 
@@ -104,21 +102,17 @@ namespace CoordinateLib.Converters
             // The projection always uses the coordinates after the shift.
             CoordFunctions.coord_transverse_mercator_convert(coordDatumParams, coordTmParams, latitude, longitude, out double easting, out double northing);
 
-            double easting2 = easting;
-            char EastWestHemisphere = getHemisphereLetter(ref easting2, "EW");
+            char EastWestHemisphere = getHemisphereLetter(ref easting, "EW");
 
-            double northing2 = northing;
-            char NorthSouthHemisphere = getHemisphereLetter(ref northing2, "NS");
+            char NorthSouthHemisphere = getHemisphereLetter(ref northing, "NS");
 
-            var tmCoordinates = new TmCoordinates()
+            return new TmCoordinates()
             {
                 EastWestHemisphere = EastWestHemisphere,
-                EastWestCoordinate = easting2,
+                EastWestCoordinate = easting,
                 NorthSouthHemisphere = NorthSouthHemisphere,
-                NorthSouthCoordinate = northing2
+                NorthSouthCoordinate = northing
             };
-
-            return tmCoordinates;
         }
 
         /// <summary>

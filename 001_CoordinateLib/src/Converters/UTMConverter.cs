@@ -45,13 +45,12 @@ namespace CoordinateLib.Converters
                 };
             }
             var converted_utm = Convert(latitude, longitude, altitude);
-            var coordinatesData = new CoordinatesData() 
+            return new CoordinatesData() 
             {
                 Zone = string.Format("{0}{1}", converted_utm.utm_zone.zone, converted_utm.utm_zone.nzone),
                 Line1 = converted_utm.easting,
                 Line2 = converted_utm.northing
             };
-            return coordinatesData;
         }
 
         /// <summary>
@@ -60,7 +59,7 @@ namespace CoordinateLib.Converters
         CoordinatesNumericData IConverter.ConvertNumeric(double latitude, double longitude, double altitude)
         {
             var converted_utm = coord_utm_convert(latitude, longitude, altitude);
-            var coordinatesNumericData = new CoordinatesNumericData() 
+            return new CoordinatesNumericData() 
             {
                 NumericZone = converted_utm.utm_zone.zone,
                 Sign = converted_utm.utm_zone.nzone.ToString(),
@@ -68,7 +67,6 @@ namespace CoordinateLib.Converters
                 Easting = converted_utm.easting,
                 Northing = converted_utm.northing
             };
-            return coordinatesNumericData;
         }
 
         /// <summary>
@@ -78,13 +76,12 @@ namespace CoordinateLib.Converters
         public UtmCoordinatesFormated Convert(double latitude, double longitude, double altitude = 0.00)
         {
             var converted_utm = coord_utm_convert(latitude, longitude, altitude);
-            var coordinatesData = new UtmCoordinatesFormated()
+            return new UtmCoordinatesFormated()
             {
                 utm_zone = converted_utm.utm_zone,
                 easting = ((int)converted_utm.easting).ToString(),
                 northing = ((int)converted_utm.northing).ToString()
             };
-            return coordinatesData;
         }
         private UtmCoordinates coord_utm_convert(double latitude, double longitude, double altitude)
         {
@@ -139,14 +136,12 @@ namespace CoordinateLib.Converters
 
             // 0.9996 is the UTM scale factor, and 500000 m is the false easting at the central
             // meridian.
-            var utmCoordinates = new UtmCoordinates()
+            return new UtmCoordinates()
             {
                 utm_zone = utmzone,
                 easting = 500000.0 + 0.9996 * xi * (A + (1 - tan_p_phi2 + eta2) * A3 / 6 + (5 - 18 * tan_p_phi2 + tan_p_phi2 * tan_p_phi2 + 72 * eta2 - 58 * datumParams.e2_i) * A5 / 120),
                 northing = utm_x0 + 0.9996 * (s + xi * tan_p_phi * (A2 / 2 + (5 - tan_p_phi2 + 9 * eta2 + 4 * eta2 * eta2) * A4 / 24 + (61 - 58 * tan_p_phi2 + tan_p_phi2 * tan_p_phi2 + 600 * eta2 - 330 * datumParams.e2_i) * A6 / 720))
             };
-
-            return utmCoordinates;
         }
 
 
