@@ -85,8 +85,8 @@ namespace CoordinateLib.Converters
             // Latitude and longitude are truncated toward zero to 7 decimal places before any
             // shift. For example, 12.34567891 becomes 12.3456789.
             long scale = 10000000;
-            latitude = (double)((long)(latitude * scale)) / (double)scale;
-            longitude = (double)((long)(longitude * scale)) / (double)scale;
+            latitude = (long)(latitude * scale) / (double)scale;
+            longitude = (long)(longitude * scale) / (double)scale;
 
             // Fast and simple Molodensky transform to change wgs84 into something close to TM/OSGB80
 
