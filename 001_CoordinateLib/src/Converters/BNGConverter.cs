@@ -110,9 +110,9 @@ namespace CoordinateLib.Converters
             }
 
             // 65 is 'A'; the letters skip 'I' because the index is bumped past 7.
-            long t = 65 + nzone_e;
-            long u = 65 + nzone_n;
-            bng_zone = $"{(char)t}{(char)u}";
+            long firstLetter = 65 + nzone_e;
+            long secondLetter = 65 + nzone_n;
+            bng_zone = $"{(char)firstLetter}{(char)secondLetter}";
 
             // This gives the offset in metres within the 100 km square, truncated to whole metres.
             i_easting = (long)temp_easting - zone_e * 100000;
