@@ -51,13 +51,13 @@ namespace CoordinateLib.CoordSystems
             var result = new CoordSystemDirectory();
 
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(XmlModel));
-            XmlModel x = (XmlModel)xmlSerializer.Deserialize(stream);
+            XmlModel model = (XmlModel)xmlSerializer.Deserialize(stream);
 
-            foreach (var coord in x.Systems)
+            foreach (var coord in model.Systems)
             {
-                result.Add(Parse(coord.Name, x.Version, coord.Format, coord.GridSys, coord.GridSysParam, coord.DatumParam));
+                result.Add(Parse(coord.Name, model.Version, coord.Format, coord.GridSys, coord.GridSysParam, coord.DatumParam));
             }
-            result.Version = x.Version;
+            result.Version = model.Version;
             return result;
         }
 
