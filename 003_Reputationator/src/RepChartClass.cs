@@ -327,12 +327,12 @@ namespace Reputationator {
 
             // The pie shows only the day of the last scraped item, so Reputations must contain at
             // least one item, or Last() throws.
-            DateTime highestDailyChangeDateTime = scraper.Reputations.Last().TimeScraped.Date;
-            SetTitle( string.Format( "as of {0}", highestDailyChangeDateTime.ToString( "dd MMM yyyy" ) ) );
+            DateTime lastScrapeDate = scraper.Reputations.Last().TimeScraped.Date;
+            SetTitle( string.Format( "as of {0}", lastScrapeDate.ToString( "dd MMM yyyy" ) ) );
             List<RepItem> seriesList = null;
             seriesList =
                 (from item in scraper.Reputations
-                where (item.TimeScraped.Date == highestDailyChangeDateTime) &&
+                where (item.TimeScraped.Date == lastScrapeDate) &&
                       categories.Contains( item.Category ) &&
                       (item.Category != RepCategory.PlayerSkin)
                 select item).ToList();
@@ -632,20 +632,20 @@ namespace Reputationator {
             series.BorderWidth = 2;
             series.ToolTip = "#SERIESNAME\n#VALX{dd MMM yyyy}\n#VALY{N0}";
 
-            int prevValue = 0;
+            int baseValue = 0;
             for (int i = 0; i < list.Count; i++) {
                 RepItem item = list[i];
                 // First item sets the baseline
                 if (i > 0) {
                     // Each point is the gain since the first item in the range, so the line starts
                     // at 0. For example, values 500, 520 and 560 plot as 0, 20 and 60.
-                    int calcVal = item.Value - prevValue;
+                    int gain = item.Value - baseValue;
                     // This tracks the largest gain across all categories and drives the Y-axis
                     // maximum. PopulateChart resets it before each run.
-                    m_highestValue = Math.Max( m_highestValue, (item.Value - prevValue) );
-                    series.Points.AddXY( item.TimeScraped, calcVal );
+                    m_highestValue = Math.Max( m_highestValue, (item.Value - baseValue) );
+                    series.Points.AddXY( item.TimeScraped, gain );
                 } else {
-                    prevValue = item.Value;
+                    baseValue = item.Value;
                     // The first item in range is the baseline and always plots as zero.
                     series.Points.AddXY( item.TimeScraped, 0 );
                 }
