@@ -77,10 +77,8 @@ namespace Reputationator {
             ChartObj.Legends.Clear();
 
             // By default, one ChartArea, one Legend
-            var area = new ChartArea( "ChartArea1" );
-            ChartObj.ChartAreas.Add( area );
-            var legend = new Legend( "Legend1" );
-            ChartObj.Legends.Add( legend );
+            ChartObj.ChartAreas.Add( new ChartArea( "ChartArea1" ) );
+            ChartObj.Legends.Add( new Legend( "Legend1" ) );
         }
         #endregion
 
@@ -200,13 +198,10 @@ namespace Reputationator {
             m_dateFrom = dateFrom;
 
             // Search list
-            List<RepItem> seriesList = null;
-            seriesList = (from item in repItems
-                          where ((item.Category == category) && 
-                                 (item.TimeScraped.Between( dateFrom, dateTo, true )))
-                          select item).ToList();
-
-            return seriesList;
+            return (from item in repItems
+                    where ((item.Category == category) && 
+                           (item.TimeScraped.Between( dateFrom, dateTo, true )))
+                    select item).ToList();
         }
         /// <summary>
         /// Calculate maximum Y value for reputation bar charts
@@ -272,8 +267,7 @@ namespace Reputationator {
                 // Perform linear regression
                 double[] yData = new double[len];
                 for (int n = 0; n < series.Points.Count; n++) {
-                    DataPoint pt = series.Points[n];
-                    yData[n] = pt.YValues[0];
+                    yData[n] = series.Points[n].YValues[0];
                 }
                 double a = 0, b = 0;
                 Globals.Regress( yData, ref a, ref b );
@@ -329,8 +323,7 @@ namespace Reputationator {
             // least one item, or Last() throws.
             DateTime lastScrapeDate = scraper.Reputations.Last().TimeScraped.Date;
             SetTitle( string.Format( "as of {0}", lastScrapeDate.ToString( "dd MMM yyyy" ) ) );
-            List<RepItem> seriesList = null;
-            seriesList =
+            List<RepItem> seriesList =
                 (from item in scraper.Reputations
                 where (item.TimeScraped.Date == lastScrapeDate) &&
                       categories.Contains( item.Category ) &&
@@ -365,8 +358,7 @@ namespace Reputationator {
                 if (i < list.Count - 1) {
                     // Each slice except the last is rounded to a whole percent and shown as at
                     // least 1%, so small categories stay visible. This step needs a nonzero total.
-                    decimal val = Math.Max( Math.Round( ((decimal)repItem.Value / (decimal)total) * 100, 0, MidpointRounding.AwayFromZero ), 1 );
-                    percent = (int)val;
+                    percent = (int)Math.Max( Math.Round( ((decimal)repItem.Value / total) * 100, 0, MidpointRounding.AwayFromZero ), 1 );
                     used += percent;
                 } else {
                     // The last slice takes the remainder so the labels add up to exactly 100,
