@@ -85,7 +85,7 @@ namespace ReputationLib
         }
         #endregion
 
-        #region ScrapeMemberData
+        #region ScrapeWebPage
         /// <summary>
         /// main interface to call to scrape the codeproject reputation leader
         /// </summary>
@@ -114,11 +114,11 @@ namespace ReputationLib
 
             // New threads are foreground by default, so a request in flight keeps the process
             // alive until it ends or times out.
-            ScraperThread = new Thread(new ThreadStart(ScrapeUser));
+            ScraperThread = new Thread(new ThreadStart(ScrapeLeaderPage));
             ScraperThread.Start();
-        } // End ScrapeMemberData
+        } // End ScrapeWebPage
 
-        private void ScrapeUser()
+        private void ScrapeLeaderPage()
         {
             FindLeader();
         }
@@ -180,14 +180,14 @@ namespace ReputationLib
                 // included, so they only match as attribute values. A missing id gives "" without
                 // raising ScrapeFail.
                 LeaderName = FindElementID(data, @"""ctl00_MC_MR_ctl00_P_NameLnk""");
-                int intResult;
+                int points;
                 // Thousands separators are removed so "12,345" parses as 12345. If parsing fails,
                 // LeaderPoints keeps its previous value.
                 string total = FindElementID(data, @"""ctl00_MC_MR_ctl00_P_TotalRep""").Replace(",","");
 
-                if (int.TryParse(total, out intResult))
+                if (int.TryParse(total, out points))
                 {
-                    LeaderPoints = intResult;
+                    LeaderPoints = points;
                 }
 
                 FindLeaderID(data);
@@ -214,8 +214,8 @@ namespace ReputationLib
             if (pos > 0)
             {
                 pos += (target.Length + 1);
-                int pos2 = data.IndexOf(@"</div>", pos);
-                LeaderID = data.Substring(pos, pos2 - pos);
+                int end = data.IndexOf(@"</div>", pos);
+                LeaderID = data.Substring(pos, end - pos);
                 LeaderID = LeaderID.Replace("\r\n", "").Replace("\t", "");
             }
         }
@@ -229,9 +229,9 @@ namespace ReputationLib
         /// </summary>
         private string FindElementID(string data, string id)
         {
-            string code = "";
+            string text = "";
             int pos = data.IndexOf(id);
-            int pos1 = 0;
+            int end = 0;
 
             if (pos > 0)
             {
@@ -239,12 +239,12 @@ namespace ReputationLib
                 if (pos >= 0)
                 {
                     pos++;
-                    pos1 = data.IndexOf(@"<", pos);
-                    code = data.Substring(pos, pos1 - pos);
+                    end = data.IndexOf(@"<", pos);
+                    text = data.Substring(pos, end - pos);
                 }
             }
 
-            return code;
+            return text;
         }
         #endregion
     }
