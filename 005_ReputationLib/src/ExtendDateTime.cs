@@ -39,9 +39,7 @@ namespace ReputationLib
         /// <returns></returns>
         public static DateTime WeekStartDate(this DateTime date)
         {
-            DateTime weekStart = new DateTime(0);
-            System.Globalization.CultureInfo CurrentCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            DayOfWeek firstDayOfWeek = CurrentCulture.DateTimeFormat.FirstDayOfWeek;
+            DayOfWeek firstDayOfWeek = System.Threading.Thread.CurrentThread.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
             DayOfWeek dayOfWeek = date.DayOfWeek;
 
             // DayOfWeek counts Sunday as 0, and the wrap keeps the offset in 0..6. For example,
@@ -51,9 +49,7 @@ namespace ReputationLib
             if (daysIntoWeek < 0)
                 daysIntoWeek += 7;
 
-            weekStart = date.AddDays(-daysIntoWeek).Date;
-
-            return weekStart;
+            return date.AddDays(-daysIntoWeek).Date;
 
         } // End WeekStartDate
         #endregion

@@ -165,8 +165,7 @@ namespace ReputationLib
             // (T)(object)value unboxes an int, so this only works for enums whose underlying type
             // is int. Enum.IsDefined throws if T is not an enum or its underlying type differs.
             // Combined flag values are not defined names and return defaultValue.
-            T retVal = Enum.IsDefined(typeof(T), value) ? (T)(object)value : defaultValue;
-            return retVal;
+            return Enum.IsDefined(typeof(T), value) ? (T)(object)value : defaultValue;
         }
 
         /// <summary>
@@ -182,9 +181,7 @@ namespace ReputationLib
         {
             // Only an exact, case-sensitive member name matches. Numeric strings such as "2" and
             // comma-separated names return defaultValue, and a null value throws from IsDefined.
-            T retVal = Enum.IsDefined(typeof(T), value) ? (T)Enum.Parse(typeof(T), value) : defaultValue;
-
-            return retVal;
+            return Enum.IsDefined(typeof(T), value) ? (T)Enum.Parse(typeof(T), value) : defaultValue;
         }
 
         #region -- regression results (single plot)
@@ -248,8 +245,8 @@ namespace ReputationLib
             rpi.XMean = sumX / sampleSize;
             rpi.YMean = sumY / sampleSize;
 
-            rpi.XStdDev = Math.Sqrt(((double)sampleSize * sumSqdXVal - sumX * sumX) / ((double)sampleSize * ((double)sampleSize - 1)));
-            rpi.YStdDev = Math.Sqrt(((double)sampleSize * sumSqdYVal - sumY * sumY) / ((double)sampleSize * ((double)sampleSize - 1)));
+            rpi.XStdDev = Math.Sqrt((sampleSize * sumSqdXVal - sumX * sumX) / (sampleSize * (sampleSize - 1)));
+            rpi.YStdDev = Math.Sqrt((sampleSize * sumSqdYVal - sumY * sumY) / (sampleSize * (sampleSize - 1)));
 
             // Square root of the mean squared residual over n samples.
             rpi.StandardError = Math.Sqrt(rpi.SigmaError / rpi.SampleSize);

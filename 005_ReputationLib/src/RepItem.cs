@@ -62,13 +62,9 @@ namespace ReputationLib
         {
             get 
             {
-                SolidColorBrush brush;
-
                 // The default category is Unknown, which has no colour entry, so reading this
                 // before Category is set throws KeyNotFoundException.
-                brush = Globals.CategoryColors[Category];
-
-                return brush;
+                return Globals.CategoryColors[Category];
             }
         }
 
@@ -92,7 +88,7 @@ namespace ReputationLib
         #region Clone
         public RepItem Clone ()
         {
-            RepItem item = new RepItem()
+            return new RepItem()
             {
                 Category = this.Category,
                 CPUserID = this.CPUserID,
@@ -100,7 +96,6 @@ namespace ReputationLib
                 TimeScraped = this.TimeScraped,
                 Value = this.Value
             };
-            return item;
         }
 
         /// <summary>

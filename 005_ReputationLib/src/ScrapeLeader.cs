@@ -78,10 +78,9 @@ namespace ReputationLib
         public bool BeforeRequest(HttpWebRequest request)
         {
             // mimick firefox
-            bool retVal = true;
             request.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 6.0; en-US; rv:1.9.0.19) Gecko/2010031422 Firefox/3.0.17";
             request.Timeout = 60000;
-            return retVal;
+            return true;
         }
         #endregion
 
