@@ -11,14 +11,14 @@ namespace ReputationScraper
 
 			// Starts the service straight after the install is committed, so no manual start is
 			// needed.
-			ServiceController s = new ServiceController(this.ServiceName);
+			ServiceController controller = new ServiceController(this.ServiceName);
 			try
 			{
-				s.Start();
+				controller.Start();
 			}
 			finally
 			{
-				s.Close();
+				controller.Close();
 			}
 		}
 	}
