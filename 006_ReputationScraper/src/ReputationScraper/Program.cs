@@ -13,11 +13,10 @@ namespace ReputationScraper
     {
         static int Main(string[] args)
         {
-            int retVal = 0;
             ServiceBase[] ServicesToRun = new ServiceBase[] { new RepScraperService() };
             ServiceBase.Run(ServicesToRun);
 
-            return retVal;
+            return 0;
         }
     }
 
