@@ -77,10 +77,8 @@ namespace Reputationator {
             ChartObj.Legends.Clear();
 
             // By default, one ChartArea, one Legend
-            var area = new ChartArea( "ChartArea1" );
-            ChartObj.ChartAreas.Add( area );
-            var legend = new Legend( "Legend1" );
-            ChartObj.Legends.Add( legend );
+            ChartObj.ChartAreas.Add( new ChartArea( "ChartArea1" ) );
+            ChartObj.Legends.Add( new Legend( "Legend1" ) );
         }
         #endregion
 
@@ -200,13 +198,10 @@ namespace Reputationator {
             m_dateFrom = dateFrom;
 
             // Search list
-            List<RepItem> seriesList = null;
-            seriesList = (from item in repItems
-                          where ((item.Category == category) && 
-                                 (item.TimeScraped.Between( dateFrom, dateTo, true )))
-                          select item).ToList();
-
-            return seriesList;
+            return (from item in repItems
+                    where ((item.Category == category) && 
+                           (item.TimeScraped.Between( dateFrom, dateTo, true )))
+                    select item).ToList();
         }
         /// <summary>
         /// Calculate maximum Y value for reputation bar charts
@@ -272,8 +267,7 @@ namespace Reputationator {
                 // Perform linear regression
                 double[] yData = new double[len];
                 for (int n = 0; n < series.Points.Count; n++) {
-                    DataPoint pt = series.Points[n];
-                    yData[n] = pt.YValues[0];
+                    yData[n] = series.Points[n].YValues[0];
                 }
                 double a = 0, b = 0;
                 Globals.Regress( yData, ref a, ref b );
@@ -327,12 +321,11 @@ namespace Reputationator {
 
             // The pie shows only the day of the last scraped item, so Reputations must contain at
             // least one item, or Last() throws.
-            DateTime highestDailyChangeDateTime = scraper.Reputations.Last().TimeScraped.Date;
-            SetTitle( string.Format( "as of {0}", highestDailyChangeDateTime.ToString( "dd MMM yyyy" ) ) );
-            List<RepItem> seriesList = null;
-            seriesList =
+            DateTime lastScrapeDate = scraper.Reputations.Last().TimeScraped.Date;
+            SetTitle( string.Format( "as of {0}", lastScrapeDate.ToString( "dd MMM yyyy" ) ) );
+            List<RepItem> seriesList =
                 (from item in scraper.Reputations
-                where (item.TimeScraped.Date == highestDailyChangeDateTime) &&
+                where (item.TimeScraped.Date == lastScrapeDate) &&
                       categories.Contains( item.Category ) &&
                       (item.Category != RepCategory.PlayerSkin)
                 select item).ToList();
@@ -365,8 +358,7 @@ namespace Reputationator {
                 if (i < list.Count - 1) {
                     // Each slice except the last is rounded to a whole percent and shown as at
                     // least 1%, so small categories stay visible. This step needs a nonzero total.
-                    decimal val = Math.Max( Math.Round( ((decimal)repItem.Value / (decimal)total) * 100, 0, MidpointRounding.AwayFromZero ), 1 );
-                    percent = (int)val;
+                    percent = (int)Math.Max( Math.Round( ((decimal)repItem.Value / total) * 100, 0, MidpointRounding.AwayFromZero ), 1 );
                     used += percent;
                 } else {
                     // The last slice takes the remainder so the labels add up to exactly 100,
@@ -632,20 +624,20 @@ namespace Reputationator {
             series.BorderWidth = 2;
             series.ToolTip = "#SERIESNAME\n#VALX{dd MMM yyyy}\n#VALY{N0}";
 
-            int prevValue = 0;
+            int baseValue = 0;
             for (int i = 0; i < list.Count; i++) {
                 RepItem item = list[i];
                 // First item sets the baseline
                 if (i > 0) {
                     // Each point is the gain since the first item in the range, so the line starts
                     // at 0. For example, values 500, 520 and 560 plot as 0, 20 and 60.
-                    int calcVal = item.Value - prevValue;
+                    int gain = item.Value - baseValue;
                     // This tracks the largest gain across all categories and drives the Y-axis
                     // maximum. PopulateChart resets it before each run.
-                    m_highestValue = Math.Max( m_highestValue, (item.Value - prevValue) );
-                    series.Points.AddXY( item.TimeScraped, calcVal );
+                    m_highestValue = Math.Max( m_highestValue, (item.Value - baseValue) );
+                    series.Points.AddXY( item.TimeScraped, gain );
                 } else {
-                    prevValue = item.Value;
+                    baseValue = item.Value;
                     // The first item in range is the baseline and always plots as zero.
                     series.Points.AddXY( item.TimeScraped, 0 );
                 }

@@ -78,14 +78,13 @@ namespace ReputationLib
         public bool BeforeRequest(HttpWebRequest request)
         {
             // mimick firefox
-            bool retVal = true;
             request.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 6.0; en-US; rv:1.9.0.19) Gecko/2010031422 Firefox/3.0.17";
             request.Timeout = 60000;
-            return retVal;
+            return true;
         }
         #endregion
 
-        #region ScrapeMemberData
+        #region ScrapeWebPage
         /// <summary>
         /// main interface to call to scrape the codeproject reputation leader
         /// </summary>
@@ -114,11 +113,11 @@ namespace ReputationLib
 
             // New threads are foreground by default, so a request in flight keeps the process
             // alive until it ends or times out.
-            ScraperThread = new Thread(new ThreadStart(ScrapeUser));
+            ScraperThread = new Thread(new ThreadStart(ScrapeLeaderPage));
             ScraperThread.Start();
-        } // End ScrapeMemberData
+        } // End ScrapeWebPage
 
-        private void ScrapeUser()
+        private void ScrapeLeaderPage()
         {
             FindLeader();
         }
@@ -180,14 +179,14 @@ namespace ReputationLib
                 // included, so they only match as attribute values. A missing id gives "" without
                 // raising ScrapeFail.
                 LeaderName = FindElementID(data, @"""ctl00_MC_MR_ctl00_P_NameLnk""");
-                int intResult;
+                int points;
                 // Thousands separators are removed so "12,345" parses as 12345. If parsing fails,
                 // LeaderPoints keeps its previous value.
                 string total = FindElementID(data, @"""ctl00_MC_MR_ctl00_P_TotalRep""").Replace(",","");
 
-                if (int.TryParse(total, out intResult))
+                if (int.TryParse(total, out points))
                 {
-                    LeaderPoints = intResult;
+                    LeaderPoints = points;
                 }
 
                 FindLeaderID(data);
@@ -214,8 +213,8 @@ namespace ReputationLib
             if (pos > 0)
             {
                 pos += (target.Length + 1);
-                int pos2 = data.IndexOf(@"</div>", pos);
-                LeaderID = data.Substring(pos, pos2 - pos);
+                int end = data.IndexOf(@"</div>", pos);
+                LeaderID = data.Substring(pos, end - pos);
                 LeaderID = LeaderID.Replace("\r\n", "").Replace("\t", "");
             }
         }
@@ -229,9 +228,9 @@ namespace ReputationLib
         /// </summary>
         private string FindElementID(string data, string id)
         {
-            string code = "";
+            string text = "";
             int pos = data.IndexOf(id);
-            int pos1 = 0;
+            int end = 0;
 
             if (pos > 0)
             {
@@ -239,12 +238,12 @@ namespace ReputationLib
                 if (pos >= 0)
                 {
                     pos++;
-                    pos1 = data.IndexOf(@"<", pos);
-                    code = data.Substring(pos, pos1 - pos);
+                    end = data.IndexOf(@"<", pos);
+                    text = data.Substring(pos, end - pos);
                 }
             }
 
-            return code;
+            return text;
         }
         #endregion
     }
