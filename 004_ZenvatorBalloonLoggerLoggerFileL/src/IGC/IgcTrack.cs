@@ -85,7 +85,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 		/// -2 until the first D record is seen; a D record sets it to -1 or to the DGPS age, and
 		/// every later position carries this value.
 		/// </summary>
-		protected int currentDGPS = -2;
+		protected int currentDGPS = Position.DGPS_UNKNOWN;
 
 		public IgcTrack()
 		{
@@ -116,7 +116,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 			extensionsEXX0Record = null;
 			extensionsEXL1Record = null;
 
-			currentDGPS = -2;
+			currentDGPS = Position.DGPS_UNKNOWN;
 			currentPID = 0;
 			currentDate = new DateTime();
 			header = new StringBuilder();
@@ -498,7 +498,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 			}
 			else
 			{
-				this.currentDGPS = -1;
+				this.currentDGPS = Position.DGPS_OFF;
 			}
 		}
 
