@@ -34,7 +34,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         protected StringBuilder logbook;
 
         protected List<EventMark> marks;                        // Markers into track points
-        protected List<EventDeclaration> definitions;           // Landing declaration sections 
+        protected List<EventDeclaration> declarations;           // Landing declaration sections 
         protected List<FlightDetector.FlightEvent> flightEvents;
         protected Dictionary<int, Position> points;
         protected AnalyzeSettings analyzeSettings;
@@ -47,7 +47,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         public Track()
         {
             marks = new List<EventMark>();
-            definitions = new List<EventDeclaration>();
+            declarations = new List<EventDeclaration>();
             points = new Dictionary<int, Position>();
             flightEvents = null;
             logbook = new StringBuilder();
@@ -123,7 +123,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 p.Convert(analyzeSettings, coordConv, loggerId, loggerType);
             }
 
-            foreach (EventDeclaration ed in definitions)
+            foreach (EventDeclaration ed in declarations)
             {
                 ed.Convert(analyzeSettings);
                 // A declaration read before any point, or without points loaded, has no position.
@@ -188,7 +188,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         public List<EventMark> Marks { get { return this.marks; } }
 
-        public List<EventDeclaration> Declarations { get { return this.definitions; } }
+        public List<EventDeclaration> Declarations { get { return this.declarations; } }
 
         public int PilotID { get { return pilotId; } }
 

@@ -123,7 +123,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 			logbook = new StringBuilder();
 			points = new Dictionary<int, Position>();
 			marks = new List<EventMark>();
-			definitions = new List<EventDeclaration>();
+			declarations = new List<EventDeclaration>();
 			pilotId = 0;
 			pilotQNH = 0;
 			instrError = 0;
@@ -638,7 +638,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 				{
 					posStart = this.points[this.currentPID - 1];
 				}
-				this.definitions.Add(new EventDeclaration(this.currentPID, dt, secEvent, declStartLine, declEndLine, analyzeSettings, posStart));
+				this.declarations.Add(new EventDeclaration(this.currentPID, dt, secEvent, declStartLine, declEndLine, analyzeSettings, posStart));
 			}
 			if (line.Substring(7, 3) == "XL1")
 			{
@@ -702,7 +702,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 				int idxCommaStart = line.IndexOf(",", this.declBeginEXL1);
 				string declStartLine = line.Substring(this.declBeginEXL1, idxCommaStart - this.declBeginEXL1);
 				string declEndLine = line.Substring(idxCommaStart + 1);
-				this.definitions.Add(new EventDeclaration(this.currentPID, dt, secEvent, declStartLine, declEndLine, analyzeSettings, posStart));
+				this.declarations.Add(new EventDeclaration(this.currentPID, dt, secEvent, declStartLine, declEndLine, analyzeSettings, posStart));
 			}
 		}
 	}
