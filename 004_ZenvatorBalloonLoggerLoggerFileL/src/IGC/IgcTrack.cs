@@ -509,14 +509,14 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 		void parseEvent(string line)
 		{
 			// An XX0 event has the B-record body shifted five characters right, behind the
-			// three-letter code and a two-digit event type.
+			// three-letter code and a two-digit marker number.
 			if (line.Substring(7, 3) == "XX0")
 			{
 				int hh = int.Parse(line.Substring(1, 2));
 				int mm = int.Parse(line.Substring(3, 2));
 				int ss = int.Parse(line.Substring(5, 2));
 				DateTime dt = new DateTime(this.currentDate.Year, this.currentDate.Month, this.currentDate.Day, hh, mm, ss, DateTimeKind.Utc);
-				int evType = int.Parse(line.Substring(10, 2));
+				int markerNo = int.Parse(line.Substring(10, 2));
 				double posLat = double.Parse(line.Substring(12, 2), NumberFormatInfo.InvariantInfo);
 				double minLat = double.Parse(line.Substring(14, 2), NumberFormatInfo.InvariantInfo);
 				double minLatDec = double.Parse(line.Substring(16, 3), NumberFormatInfo.InvariantInfo);
@@ -613,7 +613,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 				}
 				// The mark refers to the sequence number of the next B record, since currentPID
 				// was already advanced past the last one.
-				this.marks.Add(new EventMark(this.currentPID, evType, p));
+				this.marks.Add(new EventMark(this.currentPID, markerNo, p));
 			}
 			// XX1 text declarations are used only when no XL1 header exists, so files that carry
 			// both are not read twice.
@@ -623,26 +623,26 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 				int mm = int.Parse(line.Substring(3, 2));
 				int ss = int.Parse(line.Substring(5, 2));
 				DateTime dt = new DateTime(this.currentDate.Year, this.currentDate.Month, this.currentDate.Day, hh, mm, ss, DateTimeKind.Utc);
-				int secEvent = 0;
+				int goalNo = 0;
 				// A non-numeric event number leaves it 0.
-				int.TryParse(line.Substring(10, 2), out secEvent);
+				int.TryParse(line.Substring(10, 2), out goalNo);
 				int idxComma = line.IndexOf(",", 12);
-				// The text after position 12 must contain a comma; it splits into the start part
-				// and the end part.
-				string declStartLine = line.Substring(12, idxComma - 12);
-				string declEndLine = line.Substring(idxComma + 1);
-				Position posStart = null;
+				// The text after position 12 must contain a comma; it splits into the declared goal
+				// and the declared altitude.
+				string declaredGoal = line.Substring(12, idxComma - 12);
+				string declaredAltitude = line.Substring(idxComma + 1);
+				Position declPosition = null;
 				// The start position is the last B record read, which is present only when points
 				// are loaded and one has come before this event.
 				if (this.points.ContainsKey(this.currentPID - 1))
 				{
-					posStart = this.points[this.currentPID - 1];
+					declPosition = this.points[this.currentPID - 1];
 				}
-				this.declarations.Add(new EventDeclaration(this.currentPID, dt, secEvent, declStartLine, declEndLine, analyzeSettings, posStart));
+				this.declarations.Add(new EventDeclaration(this.currentPID, dt, goalNo, declaredGoal, declaredAltitude, analyzeSettings, declPosition));
 			}
 			if (line.Substring(7, 3) == "XL1")
 			{
-				// Here are the declarations received via XL1 records, the posStart is generated from the last GPS position
+				// Here are the declarations received via XL1 records, the declPosition is generated from the last GPS position
 				if (this.extensionsEXL1Record == null)
 				{
 					throw new Exception("Cannot load IGC file. XL1 event without relevant header");
@@ -651,8 +651,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 				int mm = int.Parse(line.Substring(3, 2));
 				int ss = int.Parse(line.Substring(5, 2));
 				DateTime dt = new DateTime(this.currentDate.Year, this.currentDate.Month, this.currentDate.Day, hh, mm, ss, DateTimeKind.Utc);
-				int secEvent = 0;
-				int.TryParse(line.Substring(10, 2), out secEvent);
+				int goalNo = 0;
+				int.TryParse(line.Substring(10, 2), out goalNo);
 				double posLat = double.Parse(line.Substring(12, 2), NumberFormatInfo.InvariantInfo);
 				double minLat = double.Parse(line.Substring(14, 2), NumberFormatInfo.InvariantInfo);
 				double minLatDec = double.Parse(line.Substring(16, 3), NumberFormatInfo.InvariantInfo);
@@ -696,13 +696,13 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 				{
 					satellites = this.points[this.currentPID - 1].Satellites;
 				}
-				Position posStart = new Position(dt, posLat, posLon, pressAlt, gpsAlt, validity, satellites, this.currentDGPS);
+				Position declPosition = new Position(dt, posLat, posLon, pressAlt, gpsAlt, validity, satellites, this.currentDGPS);
 				// The declaration begins after the last XL1 extension field and is split at its
 				// first comma.
 				int idxCommaStart = line.IndexOf(",", this.declBeginEXL1);
-				string declStartLine = line.Substring(this.declBeginEXL1, idxCommaStart - this.declBeginEXL1);
-				string declEndLine = line.Substring(idxCommaStart + 1);
-				this.declarations.Add(new EventDeclaration(this.currentPID, dt, secEvent, declStartLine, declEndLine, analyzeSettings, posStart));
+				string declaredGoal = line.Substring(this.declBeginEXL1, idxCommaStart - this.declBeginEXL1);
+				string declaredAltitude = line.Substring(idxCommaStart + 1);
+				this.declarations.Add(new EventDeclaration(this.currentPID, dt, goalNo, declaredGoal, declaredAltitude, analyzeSettings, declPosition));
 			}
 		}
 	}
