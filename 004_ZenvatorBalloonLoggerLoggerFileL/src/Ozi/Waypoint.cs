@@ -69,17 +69,17 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Ozi
     /// <param name="line">Waypoint defined by OziMapper wpt file</param>
     public Waypoint(string line)
     {
-      string[] pole = line.Split(',');
+      string[] fields = line.Split(',');
       // The altitude is field 14, so a line needs at least 15 fields.
-      if (pole.Length < 15)
+      if (fields.Length < 15)
       {
         throw new System.Exception("Unknown waypoint, invalid number of elements");
       }
-      this.name = pole[1];
-      this.latitude = double.Parse(pole[2], NumberFormatInfo.InvariantInfo);
-      this.longitude = double.Parse(pole[3], NumberFormatInfo.InvariantInfo);
-      this.date = new OziDateTime(pole[4]);
-      this.altitude = (int) System.Math.Round(double.Parse(pole[14], NumberFormatInfo.InvariantInfo));
+      this.name = fields[1];
+      this.latitude = double.Parse(fields[2], NumberFormatInfo.InvariantInfo);
+      this.longitude = double.Parse(fields[3], NumberFormatInfo.InvariantInfo);
+      this.date = new OziDateTime(fields[4]);
+      this.altitude = (int) System.Math.Round(double.Parse(fields[14], NumberFormatInfo.InvariantInfo));
     }
 
     /// <summary>
