@@ -234,7 +234,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             Converter coordConv = new Converter(CoordSystem.CreateUtmWGS84());
 
             bool validLastPos = false;
-            CoordinatesNumericData lastZone = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
+            CoordinatesNumericData lastUtm = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
             DateTime lastTime = DateTime.Now;
             double lastSpeedKmh = 0;
             // Returns before any work, so later setting changes never recompute speed.
@@ -243,24 +243,24 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             foreach (int pid in points.Keys)
             {
                 double speed = 0;
-                CoordinatesNumericData z1 = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
+                CoordinatesNumericData currentUtm = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
                 Position p = points[pid];
                 if (p.Valid)
                 {
-                    z1 = coordConv.ConvertNumeric(p.Latitude, p.Longitude, p.Altitude, null);
+                    currentUtm = coordConv.ConvertNumeric(p.Latitude, p.Longitude, p.Altitude, null);
                 }
                 if (validLastPos && p.Valid)
                 {
                     // Across a UTM zone change the distance is meaningless, so the previous speed
                     // is reused.
-                    if (z1.Zone != lastZone.Zone)
+                    if (currentUtm.Zone != lastUtm.Zone)
                     {
                         speed = lastSpeedKmh;
                     }
                     else
                     {
-                        double dn = z1.Northing - lastZone.Northing;
-                        double de = z1.Easting - lastZone.Easting;
+                        double dn = currentUtm.Northing - lastUtm.Northing;
+                        double de = currentUtm.Easting - lastUtm.Easting;
                         double dm = Math.Sqrt((dn * dn) + (de * de));
                         double dt = (p.UTCTime - lastTime).TotalSeconds;
 
@@ -281,7 +281,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
                 lastTime = p.UTCTime;
                 validLastPos = p.Valid;
-                lastZone = z1;
+                lastUtm = currentUtm;
                 lastSpeedKmh = speed;
             }
 
