@@ -294,12 +294,12 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 Position p = points[pid];
                 speedQueue.Enqueue(p.GroundSpeed_kmh);
 
-                if (i >= 2f)
+                if (i >= 2)
                 {
                     pidQueue.Enqueue(pid);
                 }
 
-                if (i >= 4f)
+                if (i >= 4)
                 {
                     int wPid = pidQueue.Dequeue();
                     double avSpeed = speedQueue.Average();
