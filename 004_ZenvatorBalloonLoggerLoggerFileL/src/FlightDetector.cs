@@ -173,10 +173,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 // stays small.
                 PositionVario[] posArr = history.ToArray();
 
-                bool takeoffX = false;
+                bool takeoffCriteriaMet = false;
                 // Landing starts as possible, and any failed check below clears it. Before 30
                 // samples there is no landing position.
-                bool landingX = true;
+                bool landingCriteriaMet = true;
 
                 PositionVario takeoffPos = null;
                 PositionVario landingPos = null;
@@ -209,7 +209,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     // or all are above the climb threshold.
                     if (varioOk || speedOk)
                     {
-                        takeoffX = true;
+                        takeoffCriteriaMet = true;
                     }
 
                     // The event time is the start of the 5 s window, unless the altitude check
@@ -231,7 +231,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                         if (lastAlt - posArr[i].Altitude > takeOffAlt)
                         {
                             takeoffPos = posArr[i];
-                            takeoffX = true;
+                            takeoffCriteriaMet = true;
                             break;
                         }
                     }
@@ -260,7 +260,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     // passes with the default of 3 m.
                     if (max - min >= landingAlt)
                     {
-                        landingX = false;
+                        landingCriteriaMet = false;
                     }
                     else
                     {
@@ -292,7 +292,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     // vario limits.
                     if (speedOk == false || varioOk == false)
                     {
-                        landingX = false;
+                        landingCriteriaMet = false;
                     }
                     else
                     {
@@ -309,7 +309,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 //
                 // create takeoff and landing event
                 //
-                if (takeoffDetected && landingX)
+                if (takeoffDetected && landingCriteriaMet)
                 {
                     takeoffDetected = false;
                     FlightEvent flEvent = new FlightEvent(FlightEvent.FlightEventCode.Landing, landingPos);
@@ -325,7 +325,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                     }
                     eventList.Add(flEvent);
                 }
-                else if ((!takeoffDetected) && takeoffX && (!landingX))
+                else if ((!takeoffDetected) && takeoffCriteriaMet && (!landingCriteriaMet))
                 {
                     takeoffDetected = true;
                     FlightEvent flEvent = new FlightEvent(FlightEvent.FlightEventCode.Takeoff, takeoffPos);
