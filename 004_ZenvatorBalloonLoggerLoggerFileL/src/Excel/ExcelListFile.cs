@@ -178,10 +178,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
                 // A declaration without a position leaves its three position columns empty.
                 if (declaration.DeclPosition != null)
                 {
-                    string line11, line12;
-                    declaration.DeclPosition.ConvertCoordinate(conv, out line11, out line12);
-                    sheetDeclarations.Cells[iDeclarations, 7].Value = line11;
-                    sheetDeclarations.Cells[iDeclarations, 8].Value = line12;
+                    string line1, line2;
+                    declaration.DeclPosition.ConvertCoordinate(conv, out line1, out line2);
+                    sheetDeclarations.Cells[iDeclarations, 7].Value = line1;
+                    sheetDeclarations.Cells[iDeclarations, 8].Value = line2;
                     // The instrument error is looked up by logger ID from the settings, while
                     // GpxFile asks the track itself.
                     sheetDeclarations.Cells[iDeclarations, 9].Value = declaration.DeclPosition.GetAltitude(analyzeSettings.AltitudeMode, analyzeSettings.QNH, analyzeSettings.InstrError.GetInstrumentError(track.LoggerID), track.LoggerType);
