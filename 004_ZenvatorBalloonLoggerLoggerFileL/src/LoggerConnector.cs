@@ -95,14 +95,13 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         /// </summary>
         private void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            String inB = "";
-            inB = port.ReadExisting();
-            bool conv = false;
-            for (int i = 0; i < inB.Length; i++)
+            String received = port.ReadExisting();
+            bool closePort = false;
+            for (int i = 0; i < received.Length; i++)
             {
                 try
                 {
-                    conv |= parser.Parse(inB[i]);
+                    closePort |= parser.Parse(received[i]);
                 }
                 catch (NullReferenceException)
                 {
@@ -110,7 +109,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 }
             }
 
-            if (conv)
+            if (closePort)
             {
                 this.Close();
             }
