@@ -10,7 +10,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
     /// </summary>
     public class DeclarationFormat
     {
-        private int num;
+        private int digits;
 
         private string name;
 
@@ -24,10 +24,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             return list.ToArray();
         }
 
-        public DeclarationFormat(string name, int num)
+        public DeclarationFormat(string name, int digits)
         {
             this.name = name;
-            this.num = num;
+            this.digits = digits;
         }
 
         public override string ToString()
@@ -37,14 +37,14 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         public void WriteToConfigFile(StreamWriter writer)
         {
-            writer.WriteLine("decldigits={0}", num.ToString());
+            writer.WriteLine("decldigits={0}", digits.ToString());
         }
 
         public int Value
         {
             get
             {
-                return num;
+                return digits;
             }
         }
     }
