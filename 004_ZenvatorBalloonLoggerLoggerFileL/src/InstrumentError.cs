@@ -96,13 +96,13 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         public object Clone()
         {
-            InstrumentError ve = new InstrumentError();
-            ve.filename = filename;
+            InstrumentError clone = new InstrumentError();
+            clone.filename = filename;
             foreach (String key in iErr.Keys)
             {
-                ve.iErr.Add(key, iErr[key]);
+                clone.iErr.Add(key, iErr[key]);
             }
-            return ve;
+            return clone;
         }
     }
 }
