@@ -1,7 +1,7 @@
 namespace Zenvator.BalloonLogger.LoggerFileLib
 {
     /// <summary>
-    /// Empty class, not used by the code shown here.
+    /// Empty class; nothing uses it.
     /// </summary>
     internal class GpxFileCreator
     {
