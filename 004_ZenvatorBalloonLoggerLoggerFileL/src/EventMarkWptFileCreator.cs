@@ -90,8 +90,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         public void CreateAndSave(String filename)
         {
-            WptFile file = Create();
-            file.Save(filename);
+            Create().Save(filename);
         }
     }
 }

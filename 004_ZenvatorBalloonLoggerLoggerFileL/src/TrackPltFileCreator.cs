@@ -49,8 +49,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         public void CreateAndSave(String filename)
         {
-            PltFile file = Create();
-            file.Save(filename);
+            Create().Save(filename);
         }
     }
 }

@@ -72,8 +72,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.GPX
                     double alt = Math.Round(mark.Position.GetAltitude(gpsAlt, track.AnalyzeSettings.QNH, track.GetInstrumentError(), track.LoggerType));
                     writer.WriteElementString("ele", alt.ToString());
                     writer.WriteElementString("fix", mark.Position.Valid ? "3d" : "none");
-                    string name = "Mark " + mark.MarkerNo;
-                    writer.WriteElementString("name", name);
+                    writer.WriteElementString("name", "Mark " + mark.MarkerNo);
                     writer.WriteElementString("desc", "Dropped " + mark.LocalTime.ToString("G"));
                     // The "s" pattern gives yyyy-MM-ddTHH:mm:ss; the added "Z" marks the time as
                     // UTC, as GPX expects.
