@@ -99,12 +99,12 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Text
                         string zone = "";
                         // The zone is taken as the text before the first space of Coord1, so a
                         // Coord1 without a space stops the whole export.
-                        int pos2 = pos.Coord1.IndexOf(' ');
-                        if (pos2 < 0)
+                        int spaceIndex = pos.Coord1.IndexOf(' ');
+                        if (spaceIndex < 0)
                         {
                             throw new Exception("Cannot parse coordinate");
                         }
-                        zone = pos.Coord1.Substring(0, pos2);
+                        zone = pos.Coord1.Substring(0, spaceIndex);
                         // Takes the last six characters of Coord1 as the easting; a Coord1 shorter
                         // than six characters throws.
                         string x = pos.Coord1.Substring(pos.Coord1.Length - 6);
