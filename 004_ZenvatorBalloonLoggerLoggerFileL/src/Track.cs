@@ -34,7 +34,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         protected StringBuilder logbook;
 
         protected List<EventMark> marks;                        // Markers into track points
-        protected List<EventDeclaration> definitions;           // Landing declaration sections 
+        protected List<EventDeclaration> declarations;           // Landing declaration sections 
         protected List<FlightDetector.FlightEvent> flightEvents;
         protected Dictionary<int, Position> points;
         protected AnalyzeSettings analyzeSettings;
@@ -47,7 +47,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         public Track()
         {
             marks = new List<EventMark>();
-            definitions = new List<EventDeclaration>();
+            declarations = new List<EventDeclaration>();
             points = new Dictionary<int, Position>();
             flightEvents = null;
             logbook = new StringBuilder();
@@ -123,7 +123,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 p.Convert(analyzeSettings, coordConv, loggerId, loggerType);
             }
 
-            foreach (EventDeclaration ed in definitions)
+            foreach (EventDeclaration ed in declarations)
             {
                 ed.Convert(analyzeSettings);
                 // A declaration read before any point, or without points loaded, has no position.
@@ -188,7 +188,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
         public List<EventMark> Marks { get { return this.marks; } }
 
-        public List<EventDeclaration> Declarations { get { return this.definitions; } }
+        public List<EventDeclaration> Declarations { get { return this.declarations; } }
 
         public int PilotID { get { return pilotId; } }
 
@@ -234,7 +234,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             Converter coordConv = new Converter(CoordSystem.CreateUtmWGS84());
 
             bool validLastPos = false;
-            CoordinatesNumericData lastZone = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
+            CoordinatesNumericData lastUtm = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
             DateTime lastTime = DateTime.Now;
             double lastSpeedKmh = 0;
             // Returns before any work, so later setting changes never recompute speed.
@@ -243,24 +243,24 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             foreach (int pid in points.Keys)
             {
                 double speed = 0;
-                CoordinatesNumericData z1 = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
+                CoordinatesNumericData currentUtm = new CoordinatesNumericData() { NumericZone = 0, Sign = "", Zone = "", Easting = 0, Northing = 0 };
                 Position p = points[pid];
                 if (p.Valid)
                 {
-                    z1 = coordConv.ConvertNumeric(p.Latitude, p.Longitude, p.Altitude, null);
+                    currentUtm = coordConv.ConvertNumeric(p.Latitude, p.Longitude, p.Altitude, null);
                 }
                 if (validLastPos && p.Valid)
                 {
                     // Across a UTM zone change the distance is meaningless, so the previous speed
                     // is reused.
-                    if (z1.Zone != lastZone.Zone)
+                    if (currentUtm.Zone != lastUtm.Zone)
                     {
                         speed = lastSpeedKmh;
                     }
                     else
                     {
-                        double dn = z1.Northing - lastZone.Northing;
-                        double de = z1.Easting - lastZone.Easting;
+                        double dn = currentUtm.Northing - lastUtm.Northing;
+                        double de = currentUtm.Easting - lastUtm.Easting;
                         double dm = Math.Sqrt((dn * dn) + (de * de));
                         double dt = (p.UTCTime - lastTime).TotalSeconds;
 
@@ -281,7 +281,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
                 lastTime = p.UTCTime;
                 validLastPos = p.Valid;
-                lastZone = z1;
+                lastUtm = currentUtm;
                 lastSpeedKmh = speed;
             }
 
@@ -294,12 +294,12 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 Position p = points[pid];
                 speedQueue.Enqueue(p.GroundSpeed_kmh);
 
-                if (i >= 2f)
+                if (i >= 2)
                 {
                     pidQueue.Enqueue(pid);
                 }
 
-                if (i >= 4f)
+                if (i >= 4)
                 {
                     int wPid = pidQueue.Dequeue();
                     double avSpeed = speedQueue.Average();
