@@ -26,7 +26,7 @@ namespace RepWPF
         /// Culture group separator, stripped from typed goal points before parsing so a value shown
         /// as "12,345" in the current culture parses back to 12345.
         /// </summary>
-        private readonly string comma =
+        private readonly string groupSeparator =
             CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace RepWPF
             // Removes the culture separator plus literal commas and dots, so "12,345" and "12.345"
             // both become 12345; a decimal part is therefore not kept but merged into the whole
             // number.
-            string pointsTextBoxValue = StatedGoalPanel.textBoxGoalPoints.Text.Replace(comma, "").Replace(",", "").Replace(".", "");
+            string pointsTextBoxValue = StatedGoalPanel.textBoxGoalPoints.Text.Replace(groupSeparator, "").Replace(",", "").Replace(".", "");
             // Nothing is rated without a number, nor with the goal date cleared from its picker.
             if (int.TryParse(pointsTextBoxValue, out pointsValue) && StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.HasValue)
             {
@@ -199,7 +199,7 @@ namespace RepWPF
         {
             string validText = "0123456789,";
             TextBox tb = sender as TextBox;
-            string text = tb.Text.Replace(comma, "").Replace(",", "").Replace(".", "");
+            string text = tb.Text.Replace(groupSeparator, "").Replace(",", "").Replace(".", "");
             int newValue = 0;
 
             //Only allow numbers, no empty value
