@@ -164,16 +164,16 @@ namespace RepWPF
                var goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value;
                 DateTime date2 = goalDate.Date;
                 DateTime date1 = DateTime.Now.Date;
-                int lastReptaPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
+                int lastRepPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
                 int averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
 
                 // Days uses whole dates, so a goal date in the past gives a negative count and
                 // projects below today's points.
                 TimeSpan diff = (date2 - date1);
 
-                int reptaPointsProjected = lastReptaPoints + ((averagePoints * diff.Days));
+                int repPointsProjected = lastRepPoints + ((averagePoints * diff.Days));
 
-                int differentialFromTarget = reptaPointsProjected - pointsValue;
+                int differentialFromTarget = repPointsProjected - pointsValue;
 
                 // A margin of exactly 1000 rates "Good".
                 if (differentialFromTarget > 1000)
@@ -543,8 +543,8 @@ namespace RepWPF
                     int pointsToOvertake;
                     TimeSpan diff;
                     int averagePoints = 0;
-                    int lastRhipPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
-                    pointsToOvertake = sender.LeaderPoints - lastRhipPoints;
+                    int lastRepPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
+                    pointsToOvertake = sender.LeaderPoints - lastRepPoints;
                     diff = DateTime.Now - leaderdate;
                     daysToOvertake = 0;
                     int leaderDailyAvg=0;
