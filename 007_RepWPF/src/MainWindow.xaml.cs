@@ -162,14 +162,14 @@ namespace RepWPF
             if (int.TryParse(pointsTextBoxValue, out pointsValue) && StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.HasValue)
             {
                var goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value;
-                DateTime date2 = goalDate.Date;
-                DateTime date1 = DateTime.Now.Date;
+                DateTime goalDay = goalDate.Date;
+                DateTime today = DateTime.Now.Date;
                 int lastRepPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
                 int averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
 
                 // Days uses whole dates, so a goal date in the past gives a negative count and
                 // projects below today's points.
-                TimeSpan diff = (date2 - date1);
+                TimeSpan diff = (goalDay - today);
 
                 int repPointsProjected = lastRepPoints + ((averagePoints * diff.Days));
 
