@@ -554,14 +554,14 @@ namespace RepWPF
                     {
                        // Example: 1,000 points gained over 10 days gives a leader rate of 100 a
                        // day, rounded up.
-                       leaderDailyAvg = (int)(Math.Ceiling((Double)(sender.LeaderPoints - leaderpoints) / diff.TotalDays));
+                       leaderDailyAvg = (int)(Math.Ceiling((sender.LeaderPoints - leaderpoints) / diff.TotalDays));
                        averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
                        sameRate = (averagePoints == leaderDailyAvg);
                        // Example: 5,000 points behind, gaining 150 a day against 100 gives 100
                        // days. A zero rate difference divides by zero in double, and casting that
                        // infinity to int gives no usable day count, so the same-rate message
                        // depends on sameRate instead.
-                       daysToOvertake = (int)(Math.Ceiling((Double)pointsToOvertake / (Double)(averagePoints - leaderDailyAvg)));
+                       daysToOvertake = (int)(Math.Ceiling((Double)pointsToOvertake / (averagePoints - leaderDailyAvg)));
                     }
                     
                     // Zero or negative days means the user is not gaining, so one of the two
