@@ -158,10 +158,8 @@ namespace RepWPF
             m_dateFrom = dateFrom;
 
             //Get the reputation items based on category and if they fall between the dates. (Get the timerange + 1 day to make it inclusive [otherwise we won't get data from todays scrape/today])
-            List<RepItem> retList = null;
             // Result keeps the order of repItems; nothing here sorts it.
-            retList = repItems.Where(item => item.Category == category && (item.TimeScraped.Between( dateFrom, dateTo,true))).ToList<RepItem>();
-            return retList;
+            return repItems.Where(item => item.Category == category && (item.TimeScraped.Between( dateFrom, dateTo,true))).ToList<RepItem>();
         }
 
 
@@ -229,8 +227,7 @@ namespace RepWPF
         /// <param name="value"></param>
         private void SetStyleProperty(Style style, DependencyProperty property, object value)
         {
-            Setter styleSetter = new Setter(property, value);
-            style.Setters.Add(styleSetter);
+            style.Setters.Add(new Setter(property, value));
         }
 
 
@@ -417,8 +414,7 @@ namespace RepWPF
 
                     dataSeries.Add(item.GetPieDataPoint());
                    
-                    Style DataPointStyle = MakePieSliceStyle(item.Category);
-                    PieChartObj.Palette.Add(DataPointStyle);                   
+                    PieChartObj.Palette.Add(MakePieSliceStyle(item.Category));                   
                 }
 
                 this.PieChartObj.DataSeries = dataSeries;
