@@ -172,17 +172,17 @@ namespace RepWPF
         {
           
 
-            int temp = (int)Math.Ceiling(((double)maxY / 1000));
-            if (temp > 100) //If higher than 100k
+            int thousands = (int)Math.Ceiling(((double)maxY / 1000));
+            if (thousands > 100) //If higher than 100k
             {
-                temp = temp + (50 - temp % 50);
+                thousands = thousands + (50 - thousands % 50);
             }
-            else if (temp > 10) //If higher than 10k
+            else if (thousands > 10) //If higher than 10k
             {
-                temp = temp + (5 - temp % 5);
+                thousands = thousands + (5 - thousands % 5);
             } 
             
-            maxY = 1000 * temp;
+            maxY = 1000 * thousands;
             return maxY;
         }
 
@@ -241,7 +241,7 @@ namespace RepWPF
             {
 
                 LineSeries ls = new LineSeries();
-                List<RepItem> DataLine = new List<RepItem>();
+                List<RepItem> trendItems = new List<RepItem>();
 
                 int len = data.Count;
                 double[] yVals = new double[len];
@@ -257,7 +257,7 @@ namespace RepWPF
                 for (int i = 0; i < len; i++)
                 {
                     // Clones keep the originals untouched; only the fitted field is overwritten.
-                    DataLine.Add(data[i].Clone());
+                    trendItems.Add(data[i].Clone());
                     double yHat = a + b * i;
                   
 
@@ -265,15 +265,15 @@ namespace RepWPF
                     // choice below.
                     if (TitlePrefix == "Accumulated By Day")
                     {
-                        DataLine[i].ChangeValue = Convert.ToInt32(yHat);
+                        trendItems[i].ChangeValue = Convert.ToInt32(yHat);
                     }
                     else
                     {
-                        DataLine[i].Value = Convert.ToInt32(yHat);
+                        trendItems[i].Value = Convert.ToInt32(yHat);
                     }
                 }
-                // Reads DataLine[0], so an empty data list throws here.
-                this.MakeDataLine(DataLine, DataLine[0].Category.ToString(), "TimeScraped", TitlePrefix == "Accumulated By Day" ? "ChangeValue" : "Value", Globals.CategoryColors[DataLine[0].Category]);
+                // Reads trendItems[0], so an empty data list throws here.
+                this.MakeDataLine(trendItems, trendItems[0].Category.ToString(), "TimeScraped", TitlePrefix == "Accumulated By Day" ? "ChangeValue" : "Value", Globals.CategoryColors[trendItems[0].Category]);
            
             }
         }
