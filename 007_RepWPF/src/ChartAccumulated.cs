@@ -28,41 +28,41 @@ namespace RepWPF
 
                 // Set only from the first item, so each later change is measured against that
                 // first value, not the prior item.
-                int previousValue = 0;
+                int firstValue = 0;
                
                 //Generate accumulated data.
-                List<RepItem> previousList = new List<RepItem>();
+                List<RepItem> accumulatedList = new List<RepItem>();
                 for(int i = 0; i < list.Count; i++)
                 {
                     int changeValue = 0;
-                    RepItem q = list[i];
+                    RepItem item = list[i];
                     
                     //Calculate changes
                     if (i > 0)
                     {
-                        changeValue = q.Value - previousValue;
-                        this.m_highestValue = Math.Max(this.m_highestValue, q.Value - previousValue);
+                        changeValue = item.Value - firstValue;
+                        this.m_highestValue = Math.Max(this.m_highestValue, item.Value - firstValue);
                     }
                     else
                     {
-                        previousValue = q.Value;
+                        firstValue = item.Value;
                     }
                 
                     //Save cloned RepItem with changed value.
-                    RepItem workRepItem = q.Clone();
+                    RepItem workRepItem = item.Clone();
                     // The first item always gets 0; example: values 100, 130, 150 give 0, 30, 50.
                     workRepItem.Value = changeValue;
-                    previousList.Add(workRepItem);
+                    accumulatedList.Add(workRepItem);
                 }
                 
                 if (this.ShowTrendLine)
                 {
                     //Calculates trend line and sets chart properties.
-                    CalculateTrendLine(previousList, categories.Count);
+                    CalculateTrendLine(accumulatedList, categories.Count);
                 }
                 else
                 {
-                    MakeDataLine(previousList, category.ToString(), "TimeScraped", "Value", Globals.CategoryColors[category]);
+                    MakeDataLine(accumulatedList, category.ToString(), "TimeScraped", "Value", Globals.CategoryColors[category]);
                 }
             }
             
