@@ -15,16 +15,12 @@ namespace RepWPF
         /// </summary>
         public static DataPoint<DateTime, int> GetValueDataPoint(this RepItem item)
         {
-            DataPoint<DateTime, int> point = new DataPoint<DateTime, int>(item.TimeScraped, item.Value);
-
-            return point;
+            return new DataPoint<DateTime, int>(item.TimeScraped, item.Value);
         }
 
         public static DataPoint<DateTime, int> GetChangeValueDataPoint(this RepItem item)
         {
-            DataPoint<DateTime, int> point = new DataPoint<DateTime, int>(item.TimeScraped, item.ChangeValue);
-
-            return point;
+            return new DataPoint<DateTime, int>(item.TimeScraped, item.ChangeValue);
         }
 
         /// <summary>
@@ -32,9 +28,7 @@ namespace RepWPF
         /// </summary>
         public static DataPoint<RepCategory, int> GetPieDataPoint(this RepItem item)
         {
-            DataPoint<RepCategory, int> point = new DataPoint<RepCategory, int>(item.Category, item.Value);
-
-            return point;
+            return new DataPoint<RepCategory, int>(item.Category, item.Value);
         }
     }
 }
