@@ -176,8 +176,7 @@ namespace RepWPF
 
         private void MakeExpense(string name, decimal value)
         {
-            var d = new DBSeriesDataItem(name, value);
-            this.Add(d);
+            this.Add(new DBSeriesDataItem(name, value));
         }
 
         public decimal GetMaxValue()
@@ -193,27 +192,20 @@ namespace RepWPF
     {
         public RepChartCollection()
         {
-            var c1 = new ChartDailyChanges("Accumulated By Day");
-            var c2 = new ChartCurrentTrack("Current Track");
-            var c3 = new ChartOverall("Overall Breakdown");
-            var c4 = new ChartAccumulated("Accumulated Since");
-
-            Add(c1);
-            Add(c2);
-            Add(c3);
-            Add(c4);
+            Add(new ChartDailyChanges("Accumulated By Day"));
+            Add(new ChartCurrentTrack("Current Track"));
+            Add(new ChartOverall("Overall Breakdown"));
+            Add(new ChartAccumulated("Accumulated Since"));
         }
 
         public RepChart2 GetChartByName(ChartNames name)
         {
-            var ch = this.Where(item => item.ChartObj.Name == name.ToString()).FirstOrDefault();
-            return ch;
+            return this.Where(item => item.ChartObj.Name == name.ToString()).FirstOrDefault();
         }
 
         public RepChart2 GetChartByTitle(string title)
         {
-            var ch = this.Where(item => item.TitlePrefix == title).FirstOrDefault();
-            return ch;
+            return this.Where(item => item.TitlePrefix == title).FirstOrDefault();
         }
 
         public void ShowChart(string name)
