@@ -44,8 +44,7 @@ namespace RepWPF
             {
                 for (int ii = 1; ii < args.Length; ii++)
                 {
-                    string arg = args[ii];
-                    switch (arg.ToLower())
+                    switch (args[ii].ToLower())
                     {
                         case "db1":   // use original _points_earned field to update/retrieve points (vs. generating on-the-fly)
                         case "/db1":
@@ -161,15 +160,14 @@ namespace RepWPF
             // Nothing is rated without a number, nor with the goal date cleared from its picker.
             if (int.TryParse(pointsTextBoxValue, out pointsValue) && StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.HasValue)
             {
-               var goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value;
-                DateTime goalDay = goalDate.Date;
+                DateTime goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value.Date;
                 DateTime today = DateTime.Now.Date;
                 int lastRepPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
                 int averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
 
                 // Days uses whole dates, so a goal date in the past gives a negative count and
                 // projects below today's points.
-                TimeSpan diff = (goalDay - today);
+                TimeSpan diff = (goalDate - today);
 
                 int repPointsProjected = lastRepPoints + ((averagePoints * diff.Days));
 
@@ -519,14 +517,12 @@ namespace RepWPF
                 }
                 else
                 {
-                    DateTime now;
                     //if new leader >> update settings and start calculating days needed from this date
                     //if old leader >> continue calculating leader projected points based on date stored in settings
 
                     if (newLeader)
                     {
-                       now = DateTime.Now;
-                       leaderdate = now.Date;
+                       leaderdate = DateTime.Now.Date;
                         leaderpoints = sender.LeaderPoints;
 
                         //update app settings
