@@ -55,18 +55,17 @@ namespace RepWPF
        {
            get
            {
-               var xml = new XElement("SeriesData");
-               return xml;
+               return new XElement("SeriesData");
            }
            set
            {
                if (value != null)
                {
-                   string temp = ExtendedXElement.GetValue(value, "Value", "");
-                   if (!string.IsNullOrEmpty(temp))
+                   string valueText = ExtendedXElement.GetValue(value, "Value", "");
+                   if (!string.IsNullOrEmpty(valueText))
                    {
                        decimal output;
-                       if (decimal.TryParse(temp, out output))
+                       if (decimal.TryParse(valueText, out output))
                            this.Value = output;
                    }
 
