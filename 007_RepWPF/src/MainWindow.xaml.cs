@@ -26,7 +26,7 @@ namespace RepWPF
         /// Culture group separator, stripped from typed goal points before parsing so a value shown
         /// as "12,345" in the current culture parses back to 12345.
         /// </summary>
-        private readonly string comma =
+        private readonly string groupSeparator =
             CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;
 
         /// <summary>
@@ -44,8 +44,7 @@ namespace RepWPF
             {
                 for (int ii = 1; ii < args.Length; ii++)
                 {
-                    string arg = args[ii];
-                    switch (arg.ToLower())
+                    switch (args[ii].ToLower())
                     {
                         case "db1":   // use original _points_earned field to update/retrieve points (vs. generating on-the-fly)
                         case "/db1":
@@ -157,23 +156,22 @@ namespace RepWPF
             // Removes the culture separator plus literal commas and dots, so "12,345" and "12.345"
             // both become 12345; a decimal part is therefore not kept but merged into the whole
             // number.
-            string pointsTextBoxValue = StatedGoalPanel.textBoxGoalPoints.Text.Replace(comma, "").Replace(",", "").Replace(".", "");
+            string pointsTextBoxValue = StatedGoalPanel.textBoxGoalPoints.Text.Replace(groupSeparator, "").Replace(",", "").Replace(".", "");
             // Nothing is rated without a number, nor with the goal date cleared from its picker.
             if (int.TryParse(pointsTextBoxValue, out pointsValue) && StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.HasValue)
             {
-               var goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value;
-                DateTime date2 = goalDate.Date;
-                DateTime date1 = DateTime.Now.Date;
-                int lastReptaPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
+                DateTime goalDate = StatedGoalPanel.dateTimePickerGoalDate.SelectedDate.Value.Date;
+                DateTime today = DateTime.Now.Date;
+                int lastRepPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
                 int averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
 
                 // Days uses whole dates, so a goal date in the past gives a negative count and
                 // projects below today's points.
-                TimeSpan diff = (date2 - date1);
+                TimeSpan diff = (goalDate - today);
 
-                int reptaPointsProjected = lastReptaPoints + ((averagePoints * diff.Days));
+                int repPointsProjected = lastRepPoints + ((averagePoints * diff.Days));
 
-                int differentialFromTarget = reptaPointsProjected - pointsValue;
+                int differentialFromTarget = repPointsProjected - pointsValue;
 
                 // A margin of exactly 1000 rates "Good".
                 if (differentialFromTarget > 1000)
@@ -199,7 +197,7 @@ namespace RepWPF
         {
             string validText = "0123456789,";
             TextBox tb = sender as TextBox;
-            string text = tb.Text.Replace(comma, "").Replace(",", "").Replace(".", "");
+            string text = tb.Text.Replace(groupSeparator, "").Replace(",", "").Replace(".", "");
             int newValue = 0;
 
             //Only allow numbers, no empty value
@@ -519,14 +517,12 @@ namespace RepWPF
                 }
                 else
                 {
-                    DateTime now;
                     //if new leader >> update settings and start calculating days needed from this date
                     //if old leader >> continue calculating leader projected points based on date stored in settings
 
                     if (newLeader)
                     {
-                       now = DateTime.Now;
-                       leaderdate = now.Date;
+                       leaderdate = DateTime.Now.Date;
                         leaderpoints = sender.LeaderPoints;
 
                         //update app settings
@@ -543,8 +539,8 @@ namespace RepWPF
                     int pointsToOvertake;
                     TimeSpan diff;
                     int averagePoints = 0;
-                    int lastRhipPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
-                    pointsToOvertake = sender.LeaderPoints - lastRhipPoints;
+                    int lastRepPoints = WpfGlobals.Scraper.Reputations.GetLatestPointValue(RepCategory.Total);
+                    pointsToOvertake = sender.LeaderPoints - lastRepPoints;
                     diff = DateTime.Now - leaderdate;
                     daysToOvertake = 0;
                     int leaderDailyAvg=0;
@@ -554,14 +550,14 @@ namespace RepWPF
                     {
                        // Example: 1,000 points gained over 10 days gives a leader rate of 100 a
                        // day, rounded up.
-                       leaderDailyAvg = (int)(Math.Ceiling((Double)(sender.LeaderPoints - leaderpoints) / diff.TotalDays));
+                       leaderDailyAvg = (int)(Math.Ceiling((sender.LeaderPoints - leaderpoints) / diff.TotalDays));
                        averagePoints = WpfGlobals.Scraper.Reputations.GetDailyAverage(RepCategory.Total);
                        sameRate = (averagePoints == leaderDailyAvg);
                        // Example: 5,000 points behind, gaining 150 a day against 100 gives 100
                        // days. A zero rate difference divides by zero in double, and casting that
                        // infinity to int gives no usable day count, so the same-rate message
                        // depends on sameRate instead.
-                       daysToOvertake = (int)(Math.Ceiling((Double)pointsToOvertake / (Double)(averagePoints - leaderDailyAvg)));
+                       daysToOvertake = (int)(Math.Ceiling((Double)pointsToOvertake / (averagePoints - leaderDailyAvg)));
                     }
                     
                     // Zero or negative days means the user is not gaining, so one of the two
