@@ -220,23 +220,23 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             var enumSettings = settings.EnumSettings;
             var rangeSettings = settings.RangeSettings;
 
-            foreach (var keyAndName in probeSettings.Items)
+            foreach (var probeSetting in probeSettings.Items)
             {
-                if (keyAndName is BooleanSetting)
+                if (probeSetting is BooleanSetting)
                 {
                     // First throws when the device has no setting with this key, so only settings
                     // read from the same sensor should be passed in.
-                    booleanSettings.First(x => x.Key == keyAndName.Key).Value = ((BooleanSetting)keyAndName).Value;
+                    booleanSettings.First(x => x.Key == probeSetting.Key).Value = ((BooleanSetting)probeSetting).Value;
                 }
-                else if (keyAndName is EnumSetting)
+                else if (probeSetting is EnumSetting)
                 {
-                    var setting = enumSettings.First(x => x.Key == keyAndName.Key);
-                    var newValue = setting.Entries.First(x => x.Key == ((EnumSetting)keyAndName)?.Value);
+                    var setting = enumSettings.First(x => x.Key == probeSetting.Key);
+                    var newValue = setting.Entries.First(x => x.Key == ((EnumSetting)probeSetting)?.Value);
                     setting.Value = newValue;
                 }
-                else if (keyAndName is RangeSetting)
+                else if (probeSetting is RangeSetting)
                 {
-                    rangeSettings.First(x => x.Key == keyAndName.Key).Value = (double)((RangeSetting)keyAndName).Value;
+                    rangeSettings.First(x => x.Key == probeSetting.Key).Value = (double)((RangeSetting)probeSetting).Value;
                 }
             }
             // The modified settings are written back as a whole object; assigning it is what sends
@@ -352,7 +352,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
                     {
                         idVector.Add(new KeyValuePair<string, string>(selectedMeasurement.SessionId, selectedMeasurement.MeasurementId));
                     }
-                    var milestones = new List<X2Sdk.Models.Measurement>();
+                    var fetchedMeasurements = new List<X2Sdk.Models.Measurement>();
                     var j = 1;
                     // Progress runs over two passes, one for the fetch and one for the insert, so
                     // the total counts the selected measurements twice and the existing ones once.
@@ -369,7 +369,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
                             BackgroundWorker.ReportProgress((int)Math.Round(percent));
                             var measurement = buConnectionHandler.ConnectedBu.ReadMeasurement(pair.Key, pair.Value);
 
-                            milestones.Add(measurement);
+                            fetchedMeasurements.Add(measurement);
                         }
                         catch (Exception)
                         {
@@ -382,12 +382,12 @@ namespace Seldanor.View.Domain.InstrumentCommunication
 
                     // Icons and panel layouts are fetched for each sensor before parsing and
                     // inserting, so the session has them when the measurements are shown.
-                    foreach (var sdkMeasurement in milestones)
+                    foreach (var sdkMeasurement in fetchedMeasurements)
                     {
                         UpdateIconAndPanelForMeasurement(sdkMeasurement);
                     }
 
-                    var allMeasurements = new List<IMeasurement>(milestones
+                    var allMeasurements = new List<IMeasurement>(fetchedMeasurements
                         .ConvertAll(MeasurementParserSdk.ParseMeasurementFromBaseUnit)
                         .Where(x => x.Type != MeasurementType.Empty).ToList());
                     // Select latest measurement data
@@ -720,14 +720,14 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             }
             else
             {
-                var state = "Undefined error";
+                var message = "Undefined error";
                 switch (instrumentFailureArgs.Failure)
                 {
                     case Failure.ConnectionFailUnknownReason:
-                        state = Strings.X2Controller_base_unit_connect_fail;
+                        message = Strings.X2Controller_base_unit_connect_fail;
                         break;
                 }
-                NotifyLocalErrorOccurred(instrumentFailureArgs.Exception, state);
+                NotifyLocalErrorOccurred(instrumentFailureArgs.Exception, message);
             }
         }
 
@@ -971,13 +971,13 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             {
                 return;
             }
-            var args = new DoseBarInfo(surveyScale.Peak, surveyScale.Level, surveyScale.Saturated);
+            var doseBar = new DoseBarInfo(surveyScale.Peak, surveyScale.Level, surveyScale.Saturated);
 
             if (DoseBarChanged != null)
             {
                 // Handlers are posted asynchronously to the dispatcher, so they see the scale
                 // values captured here rather than live sensor state.
-                myDispatcher.BeginInvoke(DoseBarChanged, new DoseBarChangedArgs(args));
+                myDispatcher.BeginInvoke(DoseBarChanged, new DoseBarChangedArgs(doseBar));
             }
         }
 
