@@ -231,8 +231,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
                 else if (probeSetting is EnumSetting)
                 {
                     var setting = enumSettings.First(x => x.Key == probeSetting.Key);
-                    var newValue = setting.Entries.First(x => x.Key == ((EnumSetting)probeSetting)?.Value);
-                    setting.Value = newValue;
+                    setting.Value = setting.Entries.First(x => x.Key == ((EnumSetting)probeSetting)?.Value);
                 }
                 else if (probeSetting is RangeSetting)
                 {
@@ -510,8 +509,7 @@ namespace Seldanor.View.Domain.InstrumentCommunication
             // This converts the callback's raw counts to a percentage, so 512 of 2048 gives 25. If
             // maxProgress is 0, the float division yields NaN or infinity and the cast result is
             // undefined.
-            var val = (int)(100f * ((float)currentProgress / (float)maxProgress));
-            BackgroundWorker.ReportProgress(val);
+            BackgroundWorker.ReportProgress((int)(100f * ((float)currentProgress / maxProgress)));
         }
         public UpdateCheck UpdatePossible()
         {
