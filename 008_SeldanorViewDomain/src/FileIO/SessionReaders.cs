@@ -90,7 +90,7 @@ namespace Seldanor.View.Domain.FileIO
 							DateTime sessionStartTime = DateTime.Now;
 							List<MeasurementValue> scaledValues = new List<MeasurementValue>();
 							List<MeasurementValue> unscaledValues = new List<MeasurementValue>();
-							List<Waveform> xSeries = new List<Waveform>();
+							List<Waveform> waveforms = new List<Waveform>();
 							List<KeyValuePair<string, string>> settings = new List<KeyValuePair<string, string>>();
 							Metadata metadata = new Metadata();
 							Metadata debugMetadata = new Metadata();
@@ -149,8 +149,8 @@ namespace Seldanor.View.Domain.FileIO
 												// gives seconds per sample. Example: sampleRate 10
 												// in the non-R1 branch gives factor 1000/40 = 25, so
 												// byte 8 (sample 2) maps to x = 200 ms.
-												float sec_to_ms_factor = sampleRate * 4;
-												float sec_to_hz_factor = (Session.R1MeasurementParser.IsR1Rate(key) ? 1 : 1000);
+												float bytesPerSecond = sampleRate * 4;
+												float timeUnitsPerSecond = (Session.R1MeasurementParser.IsR1Rate(key) ? 1 : 1000);
 
 												//pixel-by-pixel algorithm: let's have one "Sample" per point
 												float startOffset = timeInfo?.StartOffset ?? 0f;
@@ -170,12 +170,12 @@ namespace Seldanor.View.Domain.FileIO
 													}
 												}
 
-												float factor = sec_to_hz_factor / sec_to_ms_factor;
+												float factor = timeUnitsPerSecond / bytesPerSecond;
 												for (int i = 0; i + 4 <= data.Length; i += 4)
 												{
-													int irf = i / 4;
-													xSamples[irf] = factor * i - startOffset;
-													ySamples[irf] = BitConverter.ToSingle(data, i);
+													int sampleIndex = i / 4;
+													xSamples[sampleIndex] = factor * i - startOffset;
+													ySamples[sampleIndex] = BitConverter.ToSingle(data, i);
 												}
 
 												int digits = 0;
@@ -186,7 +186,7 @@ namespace Seldanor.View.Domain.FileIO
 													digits = int.Parse(item["ScaledValue"]["Value"].Attributes["digits"].InnerText);
 												}
 
-												xSeries.Add(new Waveform(unit, key, name, sampleRate, xSamples, ySamples, digits, timeOrigin, timeInfo));
+												waveforms.Add(new Waveform(unit, key, name, sampleRate, xSamples, ySamples, digits, timeOrigin, timeInfo));
 											}
 										}
 									}
@@ -230,23 +230,23 @@ namespace Seldanor.View.Domain.FileIO
 							{
 								// An R1 measurement records the sample count of its first
 								// waveform, or 0 when it has none.
-								uint xVal = 0;
-								var firstWave = xSeries.FirstOrDefault()?.XSamples;
+								uint sampleCount = 0;
+								var firstWave = waveforms.FirstOrDefault()?.XSamples;
 								if (firstWave != null)
 								{
-									xVal = (uint)firstWave.Length;
+									sampleCount = (uint)firstWave.Length;
 								}
 
 								measurement = new R1Measurement(id, int.Parse(sessionIndexString), type, dateTime, probeKey,
 									probeName, new MeasurementContext(sessionId, sessionIndexString, sessionStartTime),
-									scaledValues, unscaledValues, xSeries, metadata, settings, debugMetadata,
-									new KeyValuePair<string, string>(errorKey, errorValue), tagged, comment, xVal);
+									scaledValues, unscaledValues, waveforms, metadata, settings, debugMetadata,
+									new KeyValuePair<string, string>(errorKey, errorValue), tagged, comment, sampleCount);
 							} 
 							else
 							{
 								measurement = new X2Measurement(id, int.Parse(sessionIndexString), type, dateTime, probeKey,
 									probeName, new MeasurementContext(sessionId, sessionIndexString, sessionStartTime),
-									scaledValues, unscaledValues, xSeries, metadata, settings, debugMetadata,
+									scaledValues, unscaledValues, waveforms, metadata, settings, debugMetadata,
 									new KeyValuePair<string, string>(errorKey, errorValue), tagged, comment);
 							}
 
