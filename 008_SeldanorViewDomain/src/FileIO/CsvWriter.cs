@@ -76,8 +76,7 @@ namespace Seldanor.View.Domain.FileIO
             
 				foreach (var measurementMetaData in measurement.Metadata.Data)
 				{
-					List<Metadata> metadataData = new List<Metadata>(measurementMetaData.Data);
-					foreach (var data in metadataData)
+					foreach (var data in measurementMetaData.Data)
 					{
 						if (data.Key == "SerialNumber")
 						{
