@@ -15,7 +15,7 @@ namespace Seldanor.View.Domain.Tests
         public static SelvoDorDomain NewDomain()
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            return new SelvoDorDomain(Dispatcher.CurrentDispatcher, null, 2);
+            return new SelvoDorDomain(Dispatcher.CurrentDispatcher, null, Utilities.AssemblyInfoRetriever.FileFormatGeneration);
         }
 
         public static void WaitUntil(Func<bool> condition, int milliseconds = 10000)
