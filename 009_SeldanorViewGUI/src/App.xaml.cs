@@ -21,7 +21,7 @@ namespace Seldanor.View.GUI
             ExternalFileOpen
         }
 
-        public StartupMode CurrenStartupMode { get; set; } = StartupMode.Normal;
+        public StartupMode CurrentStartupMode { get; set; } = StartupMode.Normal;
 
         public List<string> RecentFilePaths { get; } = new List<string>();
 

@@ -768,7 +768,7 @@ namespace Seldanor.View.GUI.ViewModels
         {
             var app = Application.Current as App;
 
-            app.CurrenStartupMode = App.StartupMode.ExternalFileOpen;
+            app.CurrentStartupMode = App.StartupMode.ExternalFileOpen;
 
             if (!File.Exists(filename))
             {
