@@ -217,10 +217,10 @@ namespace Seldanor.View.GUI.ViewModels
             return DialogManager.CurrentRsViewErrorText.Trim() == Strings.X2Controller_base_unit_connect_fail;
         }
 
-        private void InstrumentControllerOnLocalErrorOccurred(string s)
+        private void InstrumentControllerOnLocalErrorOccurred(string message)
         {
-            RsVLogger.Log(s);
-            DialogManager.ShowRsViewError(myInstrumentController.DisplayId, s, sessionViewModel, true);
+            RsVLogger.Log(message);
+            DialogManager.ShowRsViewError(myInstrumentController.DisplayId, message, sessionViewModel, true);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -470,7 +470,7 @@ namespace Seldanor.View.GUI.ViewModels
             }
         }
 
-        private static void ConnectionsHandlerTimeNeedsToBeSynchronized(IInstrumentController obj)
+        private static void ConnectionsHandlerTimeNeedsToBeSynchronized(IInstrumentController instrumentController)
         {
             var signalClose = new SignalClose();
             // Make task that will close the messagebox when the instrument is disconnected
@@ -487,7 +487,7 @@ namespace Seldanor.View.GUI.ViewModels
                     if (stopTask)
                         return;
 
-                    if (obj.InstrumentStatus.InstrumentState == InstrumentStates.Disconnected)
+                    if (instrumentController.InstrumentStatus.InstrumentState == InstrumentStates.Disconnected)
                     {
                         signalClose.CloseDialog = true;
                         return;
@@ -502,14 +502,14 @@ namespace Seldanor.View.GUI.ViewModels
                 // DisplayName must contain a '–' that is preceded by one character to drop; for
                 // "Base unit – 1234" the name becomes "Base unit". Without a '–' the Substring
                 // length is -2 and this throws.
-                string instrumentName = obj.DisplayName.Substring(0, obj.DisplayName.LastIndexOf('–') - 1);
+                string instrumentName = instrumentController.DisplayName.Substring(0, instrumentController.DisplayName.LastIndexOf('–') - 1);
                 
                 // Show notification window
                 if (DialogManager.ShowCustomMessageBox(
                         String.Format(Environment.NewLine + 
                             Strings.AdjustDateTimeSelvoDor452Dialog_Content + Environment.NewLine,
                             Environment.NewLine,
-                            obj.GetDateTime(),
+                            instrumentController.GetDateTime(),
                             DateTime.Now,
                             instrumentName),
                         String.Format(Strings.AdjustDateTimeSelvoDor452Dialog_Header, instrumentName),
@@ -520,7 +520,7 @@ namespace Seldanor.View.GUI.ViewModels
                     DialogResult.Yes)
                 {
                     // Set instrument-time to system-time
-                    obj.SetDateTime(DateTime.Now);
+                    instrumentController.SetDateTime(DateTime.Now);
                 }
             }
             finally
@@ -531,11 +531,11 @@ namespace Seldanor.View.GUI.ViewModels
             }
         }
 
-        private void ConnectionsHandlerAvailableInstrumentsChanged(List<AvailableInstrumentItem> obj)
+        private void ConnectionsHandlerAvailableInstrumentsChanged(List<AvailableInstrumentItem> instruments)
         {
             if (!myDispatcher.CheckAccess())
             {
-                myDispatcher.Invoke(() =>ConnectionsHandlerAvailableInstrumentsChanged(obj));
+                myDispatcher.Invoke(() =>ConnectionsHandlerAvailableInstrumentsChanged(instruments));
                 return;
             }
 
@@ -563,11 +563,11 @@ namespace Seldanor.View.GUI.ViewModels
 
         public bool AnyUpdates => myOnLineUpdater.AnyUpdates;
 
-        private void SessionsHandlerOnActiveSessionChanged(ISessionController[] sessionController)
+        private void SessionsHandlerOnActiveSessionChanged(ISessionController[] sessionControllers)
         {
             // Handler reads index 1 of the array, so the array must hold at least two entries; the
             // view model of the controller at index 1 is selected.
-            var currentViewModel = VmSessions.FirstOrDefault(x => x.SessionController == sessionController[1]);
+            var currentViewModel = VmSessions.FirstOrDefault(x => x.SessionController == sessionControllers[1]);
             // The equality check prevents re-entering the SelectedSession setter, which itself
             // calls SetSessionById and could raise this event again.
             if (currentViewModel != null && currentViewModel != SelectedSession)
@@ -933,10 +933,10 @@ namespace Seldanor.View.GUI.ViewModels
                 RestoreDirectory = true
             };
 
-            var sFileDialogResult = saveFileDialog.ShowDialog();
+            var saveDialogResult = saveFileDialog.ShowDialog();
 
             bool success = true;
-            if (sFileDialogResult != null && (bool)sFileDialogResult)
+            if (saveDialogResult != null && (bool)saveDialogResult)
             {
                 var filename = saveFileDialog.FileName;
 
@@ -952,7 +952,7 @@ namespace Seldanor.View.GUI.ViewModels
 
             // True only if the dialog was confirmed and the file was written; cancelling returns
             // false, so PerformSaveCheck stops.
-            return (sFileDialogResult != null) && (bool)sFileDialogResult && success;
+            return (saveDialogResult != null) && (bool)saveDialogResult && success;
         }
 
         private void ExportCsvSession(ISessionController sessionController)
@@ -968,9 +968,9 @@ namespace Seldanor.View.GUI.ViewModels
                 RestoreDirectory = true
             };
 
-            var sFileDialogResult = saveFileDialog.ShowDialog();
+            var saveDialogResult = saveFileDialog.ShowDialog();
 
-            if (sFileDialogResult != null && (bool)sFileDialogResult)
+            if (saveDialogResult != null && (bool)saveDialogResult)
             {
                 var filename = saveFileDialog.FileName;
 
@@ -1101,8 +1101,8 @@ namespace Seldanor.View.GUI.ViewModels
         private void UpdateFirmware(object obj)
         {
             var openFileDialog = new OpenFileDialog { Filter = $"{"Zip files"}|*.zip|{Strings.FileFormat_AllFiles}|*.*" };
-            var dr = openFileDialog.ShowDialog();
-            if (dr == null || !(bool)dr)
+            var dialogResult = openFileDialog.ShowDialog();
+            if (dialogResult == null || !(bool)dialogResult)
                 return;
 
             var fileStream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
@@ -1215,7 +1215,7 @@ namespace Seldanor.View.GUI.ViewModels
             return false;
         }
 
-        private void FileIOOnErrorOccurred(Exception exception, string s)
+        private void FileIOOnErrorOccurred(Exception exception, string message)
         {
             Domain.FileIO.TaskCompleted -= FileIOOnTaskCompleted;
             Domain.FileIO.ErrorOccurred -= FileIOOnErrorOccurred;

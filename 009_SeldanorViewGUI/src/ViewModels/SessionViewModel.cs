@@ -159,7 +159,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// <summary>
         /// The argument is not used; IsActive is read again from the sessions handler.
         /// </summary>
-        private void SessionsHandlerActiveSessionChanged(ISessionController[] obj)
+        private void SessionsHandlerActiveSessionChanged(ISessionController[] sessionControllers)
         {
             OnPropertyChanged(nameof(IsActive));
         }
@@ -502,14 +502,14 @@ namespace Seldanor.View.GUI.ViewModels
         {
             if (SessionController.SessionDirty)
             {
-                var d = SaveHelpers.OpenSaveCheckDialog(SessionController);
+                var answer = SaveHelpers.OpenSaveCheckDialog(SessionController);
 
-                if (d == CustomDialogResult.Cancel)
+                if (answer == CustomDialogResult.Cancel)
                 {
                     return;
                 }
 
-                if (d == CustomDialogResult.Yes)
+                if (answer == CustomDialogResult.Yes)
                 {
                     var r = myMainWindowVm.SaveSession(SessionController);
 
