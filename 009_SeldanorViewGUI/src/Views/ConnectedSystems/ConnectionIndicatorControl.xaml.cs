@@ -57,30 +57,30 @@ namespace Seldanor.View.GUI.Views.ConnectedSystems
         /// </summary>
         private static void DeviceImagePropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            var controller = source as ConnectionIndicatorControl;
-            if (controller == null) return;
+            var control = source as ConnectionIndicatorControl;
+            if (control == null) return;
 
             var value = e.NewValue as BitmapImage;
-            controller.iconDevice.Source = value;
+            control.iconDevice.Source = value;
         }
 
         private static void DeviceNamePropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            var controller = source as ConnectionIndicatorControl;
-            if (controller == null) return;
+            var control = source as ConnectionIndicatorControl;
+            if (control == null) return;
 
             // Null is passed through and leaves the text empty.
             var value = (string)e.NewValue;
-            controller.textDevice.Text = value;
+            control.textDevice.Text = value;
         }
 
         private static void TestIndicatorPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            var controller = source as ConnectionIndicatorControl;
-            if (controller == null) return;
+            var control = source as ConnectionIndicatorControl;
+            if (control == null) return;
 
             var value = (string)e.NewValue;
-            controller.testIndicator.Text = value;
+            control.testIndicator.Text = value;
         }
     }
 }
