@@ -13,13 +13,13 @@ namespace Seldanor.View.GUI.ViewModels
 
         public AnnotationViewModel()
         {
-            Copy = new RelayCommand(Execute);
+            Copy = new RelayCommand(CopyExecuted);
         }
 
         /// <summary>
         /// Clipboard.SetText throws ArgumentNullException when ContentText is null.
         /// </summary>
-        private void Execute(object o)
+        private void CopyExecuted(object o)
         {
             Clipboard.SetText(ContentText);
         }
