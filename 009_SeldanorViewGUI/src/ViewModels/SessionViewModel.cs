@@ -277,14 +277,14 @@ namespace Seldanor.View.GUI.ViewModels
         /// The domain's FileIO is subscribed only for the length of one import. TaskCompleted or
         /// ErrorOccurred detaches it again.
         /// </summary>
-        private void SubScribeToFileIo()
+        private void SubscribeToFileIo()
         {
             myMainWindowVm.Domain.FileIO.ProgressChanged += ProgressChanged;
             myMainWindowVm.Domain.FileIO.TaskCompleted += TaskCompleted;
             myMainWindowVm.Domain.FileIO.ErrorOccurred += ErrorOccurred;
         }
 
-        private void UnSubScribeToFileIo()
+        private void UnsubscribeFromFileIo()
         {
             myMainWindowVm.Domain.FileIO.ProgressChanged -= ProgressChanged;
             myMainWindowVm.Domain.FileIO.TaskCompleted -= TaskCompleted;
@@ -346,7 +346,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// </summary>
         private void TaskCompleted()
         {
-            UnSubScribeToFileIo();
+            UnsubscribeFromFileIo();
 
             if (!string.IsNullOrEmpty(myOpenedFile))
             {
@@ -366,7 +366,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// </summary>
         private void ErrorOccurred(Exception exception, string message)
         {
-            UnSubScribeToFileIo();
+            UnsubscribeFromFileIo();
 
             ProgressManager.Close();
 
@@ -486,7 +486,7 @@ namespace Seldanor.View.GUI.ViewModels
         {
             myOpenedFile = path;
 
-            SubScribeToFileIo();
+            SubscribeToFileIo();
 
             myMainWindowVm.Domain.FileIO.ImportSession(path, SessionController);
 
