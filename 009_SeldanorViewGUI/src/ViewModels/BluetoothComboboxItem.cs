@@ -98,8 +98,7 @@ namespace Seldanor.View.GUI.ViewModels
             if (other.GetType() != GetType())
                 return false;
 
-            bool b = Equals((BluetoothComboboxItem)other);
-            return b;
+            return Equals((BluetoothComboboxItem)other);
         }
 
         private bool Equals(BluetoothComboboxItem other)

@@ -252,8 +252,7 @@ namespace Seldanor.View.GUI.ViewModels
             {
                 get
                 {
-                    var found = this.FirstOrDefault(x => x.SensorKey == sensorKey);
-                    return found;
+                    return this.FirstOrDefault(x => x.SensorKey == sensorKey);
                 }
             }
         }

@@ -104,11 +104,10 @@ namespace Seldanor.View.GUI.ViewModels
         /// </summary>
         public object Clone()
         {
-            var clone = new CustomExportItemViewModel((CustomExportItem)myCustomExportItem.Clone(), myColumnsToExport)
+            return new CustomExportItemViewModel((CustomExportItem)myCustomExportItem.Clone(), myColumnsToExport)
             {
                 PlusOrXButtonClick = this.PlusOrXButtonClick
             };
-            return clone;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -853,8 +853,7 @@ namespace Seldanor.View.GUI.ViewModels
                 return;
             }
 
-            var result = IsFileToOpenAlreadyOpen(fileOpenDialog.FileName);
-            if (result)
+            if (IsFileToOpenAlreadyOpen(fileOpenDialog.FileName))
             {
                 return;
             }
@@ -875,8 +874,7 @@ namespace Seldanor.View.GUI.ViewModels
             try
             {
                 
-                var result = IsFileToOpenAlreadyOpen(fileName);
-                if (result)
+                if (IsFileToOpenAlreadyOpen(fileName))
                 {
                     return;
                 }
@@ -1188,8 +1186,7 @@ namespace Seldanor.View.GUI.ViewModels
                 return;
             }
 
-            var result = IsFileToOpenAlreadyOpen(filename);
-            if (result)
+            if (IsFileToOpenAlreadyOpen(filename))
             {
                 return;
             }
@@ -1481,8 +1478,7 @@ namespace Seldanor.View.GUI.ViewModels
         private static void OpenAbout(object o)
         {
             var owner = o as Window;
-            var dlg = new Dialogs.About(owner);
-            dlg.ShowDialog();
+            new Dialogs.About(owner).ShowDialog();
         }
 
 

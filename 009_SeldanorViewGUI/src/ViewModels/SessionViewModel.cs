@@ -511,9 +511,7 @@ namespace Seldanor.View.GUI.ViewModels
 
                 if (answer == CustomDialogResult.Yes)
                 {
-                    var r = myMainWindowVm.SaveSession(SessionController);
-
-                    if (!r)
+                    if (!myMainWindowVm.SaveSession(SessionController))
                     {
                         return;
                     }

@@ -50,9 +50,7 @@ namespace Seldanor.View.GUI.ViewModels
                 var numberOfUpdates = AvailableUpdates.Count;
                 var noUpdatesMessage = Strings.VmMainWindow_SystemIsUpToDate;
                 var updateMessage = String.Format(Strings.UpdateNotificationWindow_UpdateMessage, numberOfUpdates);
-                var notificationTitle = numberOfUpdates == 0 ? noUpdatesMessage : updateMessage;
-
-                return notificationTitle;
+                return numberOfUpdates == 0 ? noUpdatesMessage : updateMessage;
             }
         }
 

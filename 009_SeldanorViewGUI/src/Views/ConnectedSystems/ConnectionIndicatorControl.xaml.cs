@@ -60,8 +60,7 @@ namespace Seldanor.View.GUI.Views.ConnectedSystems
             var control = source as ConnectionIndicatorControl;
             if (control == null) return;
 
-            var value = e.NewValue as BitmapImage;
-            control.iconDevice.Source = value;
+            control.iconDevice.Source = e.NewValue as BitmapImage;
         }
 
         private static void DeviceNamePropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
@@ -70,8 +69,7 @@ namespace Seldanor.View.GUI.Views.ConnectedSystems
             if (control == null) return;
 
             // Null is passed through and leaves the text empty.
-            var value = (string)e.NewValue;
-            control.textDevice.Text = value;
+            control.textDevice.Text = (string)e.NewValue;
         }
 
         private static void TestIndicatorPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
@@ -79,8 +77,7 @@ namespace Seldanor.View.GUI.Views.ConnectedSystems
             var control = source as ConnectionIndicatorControl;
             if (control == null) return;
 
-            var value = (string)e.NewValue;
-            control.testIndicator.Text = value;
+            control.testIndicator.Text = (string)e.NewValue;
         }
     }
 }
