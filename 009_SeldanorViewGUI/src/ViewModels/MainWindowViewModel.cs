@@ -408,7 +408,7 @@ namespace Seldanor.View.GUI.ViewModels
             Domain.ConnectionsHandler.AvailableInstrumentsChanged += ConnectionsHandlerAvailableInstrumentsChanged;
             Domain.ConnectionsHandler.InstrumentFailure += ConnectionsHandlerInstrumentFailure;
             Domain.ConnectionsHandler.ConnectionFailure += ConnectionsHandlerConnectionFailure;
-            ((INotifyPropertyChanged)Domain).PropertyChanged += DomainPropertyChanged;
+            Domain.PropertyChanged += DomainPropertyChanged;
             PropertyChanged += MainWindowVmPropertyChanged;
             
             AddSelvoDorViewUpdateIfExist();

@@ -93,7 +93,7 @@ namespace Seldanor.View.GUI.ViewModels
                 SetupInstrumentController();
             }
 
-            ((INotifyPropertyChanged)SessionController).PropertyChanged += SessionControllerOnPropertyChanged;
+            SessionController.PropertyChanged += SessionControllerOnPropertyChanged;
 
             // Runs last because the controller may have changed before the handlers above were
             // attached. Header, online state and the measurements notification are raised once by
@@ -549,7 +549,7 @@ namespace Seldanor.View.GUI.ViewModels
             SessionController.SessionDirtyChanged -= SessionControllerOnSessionDirtyChanged;
             SessionController.MeasurementReceivedFromInstrument -= SessionControllerOnMeasurementReceivedFromInstrument;
             SessionController.Session.Measurements.CollectionChanged -= MeasurementsOnCollectionChanged;
-            ((INotifyPropertyChanged)SessionController).PropertyChanged -= SessionControllerOnPropertyChanged;
+            SessionController.PropertyChanged -= SessionControllerOnPropertyChanged;
             SessionController.Session.PropertyChanged -= SessionPropertyChanged;
             SessionController.Session.PropertyChanging -= SessionPropertyChanging;
         }
@@ -574,7 +574,7 @@ namespace Seldanor.View.GUI.ViewModels
             SessionController.Session.Measurements.CollectionChanged -= MeasurementsOnCollectionChanged;
 
             SessionController.IncompleteMeasurementRemovedAtDisconnect -= SessionControllerIncompleteMeasurementRemovedAtDisconnect;
-            ((INotifyPropertyChanged)SessionController).PropertyChanged -= SessionControllerOnPropertyChanged;
+            SessionController.PropertyChanged -= SessionControllerOnPropertyChanged;
 
             SessionController = null;
         }
