@@ -436,7 +436,7 @@ namespace Seldanor.View.GUI.ViewModels
 
         private void AddSelvoDorViewUpdateIfExist()
         {
-            myOnLineUpdater.AddSelvoDorViewUpdate(0, Assembly.GetExecutingAssembly().GetName().Version.ToString());
+            myOnLineUpdater.AddSelvoDorViewUpdate(pcInterfaceGeneration, Assembly.GetExecutingAssembly().GetName().Version.ToString());
         }
 
         private void MyOnLineUpdaterPropertyChanged(object sender, PropertyChangedEventArgs e)
