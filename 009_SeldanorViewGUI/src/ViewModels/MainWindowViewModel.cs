@@ -39,7 +39,6 @@ namespace Seldanor.View.GUI.ViewModels
     using Utilities.CustomMessageBox;
     using Dialogs.CustomMessageBox;
     using Dialogs.SelvoDorConnection;
-    using DialogResult = Dialogs.CustomDialogResult;
     using Application = System.Windows.Application;
     using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
     using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
@@ -517,7 +516,7 @@ namespace Seldanor.View.GUI.ViewModels
                         new[] { Strings.AdjustDateTimeSelvoDor452Dialog_YesButton, Strings.AdjustDateTimeSelvoDor452Dialog_NoButton },
                         false,
                         signalClose) ==
-                    DialogResult.Yes)
+                    CustomDialogResult.Yes)
                 {
                     // Set instrument-time to system-time
                     instrumentController.SetDateTime(DateTime.Now);
@@ -746,15 +745,15 @@ namespace Seldanor.View.GUI.ViewModels
 
                 switch (result)
                 {
-                    case DialogResult.Yes:
+                    case CustomDialogResult.Yes:
                         if (!SaveSession(session))
                             return false;
                         break;
 
-                    case DialogResult.No:
+                    case CustomDialogResult.No:
                         continue;
 
-                    case DialogResult.Cancel:
+                    case CustomDialogResult.Cancel:
                         return false;
                 }
             }
