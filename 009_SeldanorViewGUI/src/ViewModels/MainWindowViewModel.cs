@@ -1097,7 +1097,7 @@ namespace Seldanor.View.GUI.ViewModels
 
         private void UpdateFirmware(object obj)
         {
-            var openFileDialog = new OpenFileDialog { Filter = $"{"Zip files"}|*.zip|{Strings.FileFormat_AllFiles}|*.*" };
+            var openFileDialog = new OpenFileDialog { Filter = $"Zip files|*.zip|{Strings.FileFormat_AllFiles}|*.*" };
             var dialogResult = openFileDialog.ShowDialog();
             if (dialogResult == null || !(bool)dialogResult)
                 return;
