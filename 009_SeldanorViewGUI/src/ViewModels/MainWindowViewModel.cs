@@ -39,7 +39,6 @@ namespace Seldanor.View.GUI.ViewModels
     using Utilities.CustomMessageBox;
     using Dialogs.CustomMessageBox;
     using Dialogs.SelvoDorConnection;
-    using DialogResult = Dialogs.CustomDialogResult;
     using Application = System.Windows.Application;
     using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
     using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
@@ -408,7 +407,7 @@ namespace Seldanor.View.GUI.ViewModels
             Domain.ConnectionsHandler.AvailableInstrumentsChanged += ConnectionsHandlerAvailableInstrumentsChanged;
             Domain.ConnectionsHandler.InstrumentFailure += ConnectionsHandlerInstrumentFailure;
             Domain.ConnectionsHandler.ConnectionFailure += ConnectionsHandlerConnectionFailure;
-            ((INotifyPropertyChanged)Domain).PropertyChanged += DomainPropertyChanged;
+            Domain.PropertyChanged += DomainPropertyChanged;
             PropertyChanged += MainWindowVmPropertyChanged;
             
             AddSelvoDorViewUpdateIfExist();
@@ -436,7 +435,7 @@ namespace Seldanor.View.GUI.ViewModels
 
         private void AddSelvoDorViewUpdateIfExist()
         {
-            myOnLineUpdater.AddSelvoDorViewUpdate(0, Assembly.GetExecutingAssembly().GetName().Version.ToString());
+            myOnLineUpdater.AddSelvoDorViewUpdate(pcInterfaceGeneration, Assembly.GetExecutingAssembly().GetName().Version.ToString());
         }
 
         private void MyOnLineUpdaterPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -470,7 +469,7 @@ namespace Seldanor.View.GUI.ViewModels
             }
         }
 
-        private static void ConnectionsHandlerTimeNeedsToBeSynchronized(IInstrumentController obj)
+        private static void ConnectionsHandlerTimeNeedsToBeSynchronized(IInstrumentController instrumentController)
         {
             var signalClose = new SignalClose();
             // Make task that will close the messagebox when the instrument is disconnected
@@ -487,7 +486,7 @@ namespace Seldanor.View.GUI.ViewModels
                     if (stopTask)
                         return;
 
-                    if (obj.InstrumentStatus.InstrumentState == InstrumentStates.Disconnected)
+                    if (instrumentController.InstrumentStatus.InstrumentState == InstrumentStates.Disconnected)
                     {
                         signalClose.CloseDialog = true;
                         return;
@@ -502,14 +501,14 @@ namespace Seldanor.View.GUI.ViewModels
                 // DisplayName must contain a '–' that is preceded by one character to drop; for
                 // "Base unit – 1234" the name becomes "Base unit". Without a '–' the Substring
                 // length is -2 and this throws.
-                string instrumentName = obj.DisplayName.Substring(0, obj.DisplayName.LastIndexOf('–') - 1);
+                string instrumentName = instrumentController.DisplayName.Substring(0, instrumentController.DisplayName.LastIndexOf('–') - 1);
                 
                 // Show notification window
                 if (DialogManager.ShowCustomMessageBox(
                         String.Format(Environment.NewLine + 
                             Strings.AdjustDateTimeSelvoDor452Dialog_Content + Environment.NewLine,
                             Environment.NewLine,
-                            obj.GetDateTime(),
+                            instrumentController.GetDateTime(),
                             DateTime.Now,
                             instrumentName),
                         String.Format(Strings.AdjustDateTimeSelvoDor452Dialog_Header, instrumentName),
@@ -517,10 +516,10 @@ namespace Seldanor.View.GUI.ViewModels
                         new[] { Strings.AdjustDateTimeSelvoDor452Dialog_YesButton, Strings.AdjustDateTimeSelvoDor452Dialog_NoButton },
                         false,
                         signalClose) ==
-                    DialogResult.Yes)
+                    CustomDialogResult.Yes)
                 {
                     // Set instrument-time to system-time
-                    obj.SetDateTime(DateTime.Now);
+                    instrumentController.SetDateTime(DateTime.Now);
                 }
             }
             finally
@@ -531,11 +530,11 @@ namespace Seldanor.View.GUI.ViewModels
             }
         }
 
-        private void ConnectionsHandlerAvailableInstrumentsChanged(List<AvailableInstrumentItem> obj)
+        private void ConnectionsHandlerAvailableInstrumentsChanged(List<AvailableInstrumentItem> instruments)
         {
             if (!myDispatcher.CheckAccess())
             {
-                myDispatcher.Invoke(() =>ConnectionsHandlerAvailableInstrumentsChanged(obj));
+                myDispatcher.Invoke(() =>ConnectionsHandlerAvailableInstrumentsChanged(instruments));
                 return;
             }
 
@@ -563,11 +562,11 @@ namespace Seldanor.View.GUI.ViewModels
 
         public bool AnyUpdates => myOnLineUpdater.AnyUpdates;
 
-        private void SessionsHandlerOnActiveSessionChanged(ISessionController[] sessionController)
+        private void SessionsHandlerOnActiveSessionChanged(ISessionController[] sessionControllers)
         {
             // Handler reads index 1 of the array, so the array must hold at least two entries; the
             // view model of the controller at index 1 is selected.
-            var currentViewModel = VmSessions.FirstOrDefault(x => x.SessionController == sessionController[1]);
+            var currentViewModel = VmSessions.FirstOrDefault(x => x.SessionController == sessionControllers[1]);
             // The equality check prevents re-entering the SelectedSession setter, which itself
             // calls SetSessionById and could raise this event again.
             if (currentViewModel != null && currentViewModel != SelectedSession)
@@ -746,15 +745,15 @@ namespace Seldanor.View.GUI.ViewModels
 
                 switch (result)
                 {
-                    case DialogResult.Yes:
+                    case CustomDialogResult.Yes:
                         if (!SaveSession(session))
                             return false;
                         break;
 
-                    case DialogResult.No:
+                    case CustomDialogResult.No:
                         continue;
 
-                    case DialogResult.Cancel:
+                    case CustomDialogResult.Cancel:
                         return false;
                 }
             }
@@ -768,7 +767,7 @@ namespace Seldanor.View.GUI.ViewModels
         {
             var app = Application.Current as App;
 
-            app.CurrenStartupMode = App.StartupMode.ExternalFileOpen;
+            app.CurrentStartupMode = App.StartupMode.ExternalFileOpen;
 
             if (!File.Exists(filename))
             {
@@ -853,8 +852,7 @@ namespace Seldanor.View.GUI.ViewModels
                 return;
             }
 
-            var result = IsFileToOpenAlreadyOpen(fileOpenDialog.FileName);
-            if (result)
+            if (IsFileToOpenAlreadyOpen(fileOpenDialog.FileName))
             {
                 return;
             }
@@ -875,8 +873,7 @@ namespace Seldanor.View.GUI.ViewModels
             try
             {
                 
-                var result = IsFileToOpenAlreadyOpen(fileName);
-                if (result)
+                if (IsFileToOpenAlreadyOpen(fileName))
                 {
                     return;
                 }
@@ -933,10 +930,10 @@ namespace Seldanor.View.GUI.ViewModels
                 RestoreDirectory = true
             };
 
-            var sFileDialogResult = saveFileDialog.ShowDialog();
+            var saveDialogResult = saveFileDialog.ShowDialog();
 
             bool success = true;
-            if (sFileDialogResult != null && (bool)sFileDialogResult)
+            if (saveDialogResult != null && (bool)saveDialogResult)
             {
                 var filename = saveFileDialog.FileName;
 
@@ -952,7 +949,7 @@ namespace Seldanor.View.GUI.ViewModels
 
             // True only if the dialog was confirmed and the file was written; cancelling returns
             // false, so PerformSaveCheck stops.
-            return (sFileDialogResult != null) && (bool)sFileDialogResult && success;
+            return (saveDialogResult != null) && (bool)saveDialogResult && success;
         }
 
         private void ExportCsvSession(ISessionController sessionController)
@@ -968,9 +965,9 @@ namespace Seldanor.View.GUI.ViewModels
                 RestoreDirectory = true
             };
 
-            var sFileDialogResult = saveFileDialog.ShowDialog();
+            var saveDialogResult = saveFileDialog.ShowDialog();
 
-            if (sFileDialogResult != null && (bool)sFileDialogResult)
+            if (saveDialogResult != null && (bool)saveDialogResult)
             {
                 var filename = saveFileDialog.FileName;
 
@@ -1100,9 +1097,9 @@ namespace Seldanor.View.GUI.ViewModels
 
         private void UpdateFirmware(object obj)
         {
-            var openFileDialog = new OpenFileDialog { Filter = $"{"Zip files"}|*.zip|{Strings.FileFormat_AllFiles}|*.*" };
-            var dr = openFileDialog.ShowDialog();
-            if (dr == null || !(bool)dr)
+            var openFileDialog = new OpenFileDialog { Filter = $"Zip files|*.zip|{Strings.FileFormat_AllFiles}|*.*" };
+            var dialogResult = openFileDialog.ShowDialog();
+            if (dialogResult == null || !(bool)dialogResult)
                 return;
 
             var fileStream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
@@ -1188,8 +1185,7 @@ namespace Seldanor.View.GUI.ViewModels
                 return;
             }
 
-            var result = IsFileToOpenAlreadyOpen(filename);
-            if (result)
+            if (IsFileToOpenAlreadyOpen(filename))
             {
                 return;
             }
@@ -1215,7 +1211,7 @@ namespace Seldanor.View.GUI.ViewModels
             return false;
         }
 
-        private void FileIOOnErrorOccurred(Exception exception, string s)
+        private void FileIOOnErrorOccurred(Exception exception, string message)
         {
             Domain.FileIO.TaskCompleted -= FileIOOnTaskCompleted;
             Domain.FileIO.ErrorOccurred -= FileIOOnErrorOccurred;
@@ -1481,8 +1477,7 @@ namespace Seldanor.View.GUI.ViewModels
         private static void OpenAbout(object o)
         {
             var owner = o as Window;
-            var dlg = new Dialogs.About(owner);
-            dlg.ShowDialog();
+            new Dialogs.About(owner).ShowDialog();
         }
 
 

@@ -93,7 +93,7 @@ namespace Seldanor.View.GUI.ViewModels
                 SetupInstrumentController();
             }
 
-            ((INotifyPropertyChanged)SessionController).PropertyChanged += SessionControllerOnPropertyChanged;
+            SessionController.PropertyChanged += SessionControllerOnPropertyChanged;
 
             // Runs last because the controller may have changed before the handlers above were
             // attached. Header, online state and the measurements notification are raised once by
@@ -159,7 +159,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// <summary>
         /// The argument is not used; IsActive is read again from the sessions handler.
         /// </summary>
-        private void SessionsHandlerActiveSessionChanged(ISessionController[] obj)
+        private void SessionsHandlerActiveSessionChanged(ISessionController[] sessionControllers)
         {
             OnPropertyChanged(nameof(IsActive));
         }
@@ -277,14 +277,14 @@ namespace Seldanor.View.GUI.ViewModels
         /// The domain's FileIO is subscribed only for the length of one import. TaskCompleted or
         /// ErrorOccurred detaches it again.
         /// </summary>
-        private void SubScribeToFileIo()
+        private void SubscribeToFileIo()
         {
             myMainWindowVm.Domain.FileIO.ProgressChanged += ProgressChanged;
             myMainWindowVm.Domain.FileIO.TaskCompleted += TaskCompleted;
             myMainWindowVm.Domain.FileIO.ErrorOccurred += ErrorOccurred;
         }
 
-        private void UnSubScribeToFileIo()
+        private void UnsubscribeFromFileIo()
         {
             myMainWindowVm.Domain.FileIO.ProgressChanged -= ProgressChanged;
             myMainWindowVm.Domain.FileIO.TaskCompleted -= TaskCompleted;
@@ -346,7 +346,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// </summary>
         private void TaskCompleted()
         {
-            UnSubScribeToFileIo();
+            UnsubscribeFromFileIo();
 
             if (!string.IsNullOrEmpty(myOpenedFile))
             {
@@ -366,7 +366,7 @@ namespace Seldanor.View.GUI.ViewModels
         /// </summary>
         private void ErrorOccurred(Exception exception, string message)
         {
-            UnSubScribeToFileIo();
+            UnsubscribeFromFileIo();
 
             ProgressManager.Close();
 
@@ -486,7 +486,7 @@ namespace Seldanor.View.GUI.ViewModels
         {
             myOpenedFile = path;
 
-            SubScribeToFileIo();
+            SubscribeToFileIo();
 
             myMainWindowVm.Domain.FileIO.ImportSession(path, SessionController);
 
@@ -502,18 +502,16 @@ namespace Seldanor.View.GUI.ViewModels
         {
             if (SessionController.SessionDirty)
             {
-                var d = SaveHelpers.OpenSaveCheckDialog(SessionController);
+                var answer = SaveHelpers.OpenSaveCheckDialog(SessionController);
 
-                if (d == CustomDialogResult.Cancel)
+                if (answer == CustomDialogResult.Cancel)
                 {
                     return;
                 }
 
-                if (d == CustomDialogResult.Yes)
+                if (answer == CustomDialogResult.Yes)
                 {
-                    var r = myMainWindowVm.SaveSession(SessionController);
-
-                    if (!r)
+                    if (!myMainWindowVm.SaveSession(SessionController))
                     {
                         return;
                     }
@@ -551,7 +549,7 @@ namespace Seldanor.View.GUI.ViewModels
             SessionController.SessionDirtyChanged -= SessionControllerOnSessionDirtyChanged;
             SessionController.MeasurementReceivedFromInstrument -= SessionControllerOnMeasurementReceivedFromInstrument;
             SessionController.Session.Measurements.CollectionChanged -= MeasurementsOnCollectionChanged;
-            ((INotifyPropertyChanged)SessionController).PropertyChanged -= SessionControllerOnPropertyChanged;
+            SessionController.PropertyChanged -= SessionControllerOnPropertyChanged;
             SessionController.Session.PropertyChanged -= SessionPropertyChanged;
             SessionController.Session.PropertyChanging -= SessionPropertyChanging;
         }
@@ -576,7 +574,7 @@ namespace Seldanor.View.GUI.ViewModels
             SessionController.Session.Measurements.CollectionChanged -= MeasurementsOnCollectionChanged;
 
             SessionController.IncompleteMeasurementRemovedAtDisconnect -= SessionControllerIncompleteMeasurementRemovedAtDisconnect;
-            ((INotifyPropertyChanged)SessionController).PropertyChanged -= SessionControllerOnPropertyChanged;
+            SessionController.PropertyChanged -= SessionControllerOnPropertyChanged;
 
             SessionController = null;
         }
