@@ -618,17 +618,17 @@ namespace Dalravia.Charts {
             return Math.Ceiling(perpendicularOffset);
         }
 
-        private bool CanDisplayElement(double parallelOffset, double parallelLength, double panelParalellLength) {
+        private bool CanDisplayElement(double parallelOffset, double parallelLength, double panelParallelLength) {
             // Bounds are only checked when overflow is not allowed, or always when labels are
             // Inside. The label must satisfy 0 <= offset <= panel length - label length. For
             // example, a length of 300 and a label of 40 allow offsets from 0 to 260.
             if (!LabelOverflowAllowed || LabelsPosition == AxisLabelPosition.Inside) {
                 if (Orientation == Orientation.Vertical) {
                     if (parallelOffset < 0) return false;
-                    if (parallelOffset > panelParalellLength - parallelLength) return false;
+                    if (parallelOffset > panelParallelLength - parallelLength) return false;
                 }
                 else if (Orientation == Orientation.Horizontal) {
-                    if (parallelOffset > panelParalellLength - parallelLength) return false;
+                    if (parallelOffset > panelParallelLength - parallelLength) return false;
                     if (parallelOffset < 0) return false;
                 }
             }
@@ -749,11 +749,11 @@ namespace Dalravia.Charts {
                 transformGroup.Children.Add(new RotateTransform { Angle = 90.0 });
 
                 if(LabelsPosition == AxisLabelPosition.Outside) {
-                    double correctionVerticalOffsetWhenNotOutside = 2.0;
+                    double outsideLabelOffset = 2.0;
                     if(Location == AxisLocation.Secondary) {
-                        correctionVerticalOffsetWhenNotOutside = -2.0;
+                        outsideLabelOffset = -2.0;
                     }
-                    transformGroup.Children.Add(new TranslateTransform { X = parallelLength / 2.0 + perpendicularLength / 2.0, Y = correctionVerticalOffsetWhenNotOutside });
+                    transformGroup.Children.Add(new TranslateTransform { X = parallelLength / 2.0 + perpendicularLength / 2.0, Y = outsideLabelOffset });
                 }
                 else {
                     transformGroup.Children.Add(new TranslateTransform { X = perpendicularLength / 2.0 });
