@@ -849,13 +849,13 @@ namespace Dalravia.Charts {
             if(Orientation == Orientation.Vertical) {
                 // The overlap test uses each element's own size.
                 var lowerElement = (element1Center < element2Center) ? element1 : element2;
-                var higherElement = ((object)lowerElement == (object)element1) ? element2 : element1;
+                var higherElement = (lowerElement == element1) ? element2 : element1;
 
                 var lowerSize = GetCorrectedDesiredSize(lowerElement);
                 var higherSize = GetCorrectedDesiredSize(higherElement);
 
-                double lowerCoordinate = ((object)lowerElement == (object)element1) ? element1Center : element2Center;
-                double higherCoordinate = ((object)higherElement == (object)element1) ? element1Center : element2Center;
+                double lowerCoordinate = (lowerElement == element1) ? element1Center : element2Center;
+                double higherCoordinate = (higherElement == element1) ? element1Center : element2Center;
 
                 double lower = lowerCoordinate + lowerSize.Width / 2.0;
                 double higher = higherCoordinate - higherSize.Width / 2.0;
@@ -876,13 +876,13 @@ namespace Dalravia.Charts {
                 // On a horizontal panel coordinates grow downward, so the element with the larger
                 // center is treated as the lower one.
                 var lowerElement = (element1Center > element2Center) ? element1 : element2;
-                var higherElement = ((object)lowerElement == (object)element1) ? element2 : element1;
+                var higherElement = (lowerElement == element1) ? element2 : element1;
 
                 var lowerSize = GetCorrectedDesiredSize(lowerElement);
                 var higherSize = GetCorrectedDesiredSize(higherElement);
 
-                double lowerCoordinate = ((object)lowerElement == (object)element1) ? element1Center : element2Center;
-                double higherCoordinate = ((object)higherElement == (object)element1) ? element1Center : element2Center;
+                double lowerCoordinate = (lowerElement == element1) ? element1Center : element2Center;
+                double higherCoordinate = (higherElement == element1) ? element1Center : element2Center;
 
                 double lower = lowerCoordinate - lowerSize.Height / 2.0;
                 double higher = higherCoordinate + higherSize.Height / 2.0;
@@ -945,9 +945,7 @@ namespace Dalravia.Charts {
         }
 
         private double GetCenterCoordinate(AxisPanel panel, UIElement element) {
-            double center = GetCenterCoordinate(element);
-
-            double coordinate = center;
+            double coordinate = GetCenterCoordinate(element);
 
             // a label consisting of a grid might be rotated.
             // we want to normalize that - regardless of rotation, Width == "parallel size", and Height == "perpendicular size"
