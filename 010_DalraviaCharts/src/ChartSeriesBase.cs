@@ -191,7 +191,7 @@ namespace Dalravia.Charts
         {
             // Starts at double.MaxValue so any real gap replaces it; if it is still MaxValue after
             // the loop, no gap was found.
-            double area = double.MaxValue;
+            double minDistance = double.MaxValue;
             
             if (dataSeries != null)
             {
@@ -209,19 +209,19 @@ namespace Dalravia.Charts
                     {
                         // Gaps are measured in unzoomed render positions, so the result does not
                         // change with the current zoom.
-                        double value = Math.Abs(xAxis.GetDataValueAsRenderPositionWithoutZoom(newPoint.X) -
+                        double distance = Math.Abs(xAxis.GetDataValueAsRenderPositionWithoutZoom(newPoint.X) -
                                                 xAxis.GetDataValueAsRenderPositionWithoutZoom(previousPoint.X));
                         // A zero gap (two points at the same X position) is ignored and
                         // previousPoint stays put. For render positions 10, 10, 25, 40 the gaps
                         // are 0 (skipped), 15, 15, giving 15.
-                        if (value != 0)
+                        if (distance != 0)
                         {
-                            area = Math.Min(value, area);
+                            minDistance = Math.Min(distance, minDistance);
                             previousPoint = newPoint;
 
                             // Stops early once the gap is below minLimit. With the default of 0
                             // this never happens, because the gap is an absolute value.
-                            if (area < minLimit)
+                            if (minDistance < minLimit)
                             {
                                 break;
                             }
@@ -236,11 +236,11 @@ namespace Dalravia.Charts
 
                 // With fewer than two renderable points, or all of them at one X position, the
                 // axis element's width is used instead.
-                if (area == double.MaxValue)
-                    area = xAxis.Element.ActualWidth; // ie. a visual dimension
+                if (minDistance == double.MaxValue)
+                    minDistance = xAxis.Element.ActualWidth; // ie. a visual dimension
             }
 
-            return area;
+            return minDistance;
         }
 
         protected virtual void AxisChanged(DependencyPropertyChangedEventArgs e)
