@@ -31,7 +31,7 @@ namespace Dalravia.Charts
             // Abs keeps growth outward even if Maximum is below Minimum. Example: range 2 to 10,
             // factor 0.1 gives growBy 0.8, so 1.2 to 10.8. Both sides use the span measured before
             // either changes.
-            double growBy = Math.Abs((double)(this.Maximum - this.Minimum)) * factor;
+            double growBy = Math.Abs(this.Maximum - this.Minimum) * factor;
 
             // assumes Range is valid
             if (growMaximum)
