@@ -41,7 +41,7 @@ namespace Dalravia.Charts
                 var length = 1;
                 if (value) 
                     length = _height * _width;
-                _array = new bool[length];
+                _hitArray = new bool[length];
 
                 _isGeneralEnabled = value;
             }
@@ -64,7 +64,7 @@ namespace Dalravia.Charts
             }
         }
 
-        private bool[] _array;
+        private bool[] _hitArray;
 
         private IDataPoint[] _perPointArray;
 
@@ -103,7 +103,7 @@ namespace Dalravia.Charts
         {
             if (_isGeneralEnabled)
             {
-                _array[i] = hit;
+                _hitArray[i] = hit;
             }
             if (_isPerPointEnabled)
             {
@@ -116,8 +116,7 @@ namespace Dalravia.Charts
         {
             for (int i = 0; i < indices.Count; i++)
             {
-                var j = indices[i];
-                SetHitPoint(j, dp, hit);
+                SetHitPoint(indices[i], dp, hit);
             }
         }
 
@@ -127,8 +126,8 @@ namespace Dalravia.Charts
             {
                 int i = FindInArray(x, y);
 
-                if (i >= 0 && i < _array.Length)
-                    return _array[i];
+                if (i >= 0 && i < _hitArray.Length)
+                    return _hitArray[i];
             }
             return false;
         }
@@ -149,8 +148,7 @@ namespace Dalravia.Charts
         {
             // Row-major: with width 100, (3, 2) gives 203. An x beyond the width lands in the next
             // row.
-            var index = x + _width * y;
-            return index;
+            return x + _width * y;
         }
 
         public void Compress()
