@@ -67,16 +67,16 @@ namespace Dalravia.Charts
             int index = 0;
             if (index < _filledSize)
             {
-                IDataPoint3D d3d = new DataPoint3D<TX, TY, TZ>(XValues[index], YValues[index], ZValues[index]);
+                IDataPoint3D storedPoint = new DataPoint3D<TX, TY, TZ>(XValues[index], YValues[index], ZValues[index]);
                 // Stops at the last filled index, so unused slots beyond _filledSize are never
                 // compared.
-                while (!d3d.Equals(dataPoint) && index < _filledSize - 1)
+                while (!storedPoint.Equals(dataPoint) && index < _filledSize - 1)
                 {
                     index++;
-                    d3d = new DataPoint3D<TX, TY, TZ>(XValues[index], YValues[index], ZValues[index]);
+                    storedPoint = new DataPoint3D<TX, TY, TZ>(XValues[index], YValues[index], ZValues[index]);
                 }
 
-                if (d3d.Equals(dataPoint))
+                if (storedPoint.Equals(dataPoint))
                 {
                     // Each new array keeps the old length, so capacity is unchanged by removal.
                     TX[] NewX = new TX[XValues.Length];
