@@ -618,17 +618,17 @@ namespace Dalravia.Charts {
             return Math.Ceiling(perpendicularOffset);
         }
 
-        private bool CanDisplayElement(double parallelOffset, double parallelLength, double panelParalellLength) {
+        private bool CanDisplayElement(double parallelOffset, double parallelLength, double panelParallelLength) {
             // Bounds are only checked when overflow is not allowed, or always when labels are
             // Inside. The label must satisfy 0 <= offset <= panel length - label length. For
             // example, a length of 300 and a label of 40 allow offsets from 0 to 260.
             if (!LabelOverflowAllowed || LabelsPosition == AxisLabelPosition.Inside) {
                 if (Orientation == Orientation.Vertical) {
                     if (parallelOffset < 0) return false;
-                    if (parallelOffset > panelParalellLength - parallelLength) return false;
+                    if (parallelOffset > panelParallelLength - parallelLength) return false;
                 }
                 else if (Orientation == Orientation.Horizontal) {
-                    if (parallelOffset > panelParalellLength - parallelLength) return false;
+                    if (parallelOffset > panelParallelLength - parallelLength) return false;
                     if (parallelOffset < 0) return false;
                 }
             }
@@ -749,11 +749,11 @@ namespace Dalravia.Charts {
                 transformGroup.Children.Add(new RotateTransform { Angle = 90.0 });
 
                 if(LabelsPosition == AxisLabelPosition.Outside) {
-                    double correctionVerticalOffsetWhenNotOutside = 2.0;
+                    double outsideLabelOffset = 2.0;
                     if(Location == AxisLocation.Secondary) {
-                        correctionVerticalOffsetWhenNotOutside = -2.0;
+                        outsideLabelOffset = -2.0;
                     }
-                    transformGroup.Children.Add(new TranslateTransform { X = parallelLength / 2.0 + perpendicularLength / 2.0, Y = correctionVerticalOffsetWhenNotOutside });
+                    transformGroup.Children.Add(new TranslateTransform { X = parallelLength / 2.0 + perpendicularLength / 2.0, Y = outsideLabelOffset });
                 }
                 else {
                     transformGroup.Children.Add(new TranslateTransform { X = perpendicularLength / 2.0 });
@@ -849,13 +849,13 @@ namespace Dalravia.Charts {
             if(Orientation == Orientation.Vertical) {
                 // The overlap test uses each element's own size.
                 var lowerElement = (element1Center < element2Center) ? element1 : element2;
-                var higherElement = ((object)lowerElement == (object)element1) ? element2 : element1;
+                var higherElement = (lowerElement == element1) ? element2 : element1;
 
                 var lowerSize = GetCorrectedDesiredSize(lowerElement);
                 var higherSize = GetCorrectedDesiredSize(higherElement);
 
-                double lowerCoordinate = ((object)lowerElement == (object)element1) ? element1Center : element2Center;
-                double higherCoordinate = ((object)higherElement == (object)element1) ? element1Center : element2Center;
+                double lowerCoordinate = (lowerElement == element1) ? element1Center : element2Center;
+                double higherCoordinate = (higherElement == element1) ? element1Center : element2Center;
 
                 double lower = lowerCoordinate + lowerSize.Width / 2.0;
                 double higher = higherCoordinate - higherSize.Width / 2.0;
@@ -876,13 +876,13 @@ namespace Dalravia.Charts {
                 // On a horizontal panel coordinates grow downward, so the element with the larger
                 // center is treated as the lower one.
                 var lowerElement = (element1Center > element2Center) ? element1 : element2;
-                var higherElement = ((object)lowerElement == (object)element1) ? element2 : element1;
+                var higherElement = (lowerElement == element1) ? element2 : element1;
 
                 var lowerSize = GetCorrectedDesiredSize(lowerElement);
                 var higherSize = GetCorrectedDesiredSize(higherElement);
 
-                double lowerCoordinate = ((object)lowerElement == (object)element1) ? element1Center : element2Center;
-                double higherCoordinate = ((object)higherElement == (object)element1) ? element1Center : element2Center;
+                double lowerCoordinate = (lowerElement == element1) ? element1Center : element2Center;
+                double higherCoordinate = (higherElement == element1) ? element1Center : element2Center;
 
                 double lower = lowerCoordinate - lowerSize.Height / 2.0;
                 double higher = higherCoordinate + higherSize.Height / 2.0;
@@ -945,9 +945,7 @@ namespace Dalravia.Charts {
         }
 
         private double GetCenterCoordinate(AxisPanel panel, UIElement element) {
-            double center = GetCenterCoordinate(element);
-
-            double coordinate = center;
+            double coordinate = GetCenterCoordinate(element);
 
             // a label consisting of a grid might be rotated.
             // we want to normalize that - regardless of rotation, Width == "parallel size", and Height == "perpendicular size"
