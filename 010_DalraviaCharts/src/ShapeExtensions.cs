@@ -20,7 +20,7 @@ namespace Dalravia.Charts
                 line.X2 = x2;
                 line.Y2 = y2;
 
-                line = PixelSnapper.SnapLine(line);
+                PixelSnapper.SnapLine(line);
             }
         }
 
@@ -30,14 +30,13 @@ namespace Dalravia.Charts
         /// </summary>
         internal static void SetFromPoints(this System.Windows.Shapes.Shape shape, double x1, double y1, double x2, double y2)
         {
-            double top = PixelSnapper.SnapValue(x1);
+            double left = PixelSnapper.SnapValue(x1);
             double right = PixelSnapper.SnapValue(x2);
-            double left = PixelSnapper.SnapValue(y1);
+            double top = PixelSnapper.SnapValue(y1);
             double bottom = PixelSnapper.SnapValue(y2);
 
-            // Despite their names, top holds the snapped x and left the snapped y; they become
-            // Canvas.Left and Canvas.Top.
-            SetFromPointAndSize(shape, top, left, right - top, bottom - left);
+            // left and top become Canvas.Left and Canvas.Top.
+            SetFromPointAndSize(shape, left, top, right - left, bottom - top);
         }
 
         /// <summary>
