@@ -93,13 +93,13 @@ namespace Dalravia.Charts
                 return;
             }
 
-            ZoomCanvas zc = VisualTreeHelper.GetParent(parentCanvas) as ZoomCanvas;
+            ZoomCanvas zoomCanvas = VisualTreeHelper.GetParent(parentCanvas) as ZoomCanvas;
 
-            if (zc != null)
+            if (zoomCanvas != null)
             {
                 // feChild is null when d is not a FrameworkElement, and RepositionElement then
                 // does nothing.
-                zc.RepositionElement(feChild, (Point)e.NewValue);
+                zoomCanvas.RepositionElement(feChild, (Point)e.NewValue);
             }
         }
 
@@ -133,12 +133,12 @@ namespace Dalravia.Charts
         /// Internal method to set whether the element has been positioned
         /// </summary>
         /// <param name="element">The element we are testing for re-positioning</param>
-        /// <param name="scaled">true or false</param>
-        private static void SetElementHasBeenPositioned(FrameworkElement element, bool scaled)
+        /// <param name="positioned">true or false</param>
+        private static void SetElementHasBeenPositioned(FrameworkElement element, bool positioned)
         {
             // Marks that the element's RenderTransform has been wrapped in a TransformGroup whose
             // last child is the position translate.
-            element.SetValue(ElementHasBeenPositionedProperty, scaled);
+            element.SetValue(ElementHasBeenPositionedProperty, positioned);
         }
 
         /// <summary>
@@ -303,46 +303,46 @@ namespace Dalravia.Charts
         /// <param name="nonZoomedPosition">Canvas position to position the element</param>
         private void RepositionElement(DependencyObject element, Point nonZoomedPosition)
         {
-            FrameworkElement e = element as FrameworkElement;
+            FrameworkElement frameworkElement = element as FrameworkElement;
 
-            if (e != null)
+            if (frameworkElement != null)
             {
                 // Derived from the stored unzoomed position each time, so repeated calls never
                 // accumulate.
                 Point newPosition = ComputeUnZoomedCoordinate(nonZoomedPosition);
-                TranslateTransform tg1 = new TranslateTransform { X = newPosition.X, Y = newPosition.Y };
+                TranslateTransform positionTransform = new TranslateTransform { X = newPosition.X, Y = newPosition.Y };
                 // A frozen transform can be shared and is not tracked for changes.
-                if (tg1.CanFreeze)
+                if (positionTransform.CanFreeze)
                 {
-                    tg1.Freeze();
+                    positionTransform.Freeze();
                 }
 
-                bool alreadyRepositioned = GetElementHasBeenPositioned(e);
+                bool alreadyRepositioned = GetElementHasBeenPositioned(frameworkElement);
 
-                TransformGroup tg2 = null;
+                TransformGroup transformGroup = null;
 
                 // Precondition: RenderTransform must still be the group built below, with the
                 // position translate as its last child.
                 if (alreadyRepositioned)
                 {
                     //Already positioned, repostion the last entry in the Transform Group:
-                    tg2 = e.RenderTransform as TransformGroup;
-                    tg2.Children[tg2.Children.Count - 1] = tg1;
+                    transformGroup = frameworkElement.RenderTransform as TransformGroup;
+                    transformGroup.Children[transformGroup.Children.Count - 1] = positionTransform;
                 }
                 else
                 {
                     //Not repositioned:
                     //Get the existing Element transform (if exists)
                     //Add the positioning transform to the end of the list
-                    tg2 = new TransformGroup();
+                    transformGroup = new TransformGroup();
                     // The element's own transform stays first so it applies before the position
                     // translate.
-                    tg2.Children.Add(e.RenderTransform);
-                    tg2.Children.Add(tg1);
-                    e.RenderTransform = tg2;
+                    transformGroup.Children.Add(frameworkElement.RenderTransform);
+                    transformGroup.Children.Add(positionTransform);
+                    frameworkElement.RenderTransform = transformGroup;
                 }
 
-                SetElementHasBeenPositioned(e, true);
+                SetElementHasBeenPositioned(frameworkElement, true);
             }
         }
 
@@ -352,16 +352,16 @@ namespace Dalravia.Charts
         /// <returns>ScaleTransform to be applied to any scalable elements</returns>
         private ScaleTransform ComputeScaleTransform()
         {
-            ScaleTransform tg;
+            ScaleTransform scaleTransform;
             if (_zoomNull)
             {
-                tg = new ScaleTransform();
+                scaleTransform = new ScaleTransform();
             }
             else
             {
                 // Inverse zoom about the bottom-left corner, so the bottom edge stays put.
                 // Example: scale 2 and height 400 give ScaleY 0.5 about y=400, moving y=0 to 200.
-                tg = new ScaleTransform
+                scaleTransform = new ScaleTransform
                 {
                     ScaleX = 1/_xZoomScale,
                     ScaleY = 1/_yZoomScale,
@@ -370,12 +370,12 @@ namespace Dalravia.Charts
                 };
             }
 
-            if (tg.CanFreeze)
+            if (scaleTransform.CanFreeze)
             {
-                tg.Freeze();
+                scaleTransform.Freeze();
             }
 
-            return tg;
+            return scaleTransform;
         }
 
         /// <summary>
@@ -384,29 +384,29 @@ namespace Dalravia.Charts
         /// <returns>A TranslateTransform</returns>
         private TranslateTransform ComputeOffsetTransform()
         {
-            TranslateTransform tg;
+            TranslateTransform offsetTransform;
 
             if (_zoomNull)
             {
-                tg = new TranslateTransform();
+                offsetTransform = new TranslateTransform();
             }
             else
             {
                 // Offset is a fraction of the control's size, divided by the scale; X is negated
                 // and Y is not. Example: offset 0.25, width 800 and scale 2 give X = -100.
-                tg = new TranslateTransform
+                offsetTransform = new TranslateTransform
                          {
                              X = -_xZoomOffset*_actualWidth*1/_xZoomScale,
                              Y = _yZoomOffset*_actualHeight*1/_yZoomScale
                          };
             }
 
-            if (tg.CanFreeze)
+            if (offsetTransform.CanFreeze)
             {
-                tg.Freeze();
+                offsetTransform.Freeze();
             }
 
-            return tg;
+            return offsetTransform;
         }
 
         /// <summary>
@@ -439,12 +439,12 @@ namespace Dalravia.Charts
                 _yZoomScale = YZoom.Scale;
             }
 
-            ScaleTransform tg = ComputeScaleTransform();
+            ScaleTransform scaleTransform = ComputeScaleTransform();
 
             // Children are only revisited when the scale actually changed.
-            if (!TransformationsAreEqual(tg, _scaleTransform))
+            if (!TransformationsAreEqual(scaleTransform, _scaleTransform))
             {
-                _scaleTransform = tg;
+                _scaleTransform = scaleTransform;
 
                 // Every child must be a FrameworkElement; the foreach cast throws
                 // InvalidCastException otherwise.
@@ -471,10 +471,10 @@ namespace Dalravia.Charts
                 _yZoomOffset = YZoom.Offset;
             }
 
-            TranslateTransform tg = ComputeOffsetTransform();
-            if (!TransformationsAreEqual(tg, _offsetTransform))
+            TranslateTransform offsetTransform = ComputeOffsetTransform();
+            if (!TransformationsAreEqual(offsetTransform, _offsetTransform))
             {
-                _offsetTransform = tg;
+                _offsetTransform = offsetTransform;
 
                 // The offset replaces the control's own RenderTransform, discarding any set
                 // elsewhere.
@@ -482,7 +482,7 @@ namespace Dalravia.Charts
             }
         }
 
-        private static void RescalePath(Transform tg, Path path)
+        private static void RescalePath(Transform scaleTransform, Path path)
         {
             if (GetIsScaledPath(path))
             {
@@ -497,7 +497,7 @@ namespace Dalravia.Charts
                     {
                         path.Data = data = data.Clone();
                     }
-                    data.Transform = tg;
+                    data.Transform = scaleTransform;
                 }
 
                 Geometry clip = path.Clip;
@@ -508,7 +508,7 @@ namespace Dalravia.Charts
                     {
                         path.Clip = clip = clip.Clone();
                     }
-                    clip.Transform = tg;
+                    clip.Transform = scaleTransform;
                 }
             }
         }
