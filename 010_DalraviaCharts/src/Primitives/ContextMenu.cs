@@ -123,20 +123,20 @@ namespace Dalravia.Charts.Primitives
             foreach (var item in Items)
                 _menuPanel.Children.Add(item.Element);
 
-            var border = new Border { 
+            var outerBorder = new Border { 
                 BorderBrush = new SolidColorBrush(Color.FromArgb(255, 151, 151, 151)),
                 BorderThickness = new Thickness(1)
             };
-            var border2 = new Border {
+            var innerBorder = new Border {
                 BorderThickness = new Thickness(2),
                 BorderBrush = new SolidColorBrush(Color.FromArgb(255, 245, 245, 245))
             };
 
-            border2.Child = _menuPanel;
-            border.Child = border2;
+            innerBorder.Child = _menuPanel;
+            outerBorder.Child = innerBorder;
 
                
-            _contextMenu.Child = border;
+            _contextMenu.Child = outerBorder;
             // The popup is a child of RootElement, so the offsets below are measured from
             // RootElement, the same frame GetPosition used.
             RootElement.Children.Add(_contextMenu);
@@ -146,13 +146,13 @@ namespace Dalravia.Charts.Primitives
 
             // Clicks inside the menu close it and are handled, so they do not reach the handlers
             // on RootElement.
-            border.MouseLeftButtonUp += RemoveContextMenu_Handle;
-            border.MouseRightButtonUp += RemoveContextMenu_Handle;
+            outerBorder.MouseLeftButtonUp += RemoveContextMenu_Handle;
+            outerBorder.MouseRightButtonUp += RemoveContextMenu_Handle;
 
             // Marking button down as handled stops the RootElement left-down handler from closing
             // the menu before an item gets its button up.
-            border.MouseRightButtonDown += MouseEventHandledMarker;
-            border.MouseLeftButtonDown += MouseEventHandledMarker;
+            outerBorder.MouseRightButtonDown += MouseEventHandledMarker;
+            outerBorder.MouseLeftButtonDown += MouseEventHandledMarker;
         }
 
         void RemoveContextMenu()
