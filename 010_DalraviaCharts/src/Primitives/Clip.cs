@@ -49,9 +49,9 @@ namespace Dalravia.Charts.Primitives
             }
         }
 
-        private static void ClipToBounds(FrameworkElement f)
+        private static void ClipToBounds(FrameworkElement element)
         {
-            Border border = f as Border;
+            Border border = element as Border;
             if (border != null)
             {
                 PathGeometry geometry = new PathGeometry();
@@ -105,7 +105,7 @@ namespace Dalravia.Charts.Primitives
             {
                 // A plain rectangle is rebuilt from ActualWidth and ActualHeight on each load and
                 // resize so it follows the current size.
-                f.Clip = new RectangleGeometry { Rect = new Rect(0, 0, f.ActualWidth, f.ActualHeight) };
+                element.Clip = new RectangleGeometry { Rect = new Rect(0, 0, element.ActualWidth, element.ActualHeight) };
             }
         }
 
