@@ -33,7 +33,7 @@ namespace Dalravia.Charts.Primitives
         /// The watermark sits at the top-left with a 2 pixel margin, is drawn at its fixed size
         /// without stretching and never takes mouse input.
         /// </summary>
-        internal static Image CreateWatermark(double _watermarkImageOpacity)
+        internal static Image CreateWatermark(double watermarkImageOpacity)
         {
             return new Image
                        {
@@ -41,7 +41,7 @@ namespace Dalravia.Charts.Primitives
                            HorizontalAlignment = HorizontalAlignment.Left,
                            VerticalAlignment = VerticalAlignment.Top,
                            Stretch = Stretch.None,
-                           Opacity = _watermarkImageOpacity,
+                           Opacity = watermarkImageOpacity,
                            IsHitTestVisible = false,
                            Width = DalraviaWatermarkLogoWidth,
                            Height = DalraviaWatermarkLogoHeight,
