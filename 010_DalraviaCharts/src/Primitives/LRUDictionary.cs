@@ -23,12 +23,12 @@ namespace Dalravia.Charts.Primitives
         /// <summary>
         /// Creates a new LRU Dictionary with the supplied capacity
         /// </summary>
-        /// <param name="MaxSize">Maximum number of elements at any one time</param>
-        public LRUDictionary(int MaxSize)
+        /// <param name="maxSize">Maximum number of elements at any one time</param>
+        public LRUDictionary(int maxSize)
         {
             // Goes through the setter, so a size of zero or less throws. Without it the capacity
             // is 300.
-            Capacity = MaxSize;
+            Capacity = maxSize;
         }
 
         /// <summary>
@@ -95,14 +95,14 @@ namespace Dalravia.Charts.Primitives
             }
             // Ticks are 100-nanosecond units. Entries with equal stamps are chosen in dictionary
             // enumeration order.
-            TimeStampedObject<TValue> tso = new TimeStampedObject<TValue>() { Object = value, TimeStamp = DateTime.Now.Ticks  };
+            TimeStampedObject<TValue> entry = new TimeStampedObject<TValue>() { Object = value, TimeStamp = DateTime.Now.Ticks  };
             // Trimmed before inserting so the new entry can never be the one evicted. A key already
             // present is left to the dictionary's duplicate-key exception, with nothing evicted.
             if (!_dictionary.ContainsKey(key))
             {
                 TrimToSize(true);
             }
-            _dictionary.Add(key, tso);
+            _dictionary.Add(key, entry);
         }
 
         /// <summary>
