@@ -179,7 +179,7 @@ namespace Dalravia.Charts.Primitives
         {
             // Enumerates the T1-to-T2 map rather than the list, so insertion order is not
             // promised.
-            return (IEnumerator<KeyValuePair<T1, T2>>)_dictionaryT1toT2.GetEnumerator();
+            return _dictionaryT1toT2.GetEnumerator();
         }
         IEnumerator IEnumerable.GetEnumerator()
         {
