@@ -217,9 +217,7 @@ namespace Dalravia.Charts
                                     // Work out the correct index, and proxy event.
                                     int newIndex = GetAdjustedIndex(e.NewStartingIndex + i);
 
-                                    var events = new NotifyCollectionChangedEventArgs(e.Action, e.NewItems[i], newIndex);
-
-                                    RaiseEvent(events);
+                                    RaiseEvent(new NotifyCollectionChangedEventArgs(e.Action, e.NewItems[i], newIndex));
                                 }
                             }
 
@@ -247,9 +245,7 @@ namespace Dalravia.Charts
                                     // Work out the correct index, and proxy event.
                                     int newIndex = GetAdjustedIndex(e.OldStartingIndex + i);
 
-                                    var events = new NotifyCollectionChangedEventArgs(e.Action, e.OldItems[i], newIndex);
-
-                                    RaiseEvent(events);
+                                    RaiseEvent(new NotifyCollectionChangedEventArgs(e.Action, e.OldItems[i], newIndex));
                                 }
                             }
 
@@ -273,9 +269,7 @@ namespace Dalravia.Charts
                                     // Work out the correct indexes, and proxy event.
                                     int newIndex = GetAdjustedIndex(e.NewStartingIndex + i);
 
-                                    var events = new NotifyCollectionChangedEventArgs(e.Action, e.NewItems[i], e.OldItems[i], newIndex);
-
-                                    RaiseEvent(events);
+                                    RaiseEvent(new NotifyCollectionChangedEventArgs(e.Action, e.NewItems[i], e.OldItems[i], newIndex));
                                 }
                             }
 
