@@ -487,17 +487,17 @@ namespace Dalravia.Charts
             // shift is how far the live right finger has moved from it. It is converted to axis
             // units by scale divided by viewport width, so with width 400, scale 0.5 and a shift
             // of -40 px the offset drops by 0.05.
-            var x1Offset = _originalX2 * (1 / xAxisDistanceRatio);
-            var xOffsetChange = x1Offset - newX2;
-            var xOffsetXAxis = (xAxisZoomScale) * (xOffsetChange / Chart.ViewPort.ActualWidth);
-            var xAxisNewZoomOffset = _originalXAxisZoom.Offset + xOffsetXAxis;
+            var scaledX2 = _originalX2 * (1 / xAxisDistanceRatio);
+            var xOffsetChange = scaledX2 - newX2;
+            var xAxisOffsetChange = (xAxisZoomScale) * (xOffsetChange / Chart.ViewPort.ActualWidth);
+            var xAxisNewZoomOffset = _originalXAxisZoom.Offset + xAxisOffsetChange;
             // Y is anchored on the gap between the lower finger and the bottom of the viewport, so
             // the point below the fingers stays fixed while the scale changes.
             var y2Height = Chart.ViewPort.ActualHeight - _originalY2;
             var y2HeightChange = _originalY2 + ((1 - (1/yAxisDistanceRatio))*y2Height);
             var yOffsetChange = newY2 - y2HeightChange;
-            var yOffsetXAxis = (yAxisZoomScale) * (yOffsetChange / Chart.ViewPort.ActualHeight);
-            var yAxisNewZoomOffset = _originalYAxisZoom.Offset + yOffsetXAxis;
+            var yAxisOffsetChange = (yAxisZoomScale) * (yOffsetChange / Chart.ViewPort.ActualHeight);
+            var yAxisNewZoomOffset = _originalYAxisZoom.Offset + yAxisOffsetChange;
             AnimateZoomLevels(new Zoom { Scale = xAxisZoomScale, Offset = xAxisNewZoomOffset },
                            new Zoom { Scale = yAxisZoomScale, Offset = yAxisNewZoomOffset });
         }
