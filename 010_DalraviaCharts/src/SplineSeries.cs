@@ -15,7 +15,7 @@ namespace Dalravia.Charts
     /// <summary>
     /// The SplineSeries control displays data points connected by splines.
     /// </summary>
-    [DependencyPropertyDecl("Tension", "double", (double)2.0,
+    [DependencyPropertyDecl("Tension", "double", 2.0,
         "Gets or sets the tension used to construct the spline curve.")]
     [InheritsPropertyChangedMember]
     public class SplineSeries : LineSeries, INotifyPropertyChanged
@@ -68,10 +68,7 @@ namespace Dalravia.Charts
             {
                 if (item.DataPoint != null)
                 {
-                    double x = item.RenderPoint.X;
-                    double y = item.RenderPoint.Y;
-
-                    list.Add(new Point(x, y));
+                    list.Add(new Point(item.RenderPoint.X, item.RenderPoint.Y));
                 }
             }
             return list;
@@ -82,21 +79,19 @@ namespace Dalravia.Charts
             // Output layout: the first point, then for each later point two control points
             // followed by that point, so n points give 1 + 3(n-1) entries (4 points give 10).
             // Fewer than two usable points give at most the start point and no segments.
-            var p = new PointCollection();
+            var bezierPoints = new PointCollection();
             for (int i = 0; i < points.Count; i++)
             {
                 if (i == 0)
-                    p.Add(points[0]);
+                    bezierPoints.Add(points[0]);
                 else
                 {
-                    Point b1 = GetB1(points, i - 1, tension);
-                    Point b2 = GetB2(points, i - 1, tension);
-                    p.Add(b1);
-                    p.Add(b2);
-                    p.Add(points[i]);
+                    bezierPoints.Add(GetB1(points, i - 1, tension));
+                    bezierPoints.Add(GetB2(points, i - 1, tension));
+                    bezierPoints.Add(points[i]);
                 }
             }
-            return p;
+            return bezierPoints;
         }
 
         /// <summary>
@@ -163,10 +158,10 @@ namespace Dalravia.Charts
             {
                 // Adding at the front keeps the old start, and re-adds it as the point at index 1,
                 // so its segment is built from the new start.
-                Point pt = figure.StartPoint;
+                Point oldStart = figure.StartPoint;
                 figure.StartPoint = renderPoint;
                 if (DataSeries.Cast<IDataPoint>().Count() > 1)
-                    AddDataPointToGeometry(geometry, pt, 1, closed);
+                    AddDataPointToGeometry(geometry, oldStart, 1, closed);
             }
             else
             {
